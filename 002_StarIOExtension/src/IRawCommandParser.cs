@@ -1,0 +1,9 @@
+using MivaDex.StarIOExtension;
+
+internal interface IRawCommandParser : IPeripheralCommandParser
+{
+	/// <summary>
+	/// The unparsed bytes the parser was given.
+	/// </summary>
+	byte[] RawBytes { get; }
+}

@@ -1,0 +1,13 @@
+namespace MivaDex.StarIOExtension
+{
+    /// <summary>
+    /// A parser whose result is the peripheral's connection state.
+    /// </summary>
+    public interface IPeripheralConnectParser : IPeripheralCommandParser
+    {
+        /// <summary>
+        /// Meaningful only after Parse returns Success.
+        /// </summary>
+        bool IsConnected { get; }
+    }
+}

@@ -1,0 +1,2 @@
+using System.Collections.Generic;
+internal class PrintModeCommands{public static void AppendPrintModeSeven(List<byte> commands){commands.AddRange(new byte[]{ControlBytes.Esc, ControlBytes.Gs, 80, 55});}public static void ClearPrintModeSeven(List<byte> commands){}public static void AppendLineFeed(List<byte> commands){commands.Add(ControlBytes.Ff);}public static void ClearLineFeed(List<byte> commands){}}

@@ -1,0 +1,26 @@
+using System.Windows;
+using LabelSetup.ViewModel;
+
+namespace LabelSetup;
+/// <summary>
+/// MainWindow.xaml の相互作用ロジック
+/// </summary>
+public partial class MainWindow : Window
+{
+    /// <summary>
+    /// 画面のビューモデル
+    /// </summary>
+    MainWindowViewModel Model { get; set; }
+
+
+    public MainWindow(string[] args)
+    {
+        // 設定の復元
+        AppSettings.RestoreSettings();
+
+        InitializeComponent();
+        // args[1] is the printer name, the same argument App uses for the mutex name.
+        Model = new(args[1]);
+        this.DataContext = Model;
+    }
+}
