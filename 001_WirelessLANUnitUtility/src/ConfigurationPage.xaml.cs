@@ -1,4 +1,3 @@
-using ManagedWifi;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -285,6 +284,40 @@ namespace WirelessLANUnitUtility
             }
         }
 
+        /// <summary>
+        /// Writes the form's settings to the selected unit, then reads its status again.
+        /// </summary>
+        private void ApplyButton_Click(object sender, RoutedEventArgs e)
+        {
+            // The loaded status keeps its Region, Version and MAC; the form's values go on top.
+            mcwInfo = mcwInfo ?? new McwInfo();
+            mcwInfo.UserSelectedInfrastructureModeType = AP_InfrastructureComboBox.SelectedIndex == 1;
+            mcwInfo.EnableDHCPCheckBox = DHCPCheckBox.IsChecked == true;
+            mcwInfo.IPAddress = ipAddressForm.Address;
+            mcwInfo.NetMask = subnetForm.Address;
+            mcwInfo.Gateway = gatewayForm.Address;
+            mcwInfo.DNS = dnsServerForm.Address;
+            mcwInfo.EnableChangeConnectionCheckBox = ChangeConnectionCheckBox.IsChecked == true;
+            mcwInfo.SSID_Infrastructure = inputSSIDTextBox.Text;
+            mcwInfo.Password_Infrastructure = unmaskCheckBox.IsChecked == true ? passwordTextBox.Text : passwordBox.Password;
+
+            mcwInfo.Band = bandComboBox.SelectedIndex == 1;
+            mcwInfo.Bandwidth = bandWidthComboBox.SelectedIndex;
+            mcwInfo.Channel = ((CustomComboBox)channelComboBox.SelectedItem).Id;
+            mcwInfo.SSID_ApMode = inputAPModeSSIDTextBox.Text;
+            mcwInfo.SecurityTypeComboBox = (securityKeyComboBox.SelectedItem ?? "None").ToString();
+            mcwInfo.Encrypt = GetEncryptType(mcwInfo.SecurityTypeComboBox);
+            mcwInfo.Cipher = GetCipherType(mcwInfo.SecurityTypeComboBox, (ENCRYPT_TYPE)mcwInfo.Encrypt);
+            mcwInfo.Password_ApMode = securityKeyUnmaskCheckBox.IsChecked == true ? securityKeyPasswordTextBox.Text : securityKeyPasswordBox.Password;
+
+            mcwConfigurationManager.ApplySettingsWithProgressBar(mcwInfo);
+
+            if (mcwConfigurationManager.IsCompleteApply)
+            {
+                LoadMcwStatus();
+            }
+        }
+
         private void ConfigurationPage_Loaded(object sender, RoutedEventArgs e)
         {
             mcwConfigurationManager.TargetIPAddress = string.Empty;
@@ -559,7 +592,7 @@ namespace WirelessLANUnitUtility
             Regex regex = new Regex("^([0-9A-Fa-f]{2})[:-]([0-9A-Fa-f]{2})[:-]([0-9A-Fa-f]{2})[:-]([0-9A-Fa-f]{2})[:-]([0-9A-Fa-f]{2})[:-]([0-9A-Fa-f]{2})$");
             System.Text.RegularExpressions.Match match = regex.Match(macAddress, 0);
 
-            return "DeviceWLAN-" +
+            return "StarWLAN-" +
                     match.Groups[4].Value.ToUpper() +
                     match.Groups[5].Value.ToUpper() +
                     match.Groups[6].Value.ToUpper();

@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using System.Threading;
 using System.Diagnostics;
-using WirelessLANDriver;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -14,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using WirelessLANUnitUtility.Properties;
 using Newtonsoft.Json.Linq;
-using static WirelessLANUnitUtility.McwConfigurationDialog;
 
 namespace WirelessLANUnitUtility
 {

@@ -121,7 +121,7 @@ namespace WirelessLANUnitUtility
                 // Port 0 lets the OS choose the source port. Binding to this address makes the
                 // broadcast leave from this interface.
                 IPEndPoint localEndPoint = new IPEndPoint(localIPAddress, 0);
-                IPEndPoint requestEndPoint = new IPEndPoint(IPAddress.Broadcast, REQUEST_PACKET_CLIENT_PORT);
+                IPEndPoint requestEndPoint = new IPEndPoint(IPAddress.Parse(Properties.Settings.Default.McwSearchAddress), Properties.Settings.Default.McwSearchPort);
 
                 Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 // Sending to the limited broadcast address is refused unless this option is set.

@@ -20,6 +20,7 @@ namespace WirelessLANUnitUtility
         public enum McwWebApiResponce
         {
             WirelessBridgeApiResultSuccess = 0,
+            Success = WirelessBridgeApiResultSuccess,
             WirelessBridgeApiResultRequestFormatError = 1,
             WirelessBridgeApiResultTokenOrPasswordError = 2,
             WirelessBridgeApiResultTokenExpiredError = 3,
@@ -44,7 +45,7 @@ namespace WirelessLANUnitUtility
                 httpClient.Timeout = System.TimeSpan.FromMilliseconds(30000);
                 try
                 {
-                    var res = await httpClient.PostAsync(string.Format(@"https://{0}:8090/api", ipAddress), httpContent);
+                    var res = await httpClient.PostAsync(string.Format(Properties.Settings.Default.McwWebApiUrl, ipAddress), httpContent);
                     // Yields null when the body is empty or the JSON literal null, which is why
                     // every caller checks for null and throws.
                     return (dynamic)JsonConvert.DeserializeObject(await res.Content.ReadAsStringAsync());

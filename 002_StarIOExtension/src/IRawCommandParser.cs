@@ -1,6 +1,6 @@
 using MivaDex.StarIOExtension;
 
-internal interface IRawCommandParser : IPeripheralCommandParser
+public interface IRawCommandParser : IPeripheralCommandParser
 {
 	/// <summary>
 	/// The unparsed bytes the parser was given.

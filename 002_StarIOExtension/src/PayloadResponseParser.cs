@@ -63,9 +63,8 @@ internal class PayloadResponseParser : IRawCommandParser, IPeripheralCommandPars
 			if (buffer [index] == ControlBytes.Esc && buffer [index + 1] == ControlBytes.Gs && buffer [index + 2] == 0x42 && buffer [index + 3] == 0x32) {
 				// Content length is little-endian: bytes 0x10, 0x01 give 16 + 1*256 = 272.
 				int contentLength = (buffer [index + 4] & 0xff) + (buffer [index + 5] & 0xff) * 256;
-				// The check counts from the buffer start, not from the match index, so a header
-				// found late can pass while its content runs past lengthReceived.
-				if (contentLength + PayloadResponseParser.HeaderLength <= lengthReceived) {
+				// The content must end within the received bytes, counted from the match index.
+				if (index + PayloadResponseParser.HeaderLength + contentLength <= lengthReceived) {
 					PayloadOffset = index + PayloadResponseParser.HeaderLength;
 					PayloadLength = contentLength;
 

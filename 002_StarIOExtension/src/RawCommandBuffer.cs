@@ -28,6 +28,15 @@ internal class RawCommandBuffer : IFlushable
 		commandData.AddRange(b);
 	}
 
+	/// <summary>
+	/// Nothing is written anywhere from here: the pending bytes are dropped, so the buffer starts
+	/// empty again.
+	/// </summary>
+	public void Flush()
+	{
+		commandData.Clear();
+	}
+
 	public void AppendHeaderCommand()
 	{
 		// Fixed four-byte header written before the command data; callers append it first.

@@ -72,9 +72,8 @@ internal class SpeakerSoundCommand : MelodySpeakerCommandBuilderBase {
             this.AppendDefaultSound();
             return;
         }
-        // The exception is created but never thrown, so a setting that matches no branch appends
-        // nothing.
-        new System.InvalidOperationException();
+        // A setting that matches no branch is refused.
+        throw new System.InvalidOperationException();
     }
     
     /// <summary>

@@ -57,7 +57,7 @@ internal class StarCommandBuilder : CommandBuilderBase {
     }
 
     public override void AppendUnitFeed(int height) {
-        UnitFeedCommands.a(this.commandBuffer, height);
+        UnitFeedCommands.AppendUnitFeed(this.commandBuffer, height);
     }
 
     public override void AppendCharacterSpace(int space) {
@@ -81,7 +81,7 @@ internal class StarCommandBuilder : CommandBuilderBase {
     }
 
     public override void AppendUnderLine(bool underLine) {
-        UnderLineCommands.a(this.commandBuffer, underLine);
+        UnderLineCommands.AppendUnderLine(this.commandBuffer, underLine);
     }
 
     public override void AppendLogo(LogoSize size, int number) {
@@ -191,7 +191,7 @@ internal class StarCommandBuilder : CommandBuilderBase {
     }
 
     public override void AppendTopMargin(int topMargin) {
-        TopMarginCommands.a(this.commandBuffer, topMargin);
+        TopMarginCommands.AppendTopMargin(this.commandBuffer, topMargin);
     }
 
     public override void AppendPrintableArea(PrintableAreaType type) {

@@ -141,11 +141,9 @@ namespace Bluetooth_Utility_WPF
             }
 
             bool result = false;
-            // Captured before the form values are copied in, so a failed write can restore the
-            // loaded values through SetSettingsToBluetoothManager. This reference points at the
-            // same object that SetInputSettingsToBluetoothManager then mutates, so the restore
-            // reads back the form values.
-            var previousSettings = CurrentResult.BluetoothSettings;
+            // A copy taken before the form values are copied in, so a failed write can restore the
+            // loaded values through SetSettingsToBluetoothManager.
+            var previousSettings = CurrentResult.BluetoothSettings.Clone();
             SetInputSettingsToBluetoothManager();
             // The lambda runs inside ProgressBarWindow while ShowDialog blocks here; result is
             // read only after the dialog closes.
@@ -223,9 +221,7 @@ namespace Bluetooth_Utility_WPF
         }
 
         /// <summary>
-        /// Copies the pairing value into both IsPairingPermission and IsDiscoveryPermission,
-        /// matching how the form writes the single radio pair to both. The BLE pass key is not
-        /// copied back.
+        /// Copies the saved values back. The BLE pass key is not copied back.
         /// </summary>
         private void SetSettingsToBluetoothManager(BluetoothSettings bluetoothSettings)
         {
@@ -234,8 +230,8 @@ namespace Bluetooth_Utility_WPF
             CurrentResult.BluetoothSettings.SecurityType = bluetoothSettings.SecurityType;
             CurrentResult.BluetoothSettings.IsAutoConnectionPermission = bluetoothSettings.IsAutoConnectionPermission;
             CurrentResult.BluetoothSettings.PinCode = bluetoothSettings.PinCode;
-            CurrentResult.BluetoothSettings.IsPairingPermission = bluetoothSettings.IsNewPairingPermission;
-            CurrentResult.BluetoothSettings.IsDiscoveryPermission = bluetoothSettings.IsNewPairingPermission;
+            CurrentResult.BluetoothSettings.IsPairingPermission = bluetoothSettings.IsPairingPermission;
+            CurrentResult.BluetoothSettings.IsDiscoveryPermission = bluetoothSettings.IsDiscoveryPermission;
             CurrentResult.BluetoothSettings.IsBleControl = bluetoothSettings.IsBleControl;
         }
 
@@ -958,11 +954,15 @@ namespace Bluetooth_Utility_WPF
         }
 
         /// <summary>
-        /// Unlike the other handlers there is no SetResult guard: ticking the box always logs in
-        /// and reloads the device settings first.
+        /// Ticking the box logs in and reloads the device settings first; without loaded settings
+        /// (SetResult false) there is nothing to log in to.
         /// </summary>
         private void ChangePasskeyCheckBox_Checked(object sender, RoutedEventArgs e)
         {
+            if (!SetResult)
+            {
+                return;
+            }
             LoadPassKeySettingsWithProgressBar();
             PassKeyTextBlock.IsEnabled = true;
             CheckApplyButtonIsEnabled();

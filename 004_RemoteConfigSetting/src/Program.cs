@@ -76,7 +76,7 @@ namespace RemoteConfigSetting
 		#endregion
 		public static bool IsAppAlreadyRunning()
 		{
-			MivaDex.Helpers.MsgBoxProvider msgboxProvider = MivaDex.Helpers.MsgBox.Factory.I.New_MsgBoxProvider();
+			MivaDex.Helpers.MsgBox.IMsgBoxProvider msgboxProvider = MivaDex.Helpers.MsgBox.Factory.I.New_MsgBoxProvider();
 
 			// We use the brand name as the mutex name here, because in Win11, if we use the application's path, it will generate
 			// a random string for the program path.

@@ -1,7 +1,7 @@
 using MivaDex.Helpers.MsgBox;
 using MivaDex.Helpers.ProgressDisplay;
 using MivaDex.Helpers.Threading;
-using MivaDex.StarConfigurationFormatHelpers.StarConfigurationFormatData.PasswordProtectedSettings;
+using static MivaDex.StarConfigurationFormatHelpers.StarConfigurationFormatData.PasswordProtectedSettings;
 using MivaDex.StarIO;
 using System;
 using System.Collections.Generic;
@@ -173,7 +173,7 @@ namespace RemoteConfigSetting
                 float currentFws = 0;
                 try
                 {
-                    currentFws = float.Parse(FirmwareVersion);
+                    currentFws = float.Parse(FirmwareVersion, CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
@@ -309,11 +309,7 @@ namespace RemoteConfigSetting
             }
             finally
             {
-                if (port != null)
-                {
-                    MivaDex.StarIO.Factory.I.ReleasePort(port);
-                    port = null;
-                }
+                StarIOWrapper.Close();
             }
         }
         /// <summary>
@@ -364,11 +360,7 @@ namespace RemoteConfigSetting
             }
             finally
             {
-                if (port != null)
-                {
-                    MivaDex.StarIO.Factory.I.ReleasePort(port);
-                    port = null;
-                }
+                StarIOWrapper.Close();
             }
         }
         /// <summary>

@@ -23,7 +23,7 @@ namespace RemoteConfigSetting
 
         public bool GetPort()
         {
-            Port = Factory.I.GetPort(portName, portSettings, timeout);
+            Port = MivaDex.StarIO.Factory.I.GetPort(portName, portSettings, timeout);
 
             if (Port == null)
             {
@@ -102,7 +102,7 @@ namespace RemoteConfigSetting
         {
             if (Port != null)
             {
-                Factory.I.ReleasePort(Port);
+                MivaDex.StarIO.Factory.I.ReleasePort(Port);
                 Port = null;
             }
         }

@@ -104,8 +104,8 @@ namespace MivaDex.WindowsPrintingController.Configuration3
             radioButton_Watch.Checked = true;
             radioButton_NoWatch.Checked = false;
             checkBox_AutoRetry.Checked = true;
-            numericUpDown.Value = settings.GetJobProgressTimeout(useDefaultValue: true);
-            monitoringStatusCheckBox.Checked = settings.GetBackGroundStatusIsEnabled(isDefaultValue: true);
+            numericUpDown.Value = settings.GetJobProgressTimeout(returnDefaultValue: true);
+            monitoringStatusCheckBox.Checked = settings.GetBackGroundStatusIsEnabled(returnDefaultValue: true);
             // This matches the designer default of 3.
             StatusUpDown.Value = 3;
             

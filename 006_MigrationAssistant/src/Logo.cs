@@ -44,7 +44,7 @@ namespace MigrationAssistant
         /// <returns>フォルダパス</returns>
         private string GetFolderPath()
         {
-            string folderPath = Util.GetSystemDrive() + @"\Star" + @"\" + GetPrinterQueueFolderName(this.PrinterQueueName) + @"\StarRasterLogoData";
+            string folderPath = Path.Combine(Util.GetSystemDrive(), "Star", GetPrinterQueueFolderName(this.PrinterQueueName), "StarRasterLogoData");
             return folderPath;
         }
 
@@ -53,12 +53,11 @@ namespace MigrationAssistant
         /// </summary>
         private void CreateFolder()
         {
-            // These folder names are used exactly as written here, and CopyLogo writes to
-            // "StartDoc" and "EndDoc".
-            string[] folderName = new string[] { "StartDoc ", "EndDoc" };
+            // CopyLogo writes to "StartDoc" and "EndDoc".
+            string[] folderName = new string[] { "StartDoc", "EndDoc" };
             foreach (string logoLocation in folderName)
             {
-                Util.CreateDirectory(GetFolderPath() + @"\" + logoLocation);
+                Util.CreateDirectory(Path.Combine(GetFolderPath(), logoLocation));
             }
         }
 
@@ -105,7 +104,7 @@ namespace MigrationAssistant
                             // (0,0,0).
                             if ((bmBlackColor != Color.Transparent) && (bmBlackColor != Color.Empty) && (bmBlackColor != Color.FromArgb(0x000000)))
                             {
-                                grayColor = Color.FromArgb(0xff - bmBlackColor.R, 0xff - bmBlackColor.G, 0xff - bmBlackColor.G);
+                                grayColor = Color.FromArgb(0xff - bmBlackColor.R, 0xff - bmBlackColor.G, 0xff - bmBlackColor.B);
                             }
                             else
                             {
@@ -119,7 +118,7 @@ namespace MigrationAssistant
 
                 // The temporary BMP is named after the graphic, and CopyLogo finds it by that same
                 // name. Graphics with the same name overwrite one another.
-                string filePath = GetFolderPath() + @"\" + graphicData.name + ".bmp";
+                string filePath = Path.Combine(GetFolderPath(), graphicData.name + ".bmp");
                 bmGray.Save(filePath, ImageFormat.Bmp); // BMP保存
             }
 
@@ -157,8 +156,8 @@ namespace MigrationAssistant
                 // The destination name is the list position. For example, the second top logo
                 // becomes StartDoc\1.bmp.
                 string dostFileName = i + ".bmp";
-                string filePathTemp = GetFolderPath() + @"\" + fileName;
-                string filePathLogo = GetFolderPath() + @"\" + LogoLocation + @"\" + dostFileName;
+                string filePathTemp = Path.Combine(GetFolderPath(), fileName);
+                string filePathLogo = Path.Combine(GetFolderPath(), LogoLocation, dostFileName);
 
                 // ロゴファイルをLANキューのコピー先にコピーする
                 File.Copy(filePathTemp, filePathLogo, true);

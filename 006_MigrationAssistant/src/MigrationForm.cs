@@ -85,7 +85,7 @@ namespace MigrationAssistant
                 PrinterQueueSettings PrinterQueueSettings;
                 // With SystemDrive C: and previous queue Q1, this reads
                 // C:\Star\futurePRNT\Migration\Q1.json.
-                string json = File.ReadAllText(GetMigrationFolderPath() + "\\" + PreviousPrinterQueueName + ".json");
+                string json = File.ReadAllText(Path.Combine(GetMigrationFolderPath(), PreviousPrinterQueueName + ".json"));
                 using (MemoryStream mStream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
                 {
                     PrinterQueueSettings = (PrinterQueueSettings)new DataContractJsonSerializer(typeof(PrinterQueueSettings)).ReadObject(mStream);
@@ -226,7 +226,7 @@ namespace MigrationAssistant
                 {
                     // With no queue installed, the setting utility is launched and the form
                     // closes. If the launch throws, the form stays open.
-                    Process.Start(Application.StartupPath + "\\Dependencies\\TSP100SettingUtility.exe");
+                    Process.Start(Path.Combine(Application.StartupPath, "Dependencies", "TSP100SettingUtility.exe"));
                     UserFormClosingFlag = false;
                     Close();
                 }
@@ -269,7 +269,7 @@ namespace MigrationAssistant
         //Get Export Folder Path
         private string GetMigrationFolderPath()
         {
-            string outputFolderPath = (string)Environment.GetEnvironmentVariable("SystemDrive") + @"\Star\futurePRNT\Migration";
+            string outputFolderPath = Path.Combine(Util.GetSystemDrive(), "Star", "futurePRNT", "Migration");
             return outputFolderPath;
         }
     }

@@ -14,9 +14,13 @@ namespace MigrationAssistant
             return IntPtr.Size == 8;
         }
 
+        /// <summary>
+        /// The system drive's root ("C:\" on Windows). Elsewhere the SystemDrive variable names the
+        /// folder that stands for it (unset: "/").
+        /// </summary>
         public static string GetSystemDrive()
         {
-            return Environment.GetEnvironmentVariable("SystemDrive");
+            return Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar;
         }
 
         public static DirectoryInfo CreateDirectory(string path)

@@ -78,7 +78,7 @@ namespace MivaDex.VelvoRia
                     break;
             }
             
-            LogHelper.Create(sender, 66).Debug(() => LogHelper.Error(error));
+            LogHelper.Create(sender, 66).Log(() => LogHelper.Error(error));
             throw error;
         }
     }

@@ -53,7 +53,7 @@ namespace MivaDex.VelvoRia
 
         public override string ToString()
         {
-            return ObjectFormatter.Dump(this);
+            return ObjectFormatter.ObjectToString(this);
         }
     }
 }

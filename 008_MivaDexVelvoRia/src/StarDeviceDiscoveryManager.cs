@@ -41,7 +41,7 @@ namespace MivaDex.VelvoRia
                         ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedInterface)
                     );
                     LogHelper.Create(typeof(StarDeviceDiscoveryManagerFactory), 26)
-                        .Write(() => LogHelper.Error(argumentException));
+                        .Log(() => LogHelper.Error(argumentException));
                     throw argumentException;
             }
         }
@@ -49,7 +49,7 @@ namespace MivaDex.VelvoRia
         public static IStarDeviceDiscoveryManager Create(IEnumerable<InterfaceType> interfaceTypes)
         {
             LogHelper.Create(typeof(StarDeviceDiscoveryManagerFactory), 33)
-                .Write(() => LogHelper.Parameters(new object[] {interfaceTypes}));
+                .Log(() => LogHelper.Parameters(new object[] {interfaceTypes}));
 
             // An empty sequence is rejected here; a null sequence would throw from Any before
             // reaching this check.
@@ -59,7 +59,7 @@ namespace MivaDex.VelvoRia
                     ErrorMessages.GetMessage(VelvoRiaErrorMessage.InterfaceIsNotSpecified)
                 );
                 LogHelper.Create(typeof(StarDeviceDiscoveryManagerFactory), 38)
-                    .Write(() => LogHelper.Error(argumentException));
+                    .Log(() => LogHelper.Error(argumentException));
                 throw argumentException;
             }
 

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using MivaDex.VelvoRia.Delegate;
 using MivaDex.VelvoRia.Information;
-using MivaDex.VelvoRia.Internal.AutoSwitchInterface;
 using MivaDex.VelvoRia.Internal.Command;
 using MivaDex.VelvoRia.Internal.Extensions;
 using MivaDex.VelvoRia.Internal.Log;
@@ -208,10 +207,10 @@ namespace MivaDex.VelvoRia
         /// </summary>
         public Task OpenAsync()
         {
-            LogHelper.Create(this, 158).a(() => LogHelper.Parameters(this.ConnectionSettings));
+            LogHelper.Create(this, 158).Log(() => LogHelper.Parameters(this.ConnectionSettings));
 
             // Every public operation first takes a lock on this instance and then a second lock on
-            // CurrentPort.n, always in that order. Keeping that order in new methods avoids two
+            // CurrentPort.RawPort, always in that order. Keeping that order in new methods avoids two
             // calls each holding one lock and waiting for the other.
             return AsyncLockHelpers.RunLockedAsync2(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -222,7 +221,7 @@ namespace MivaDex.VelvoRia
                     // A second open on the same instance is rejected rather than reopened, so
                     // callers must call CloseAsync first; ErrorDetail has already been reset
                     // above, so it stays empty for this failure.
-                    LogHelper.Create(this, 167).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 167).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -236,7 +235,7 @@ namespace MivaDex.VelvoRia
         /// </summary>
         public Task CloseAsync()
         {
-            LogHelper.Create(this, 177).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 177).Log(() => LogHelper.Parameters());
 
             return AsyncLockHelpers.RunLockedAsync2(this, this.CloseProcedureAsync, -1);
         }
@@ -248,7 +247,7 @@ namespace MivaDex.VelvoRia
         /// <returns>Bytes received from printer.</returns>
         public Task<byte[]> ReadAsync(int size)
         {
-            LogHelper.Create(this, 203).a(() => LogHelper.Parameters(size));
+            LogHelper.Create(this, 203).Log(() => LogHelper.Parameters(size));
 
             return AsyncLockHelpers.RunLockedAsync<byte[]>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -256,7 +255,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 212).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 212).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -264,7 +263,7 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 218));
-                    LogHelper.Create(this, 219).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 219).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -275,14 +274,14 @@ namespace MivaDex.VelvoRia
                 if (this.PrinterDelegate != null || this.DrawerDelegate != null || this.InputDeviceDelegate != null || this.DisplayDelegate != null)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.MethodNotAvailableDuringMonitoringPrinter));
-                    LogHelper.Create(this, 227).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 227).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
                 // The outer lock on this instance is still held while the inner lock on
-                // CurrentPort.n is taken, so a close cannot swap CurrentPort out partway through a
+                // CurrentPort.RawPort is taken, so a close cannot swap CurrentPort out partway through a
                 // read.
-                return await AsyncLockHelpers.RunLockedAsync<byte[]>(this.CurrentPort.n, async () => await this.ReadFromPortAsync(size).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<byte[]>(this.CurrentPort.RawPort, async () => await this.ReadFromPortAsync(size).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1);
         }
 
@@ -297,7 +296,7 @@ namespace MivaDex.VelvoRia
         /// </param>
         public Task WriteAsync(IEnumerable<byte> data, int timeout = 10000)
         {
-            LogHelper.Create(this, 240).a(() => LogHelper.Parameters(data, timeout));
+            LogHelper.Create(this, 240).Log(() => LogHelper.Parameters(data, timeout));
 
             return AsyncLockHelpers.RunLockedAsync2(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -305,7 +304,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 249).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 249).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -313,12 +312,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 255));
-                    LogHelper.Create(this, 256).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 256).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.n, async () => await this.WriteToPortAsync(data, timeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.RawPort, async () => await this.WriteToPortAsync(data, timeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1);
         }
 
@@ -331,7 +330,7 @@ namespace MivaDex.VelvoRia
         /// </param>
         public async Task PrintAsync(IEnumerable<byte> data)
         {
-            LogHelper.Create(this, 269).a(() => LogHelper.Parameters(data));
+            LogHelper.Create(this, 269).Log(() => LogHelper.Parameters(data));
 
             await AsyncLockHelpers.RunLockedAsync2(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -339,7 +338,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 278).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 278).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -347,12 +346,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 284));
-                    LogHelper.Create(this, 285).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 285).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.n, async () => await this.SendToPrinterAsync(data, this.PrintTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.RawPort, async () => await this.SendToPrinterAsync(data, this.PrintTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -365,7 +364,7 @@ namespace MivaDex.VelvoRia
         /// </param>
         public async Task PrintAsync(string commands)
         {
-            LogHelper.Create(this, 298).a(() => LogHelper.Parameters(commands));
+            LogHelper.Create(this, 298).Log(() => LogHelper.Parameters(commands));
 
             await AsyncLockHelpers.RunLockedAsync2(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -373,7 +372,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 307).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 307).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -381,12 +380,12 @@ namespace MivaDex.VelvoRia
                 if (this.Information == null || this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 313));
-                    LogHelper.Create(this, 314).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 314).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.n, async () => {
+                await AsyncLockHelpers.RunLockedAsync2(this.CurrentPort.RawPort, async () => {
                     byte[] xposCommand = new NativeCommandParser().EncodeCommand(commands, this.Template, this.Information.Emulation, this.Information.Model);
                     await this.SendToPrinterAsync(xposCommand, this.PrintTimeout).ConfigureAwait(false);
                 }, -1).ConfigureAwait(false);
@@ -405,7 +404,7 @@ namespace MivaDex.VelvoRia
         /// </param>
         public async Task<int> PrintAsync(string commands, StarSpoolJobSettings starSpoolJobSettings)
         {
-            LogHelper.Create(this, 331).a(() => LogHelper.Parameters(commands));
+            LogHelper.Create(this, 331).Log(() => LogHelper.Parameters(commands));
 
             return await AsyncLockHelpers.RunLockedAsync<int>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -413,7 +412,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 340).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 340).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -421,12 +420,12 @@ namespace MivaDex.VelvoRia
                 if (this.Information == null || this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 346));
-                    LogHelper.Create(this, 347).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 347).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<int>(this.CurrentPort.n, async () => {
+                return await AsyncLockHelpers.RunLockedAsync<int>(this.CurrentPort.RawPort, async () => {
                     byte[] xposCommand = new NativeCommandParser().EncodeCommand(commands, this.Template, this.Information.Emulation, this.Information.Model);
                     return await this.PrintSpooledToPrinterAsync(xposCommand, starSpoolJobSettings, this.PrintTimeout).ConfigureAwait(false);
                 }, -1).ConfigureAwait(false);
@@ -438,7 +437,7 @@ namespace MivaDex.VelvoRia
         /// </summary>
         public Task<StarPrinterStatus> GetStatusAsync()
         {
-            LogHelper.Create(this, 363).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 363).Log(() => LogHelper.Parameters());
 
             return AsyncLockHelpers.RunLockedAsync<StarPrinterStatus>(this, this.GetStatusProcedureAsync, -1);
         }
@@ -450,7 +449,7 @@ namespace MivaDex.VelvoRia
         /// <returns>spool job status</returns>
         public Task<StarSpoolJobStatus> GetSpoolJobStatusAsync(int jobId)
         {
-            LogHelper.Create(this, 392).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 392).Log(() => LogHelper.Parameters());
 
             return AsyncLockHelpers.RunLockedAsync<StarSpoolJobStatus>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -458,7 +457,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 401).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 401).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -466,12 +465,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 407));
-                    LogHelper.Create(this, 408).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 408).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<StarSpoolJobStatus>(this.CurrentPort.n, async () => await this.GetSpoolJobStatusFromPrinterAsync(jobId, this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<StarSpoolJobStatus>(this.CurrentPort.RawPort, async () => await this.GetSpoolJobStatusFromPrinterAsync(jobId, this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1);
         }
 
@@ -482,7 +481,7 @@ namespace MivaDex.VelvoRia
         /// <returns>list of the spool job status</returns>
         public Task<List<StarSpoolJobStatus>> GetSpoolJobStatusListAsync(int size)
         {
-            LogHelper.Create(this, 421).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 421).Log(() => LogHelper.Parameters());
 
             return AsyncLockHelpers.RunLockedAsync<List<StarSpoolJobStatus>>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -490,7 +489,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 430).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 430).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -498,12 +497,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 436));
-                    LogHelper.Create(this, 437).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 437).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<List<StarSpoolJobStatus>>(this.CurrentPort.n, async () => await this.GetSpoolJobStatusListFromPrinterAsync(size, this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<List<StarSpoolJobStatus>>(this.CurrentPort.RawPort, async () => await this.GetSpoolJobStatusListFromPrinterAsync(size, this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1);
         }
 
@@ -513,7 +512,7 @@ namespace MivaDex.VelvoRia
         /// <param name="starConfiguration">StarConfiguration command text</param>
         public async Task<StarConfigurationSetResult> SetStarConfigurationAsync(string starConfiguration)
         {
-            LogHelper.Create(this, 450).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 450).Log(() => LogHelper.Parameters());
 
             return await AsyncLockHelpers.RunLockedAsync<StarConfigurationSetResult>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -521,7 +520,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 459).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 459).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -529,12 +528,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 465));
-                    LogHelper.Create(this, 466).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 466).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<StarConfigurationSetResult>(this.CurrentPort.n, async () => await this.SetStarConfigurationToPrinterAsync(starConfiguration, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<StarConfigurationSetResult>(this.CurrentPort.RawPort, async () => await this.SetStarConfigurationToPrinterAsync(starConfiguration, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -545,7 +544,7 @@ namespace MivaDex.VelvoRia
         /// <returns>StarConfiguration command text</returns>
         public async Task<string> GetStarConfigurationAsync(string password = null)
         {
-            LogHelper.Create(this, 479).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 479).Log(() => LogHelper.Parameters());
 
             return await AsyncLockHelpers.RunLockedAsync<string>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -553,7 +552,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 488).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 488).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -561,12 +560,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 494));
-                    LogHelper.Create(this, 495).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 495).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.n, async () => await this.ExecuteCommandAsync(QueryCommand.a, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetStarConfiguration, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -575,7 +574,7 @@ namespace MivaDex.VelvoRia
         /// </summary>
         public async Task<string> GetDefaultStarConfigurationAsync()
         {
-            LogHelper.Create(this, 508).a(() => LogHelper.Parameters());
+            LogHelper.Create(this, 508).Log(() => LogHelper.Parameters());
 
             return await AsyncLockHelpers.RunLockedAsync<string>(this, async () => {
                 this.ErrorDetail = new VelvoRiaErrorDetail();
@@ -583,7 +582,7 @@ namespace MivaDex.VelvoRia
                 if (!this.IsOpened)
                 {
                     VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                    LogHelper.Create(this, 517).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 517).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -591,12 +590,12 @@ namespace MivaDex.VelvoRia
                 if (this.CurrentPort == null)
                 {
                     VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 523));
-                    LogHelper.Create(this, 524).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 524).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.n, async () => await this.ExecuteCommandAsync(QueryCommand.b, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetDefaultStarConfiguration, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -644,12 +643,12 @@ namespace MivaDex.VelvoRia
             try
             {
                 this.Information = await this.DetectInformationAsync(rawPort, _timeout - (int)sw.ElapsedMilliseconds).ConfigureAwait(false);
-                LogHelper.Create(this, 583).a(() => this.InformationLogText());
+                LogHelper.Create(this, 583).Log(() => this.InformationLogText());
 
                 if (!PrinterSpecExtensions.HasBlackMarkSensor(this.Information.Model))
                 {
                     VelvoRiaUnsupportedModelException velvoRiaException = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                    LogHelper.Create(this, 589).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 589).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
@@ -673,7 +672,7 @@ namespace MivaDex.VelvoRia
                 }
 
                 this.CurrentPort = PrinterPortFactory.CreatePort(rawPort, this.Information.Emulation, this.Information.Model);
-                await this.CurrentPort.ai(_timeout - (int)sw.ElapsedMilliseconds).ConfigureAwait(false);
+                await this.CurrentPort.WaitForReadyAsync(_timeout - (int)sw.ElapsedMilliseconds).ConfigureAwait(false);
 
                 // Save Connection Identifier for AutoSwitchInterface
                 if (PrinterSpecExtensions.HasPaperCutter(this.Information.Model) && this.ConnectionSettings.AutoSwitchInterface)
@@ -696,7 +695,7 @@ namespace MivaDex.VelvoRia
             {
                 if (rawPort != null)
                 {
-                    rawPort?.r();
+                    rawPort?.Close2();
                     PortRegistry.RemovePort(rawPort);
                 }
 
@@ -720,13 +719,13 @@ namespace MivaDex.VelvoRia
 
             if (this.CurrentPort == null)
             {
-                LogHelper.Create(this, 190).a(() => UnexpectedState.Describe(this, 190));
+                LogHelper.Create(this, 190).Log(() => UnexpectedState.Describe(this, 190));
                 return Task.CompletedTask;
             }
 
             // Close takes the port lock so it waits for any read, write or print that is running
             // on the same port.
-            return AsyncLockHelpers.RunLockedAsync(this.CurrentPort.n, () => this.ClosePort(), -1);
+            return AsyncLockHelpers.RunLockedAsync(this.CurrentPort.RawPort, () => this.ClosePort(), -1);
         }
 
         private void ClosePort()
@@ -734,7 +733,7 @@ namespace MivaDex.VelvoRia
             this.CurrentMonitor.OnPrinterDetached();
             // The port can be null here, so the call uses the null-conditional operator; IsOpened
             // is cleared even then.
-            this.CurrentPort?.an();
+            this.CurrentPort?.Purge();
             if (this.CurrentPort != null)
             {
                 PortRegistry.RemoveDiscoveredPrinter(this.CurrentPort);
@@ -749,7 +748,7 @@ namespace MivaDex.VelvoRia
             if (!this.IsOpened)
             {
                 VelvoRiaInvalidOperationException velvoRiaException = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                LogHelper.Create(this, 372).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 372).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
@@ -757,12 +756,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentPort == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 378));
-                LogHelper.Create(this, 379).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 379).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await AsyncLockHelpers.RunLockedAsync<StarPrinterStatus>(this.CurrentPort.n, async () => await this.GetStatusFromPortAsync(this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+            return await AsyncLockHelpers.RunLockedAsync<StarPrinterStatus>(this.CurrentPort.RawPort, async () => await this.GetStatusFromPortAsync(this.GetStatusTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
         }
 
         private Task<byte[]> ReadFromPortAsync(int _size)
@@ -770,12 +769,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentPort == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 666));
-                LogHelper.Create(this, 667).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 667).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return this.CurrentPort.aq(_size);
+            return this.CurrentPort.ReadAsync(_size);
         }
 
         private async Task WriteToPortAsync(IEnumerable<byte> _data, int _timeout)
@@ -783,12 +782,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentPort == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 678));
-                LogHelper.Create(this, 679).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 679).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            await this.CurrentPort.at(_data, _timeout).ConfigureAwait(false);
+            await this.CurrentPort.WriteAsync(_data, _timeout).ConfigureAwait(false);
         }
 
         private async Task SendToPrinterAsync(IEnumerable<byte> _data, int _timeout)
@@ -796,12 +795,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 690));
-                LogHelper.Create(this, 691).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 691).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            await this.CurrentControl.aw(_data, _timeout).ConfigureAwait(false);
+            await this.CurrentControl.WriteDataAsync(_data, _timeout).ConfigureAwait(false);
         }
 
         private async Task<int> PrintSpooledToPrinterAsync(IEnumerable<byte> _data, StarSpoolJobSettings _spoolJobSettings, int _timeout)
@@ -821,7 +820,7 @@ namespace MivaDex.VelvoRia
             // empty; in every other case it stays an empty string.
             if(ConnectionSettings.InterfaceType == InterfaceType.Lan)
             {
-                var identifier = CurrentPort?.n.g ?? "";
+                var identifier = CurrentPort?.RawPort.Identifier ?? "";
                 if(identifier.Length != 0)
                 {
                     localAddress = Ipv4NetworkHelper.FindLocalAddressInSubnet(identifier);
@@ -829,21 +828,21 @@ namespace MivaDex.VelvoRia
             }
 
             var starSpoolJobSettingsAdditionalInfo = new StarSpoolJobSettingsAdditionalInfo(
-                pluginName: "C#",
-                applicationName: applicationName,
-                deviceName: deviceName,
-                osVersion: osVersion,
-                additionalInfo: localAddress);
+                note: "C#",
+                appInfo: applicationName,
+                hostModel: deviceName,
+                hostOS: osVersion,
+                hostIP: localAddress);
 
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 728));
-                LogHelper.Create(this, 729).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 729).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await this.CurrentControl.ax(_data, _spoolJobSettings, starSpoolJobSettingsAdditionalInfo, _timeout).ConfigureAwait(false);
+            return await this.CurrentControl.SpoolAsync(_data, _spoolJobSettings, starSpoolJobSettingsAdditionalInfo, _timeout).ConfigureAwait(false);
         }
 
         private Task<StarPrinterStatus> GetStatusFromPortAsync(int _timeout)
@@ -851,12 +850,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentPort == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 740));
-                LogHelper.Create(this, 741).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 741).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return this.CurrentPort.ap(_timeout);
+            return this.CurrentPort.GetStatusAsync(_timeout);
         }
 
         private async Task<StarSpoolJobStatus> GetSpoolJobStatusFromPrinterAsync(int _jobId, int _timeout)
@@ -864,12 +863,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 752));
-                LogHelper.Create(this, 753).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 753).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await this.CurrentControl.ay(_jobId, _timeout).ConfigureAwait(false);
+            return await this.CurrentControl.GetSpoolJobStatus(_jobId, _timeout).ConfigureAwait(false);
         }
 
         private async Task<List<StarSpoolJobStatus>> GetSpoolJobStatusListFromPrinterAsync(int _size, int _timeout)
@@ -877,12 +876,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 764));
-                LogHelper.Create(this, 765).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 765).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await this.CurrentControl.az(_size, _timeout).ConfigureAwait(false);
+            return await this.CurrentControl.GetSpoolJobStatuses(_size, _timeout).ConfigureAwait(false);
         }
 
         private async Task<string> ExecuteCommandAsync(QueryCommand command, string password, int _timeout)
@@ -890,12 +889,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 788));
-                LogHelper.Create(this, 789).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 789).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await this.CurrentControl.bb(command, password, _timeout).ConfigureAwait(false);
+            return await this.CurrentControl.ExecuteCommand(command, password, _timeout).ConfigureAwait(false);
         }
 
         private async Task<StarConfigurationSetResult> SetStarConfigurationToPrinterAsync(string _starConfiguration, int _timeout)
@@ -903,12 +902,12 @@ namespace MivaDex.VelvoRia
             if (this.CurrentControl == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 776));
-                LogHelper.Create(this, 777).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 777).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
 
-            return await this.CurrentControl.ba(_starConfiguration, _timeout).ConfigureAwait(false);
+            return await this.CurrentControl.SetConfiguration(_starConfiguration, _timeout).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -963,7 +962,7 @@ namespace MivaDex.VelvoRia
             if (macAddress == null || wmacAddress == null || BTAddress == null || BTLeAddress == null || USBSerialNumber == null)
             {
                 VelvoRiaUnknownException velvoRiaException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 845));
-                LogHelper.Create(this, 846).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 846).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
@@ -1166,7 +1165,7 @@ namespace MivaDex.VelvoRia
                 this.ErrorDetail = new VelvoRiaErrorDetail();
                 this.ErrorDetail.AutoSwitchInterfaceOpenErrors = errInfo;
                 VelvoRiaCommunicationException velvoRiaException = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.OpenFailed));
-                LogHelper.Create(this, 1057).a(() => LogHelper.Error(velvoRiaException));
+                LogHelper.Create(this, 1057).Log(() => LogHelper.Error(velvoRiaException));
 
                 throw velvoRiaException;
             }
@@ -1223,7 +1222,7 @@ namespace MivaDex.VelvoRia
                     break;
                 default:
                     VelvoRiaArgumentException velvoRiaException = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedInterface));
-                    LogHelper.Create(this, 1141).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 1141).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
             }
@@ -1239,7 +1238,7 @@ namespace MivaDex.VelvoRia
         /// </summary>
         public override string ToString()
         {
-            return ObjectFormatter.b(this);
+            return ObjectFormatter.ObjectToString(this);
         }
 
         private async Task<StarPrinterInformation> DetectInformationAsync(RawPort2 _port, int _timeout)
@@ -1265,22 +1264,22 @@ namespace MivaDex.VelvoRia
               information.Emulation == StarPrinterEmulation.Unknown ||
               information.ModelDetectionInformation?.IsModelEstimated == true)
             {
-                PrinterSpecification modelAdapter = PrinterSpecProvider.a(_port);
+                PrinterSpecification modelAdapter = PrinterSpecProvider.CreateConnection(_port);
 
-                await modelAdapter.f(_timeout - (int)_sw.ElapsedMilliseconds).ConfigureAwait(false);
+                await modelAdapter.EnsureDetectedAsync(_timeout - (int)_sw.ElapsedMilliseconds).ConfigureAwait(false);
 
                 if (modelAdapter.ModelDetectionInformation.Model == StarPrinterModel.Unknown ||
-                    modelAdapter.d == StarPrinterEmulation.Unknown)
+                    modelAdapter.Emulation == StarPrinterEmulation.Unknown)
                 {
                     VelvoRiaUnsupportedModelException velvoRiaException = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                    LogHelper.Create(this, 1098).a(() => LogHelper.Error(velvoRiaException));
+                    LogHelper.Create(this, 1098).Log(() => LogHelper.Error(velvoRiaException));
 
                     throw velvoRiaException;
                 }
 
                 information.ModelDetectionInformation = modelAdapter.ModelDetectionInformation;
                 information.Model = modelAdapter.ModelDetectionInformation.Model;
-                information.Emulation = modelAdapter.d;
+                information.Emulation = modelAdapter.Emulation;
                 modelAdapter = null;
             }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NoEncryption = MivaDex.VelvoRia.Internal.NoEncryption;
 
 namespace MivaDex.VelvoRia;
 
@@ -145,6 +146,12 @@ public class StarPrinterInformation
     }
 
     internal NoEncryption.ModelDetectionInformation? ModelDetectionInformation
+    {
+        get;
+        set;
+    }
+
+    internal NoEncryption.BluetoothLEInformation? BluetoothLEInformation
     {
         get;
         set;

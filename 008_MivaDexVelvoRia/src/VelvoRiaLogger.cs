@@ -51,7 +51,7 @@ namespace MivaDex.VelvoRia
             string topNamespace = "MivaDex.VelvoRia";
             int index = namespaces.IndexOf(topNamespace);
             namespaces = index >= 0 ? namespaces.Substring(0, index + topNamespace.Length) : namespaces;
-            if (ObjectFormatter.Is64BitProcess())
+            if (ObjectFormatter.Is64Bit())
             {
                 libPath = namespaces + ".NativeLibraries.x64.StarLogger.Windows.dll";
             }
@@ -90,7 +90,7 @@ namespace MivaDex.VelvoRia
             WriteDelegate starInfoLog;
             try
             {
-                starInfoLog = this._loader.GetDelegate<WriteDelegate>("Info");
+                starInfoLog = this._loader.GetFunction<WriteDelegate>("Info");
             }
             catch (Exception)
             {
@@ -119,7 +119,7 @@ namespace MivaDex.VelvoRia
             LogDelegate starOutputMemoryLog;
             try
             {
-                starOutputMemoryLog = this._loader.GetDelegate<LogDelegate>("OutputMemoryLog");
+                starOutputMemoryLog = this._loader.GetFunction<LogDelegate>("OutputMemoryLog");
             }
             catch (Exception)
             {
@@ -139,7 +139,7 @@ namespace MivaDex.VelvoRia
             InitializeDelegate starSetLogSetting;
             try
             {
-                starSetLogSetting = this._loader.GetDelegate<InitializeDelegate>("SetLogSetting");
+                starSetLogSetting = this._loader.GetFunction<InitializeDelegate>("SetLogSetting");
             }
             catch (Exception)
             {

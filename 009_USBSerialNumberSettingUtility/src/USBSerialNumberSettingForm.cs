@@ -20,7 +20,8 @@ namespace USBSerialNumberSettingUtility
         private string PrinterName;
         private bool currentSNEnable;
         /// <summary>
-        /// Port opened by IsSnReadablePrinter. It is released there and again when the form closes.
+        /// Port opened by IsSnReadablePrinter, used by PrintCurrentSettings and released when the form
+        /// closes.
         /// </summary>
         private IO.IPort sPort;
         /// <summary>
@@ -175,14 +176,6 @@ namespace USBSerialNumberSettingUtility
             }
             catch
             {
-            }
-            finally
-            {
-                // The port is released even when the firmware query fails.
-                if (this.sPort != null)
-                {
-                    IO.Factory.I.ReleasePort(this.sPort);
-                }
             }
 
             return isSnReadablePrinter;
@@ -486,7 +479,15 @@ namespace USBSerialNumberSettingUtility
 
         private void WriteSerialNumberSettings()
         {
-            serialNumber.WriteSerialNumberSettings(this.PrinterName, this.PortName, this.textBox_NewSerialNumber.Text, this.checkBox_UseSerialNumber.Checked, this.isSnReadablePrinter, this.printerDriverName);
+            // Runs on the worker thread, so the controls are read on the UI thread.
+            string newSerialNumber = null;
+            bool useSerialNumber = false;
+            Invoke(new MethodInvoker(delegate
+            {
+                newSerialNumber = this.textBox_NewSerialNumber.Text;
+                useSerialNumber = this.checkBox_UseSerialNumber.Checked;
+            }));
+            serialNumber.WriteSerialNumberSettings(this.PrinterName, this.PortName, newSerialNumber, useSerialNumber, this.isSnReadablePrinter, this.printerDriverName);
         }
 
         private void button_Reload_Click(object sender, EventArgs e)

@@ -12,5 +12,31 @@ namespace WirelessLANUnitUtility.Properties {
                 return defaultInstance;
             }
         }
+        
+        // The unit's web API ({0}: the unit's address) and the search's target; tests point them at
+        // loopback servers.
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://{0}:8090/api")]
+        public string McwWebApiUrl {
+            get {
+                return ((string)(this["McwWebApiUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("255.255.255.255")]
+        public string McwSearchAddress {
+            get {
+                return ((string)(this["McwSearchAddress"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("22222")]
+        public int McwSearchPort {
+            get {
+                return ((int)(this["McwSearchPort"]));
+            }
+        }
     }
 }

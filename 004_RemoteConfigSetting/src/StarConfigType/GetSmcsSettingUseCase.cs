@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using MivaDex.StarConfigurationFormatHelpers;
 using MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
+using StarPrinterWrapper = MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
 using static MivaDex.StarConfigurationFormatHelpers.StarConfigurationFormatData.PasswordProtectedSettings;
 
 namespace RemoteConfigSetting.StarConfigType

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using MivaDex.StarConfigurationFormatHelpers;
 using MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
+using StarPrinterWrapper = MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
 
 namespace RemoteConfigSetting.StarConfigType
 {

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using MivaDex.StarConfigurationFormatHelpers;
 using MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
+using StarPrinterWrapper = MivaDex.VelvoRiaHelpers.StarPrinterWrapper;
 
 namespace RemoteConfigSetting.StarConfigType
 {

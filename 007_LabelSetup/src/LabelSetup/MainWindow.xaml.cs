@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Input;
 using LabelSetup.ViewModel;
 
 namespace LabelSetup;
@@ -23,4 +24,10 @@ public partial class MainWindow : Window
         Model = new(args[1]);
         this.DataContext = Model;
     }
+
+    // Hovering over a width or height box shows its overlay in the preview.
+    private void Width_MouseEnter(object sender, MouseEventArgs e) => Model.OnMouseEnterWidth();
+    private void Width_MouseLeave(object sender, MouseEventArgs e) => Model.OnMouseLeaveWidth();
+    private void Height_MouseEnter(object sender, MouseEventArgs e) => Model.OnMouseEnterHeight();
+    private void Height_MouseLeave(object sender, MouseEventArgs e) => Model.OnMouseLeaveHeight();
 }

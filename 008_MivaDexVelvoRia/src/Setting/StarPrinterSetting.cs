@@ -29,7 +29,7 @@ namespace MivaDex.VelvoRia.Setting
         /// Any exception from building the firmware settings is swallowed, so construction always
         /// succeeds and Firmware stays null on failure.
         /// </summary>
-        internal StarPrinterSetting(PrinterPortConnection printerPortConnection, Information.StarPrinterInformation starPrinterInformation, PrinterControlChannel printerControlChannel, object firmwareUpdaterDelegateHandler)
+        internal StarPrinterSetting(PrinterPortConnection printerPortConnection, StarPrinterInformation starPrinterInformation, PrinterControlChannel printerControlChannel, object firmwareUpdaterDelegateHandler)
         {
             try
             {

@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Spooler
 
         public override string ToString()
         {
-            return ObjectFormatter.GetClassLabel(this);
+            return ObjectFormatter.ObjectToString(this);
         }
 
         #region Property

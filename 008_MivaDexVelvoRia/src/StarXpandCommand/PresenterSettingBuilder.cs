@@ -55,7 +55,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
                     "parameter",
                     new OrderedDictionary<string, object>
                     {
-                        {"type", EnumNameProvider.ConvertToStringOf(parameter.Type)},
+                        {"type", EnumNameProvider.GetName(parameter.Type)},
                         {"on_time", parameter.OnTime},
                         {"off_time", parameter.OffTime}
                     }

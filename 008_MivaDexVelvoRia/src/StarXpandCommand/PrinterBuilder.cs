@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using MivaDex.VelvoRia.Internal.Util;
-using MivaDex.VelvoRia.Internal.Validator;
 using MivaDex.VelvoRia.StarXpandCommand.Printer;
 
 namespace MivaDex.VelvoRia.StarXpandCommand

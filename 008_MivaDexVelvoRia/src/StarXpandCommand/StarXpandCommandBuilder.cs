@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using MivaDex.VelvoRia.Internal.Extensions;
 using MivaDex.VelvoRia.Internal.Json;
 using MivaDex.VelvoRia.Internal.Util;
-using MivaDex.VelvoRia.Internal.Validator;
 
 namespace MivaDex.VelvoRia.StarXpandCommand
 {
@@ -34,7 +33,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
         /// <returns>The StarCommandBuilder instance, allowing for method chaining.</returns>
         public StarXpandCommandBuilder AddDocument(DocumentBuilder builder)
         {
-            ((List<OrderedDictionary<string, object>>)Data["contents"]).Add(new OrderedDictionary<string, object>(builder.Data));
+            ((List<OrderedDictionary<string, object>>)Data["contents"]).Add(new OrderedDictionary<string, object>(builder.Root));
             return this;
         }
 

@@ -81,13 +81,13 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseDelegate parser0;
             try
             {
-                parser0 = arg.e<ParseDelegate>("aKSQuX");
+                parser0 = arg.GetFunction<ParseDelegate>("aKSQuX");
             }
             catch (Exception)
             {
                 var ex1 = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 120));
                 LogHelper.Create(this, 121)
-                    .Error(() => LogHelper.Error(ex1));
+                    .Log(() => LogHelper.Error(ex1));
 
                 throw ex1;
             }
@@ -119,13 +119,13 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseWithHeaderDelegate parser1;
             try
             {
-                parser1 = arg.e<ParseWithHeaderDelegate>("");
+                parser1 = arg.GetFunction<ParseWithHeaderDelegate>("");
             }
             catch (Exception)
             {
                 var ex1 = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 161));
                 LogHelper.Create(this, 162)
-                    .Error(() => LogHelper.Error(ex1));
+                    .Log(() => LogHelper.Error(ex1));
 
                 throw ex1;
             }
@@ -157,7 +157,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             {
                 var ex1 = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(NativeCommandParser), 193));
                 LogHelper.Create(typeof(NativeCommandParser), 194)
-                    .Error(() => LogHelper.Error(ex1));
+                    .Log(() => LogHelper.Error(ex1));
 
                 throw ex1;
             }

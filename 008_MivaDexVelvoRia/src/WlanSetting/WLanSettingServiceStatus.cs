@@ -74,7 +74,7 @@ namespace MivaDex.VelvoRia.WlanSetting
 
         public override string ToString()
         {
-            return ObjectFormatter.Dump(this);
+            return ObjectFormatter.ObjectToString(this);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace LabelSetup.Enum
         /// <summary>
         /// Values the enum does not define fall back to its first value in GetValues order.
         /// </summary>
-        public static TEnum GetEnumValueOrDefault<TEnum>(int value) where TEnum : struct, System.Enum
+        public static TEnum GetEnumValueOrDefault<TEnum>(this int value) where TEnum : struct, System.Enum
         {
             if (System.Enum.IsDefined(typeof(TEnum), value))
             {

@@ -113,7 +113,7 @@ public class AddDeletePaperWindowViewModel
             }
             // This runs after the index handler, so only papers the manager reports as editable
             // keep Delete enabled.
-            this.IsAvailableDelete.Value = this.PrinterManager.IsEditablePaper(formInfo);
+            this.IsAvailableDelete.Value = this.PrinterManager.IsUserDefinedPaper(formInfo);
         });
         SelectedFormInfoIndex.Subscribe((index) =>
         {

@@ -55,10 +55,10 @@ public class AddPaperWindowViewModel
         // コマンドの登録
         OkCommand = new DelegateCommand(() =>
         {
-            // Adding runs before the close request, so the name is handed back only after the add
-            // call returns.
-            AddPaper();
-            this.CloseRequest.Invoke(true, PaperName.Value);
+            // Adding runs before the close request, which carries whether the add succeeded, so a
+            // failed add (a duplicate name, say) hands back no name.
+            bool isAddedPaper = AddPaper();
+            this.CloseRequest.Invoke(isAddedPaper, PaperName.Value);
         });
         CancelCommand = new DelegateCommand(() => { this.CloseRequest.Invoke(false, ""); });
 
@@ -107,7 +107,7 @@ public class AddPaperWindowViewModel
     /// <summary>
     /// ユーザー定義用紙を追加する。
     /// </summary>
-    void AddPaper()
+    bool AddPaper()
     {
         // 72.0 is used when the model has no spec entry. The height is always passed as 200, in
         // the same unit as the width.
@@ -116,6 +116,6 @@ public class AddPaperWindowViewModel
         {
             width = PrinterSpec.SpecDictionary[this.PrinterModel].DefaultPrintableWidth;
         }
-        this.PrinterManager.AddUserDefinedPaper(this.PaperName.Value, width, 200);
+        return this.PrinterManager.AddUserDefinedPaper(this.PaperName.Value, width, 200);
     }
 }

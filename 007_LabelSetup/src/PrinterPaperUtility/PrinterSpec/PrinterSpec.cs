@@ -156,7 +156,7 @@ namespace PrinterPaperUtility.PrinterSpec
             // use of PrinterSpec fail with a TypeInitializationException, so each StarPrinterModel
             // may appear only once.
             tempSpecDictionary.Add(
-                StarPrinterModel.MCL32,
+                StarPrinterModel.mCLabel3,
                 new PrinterSpec()
                 {
                     PrinterDriverModel = new string[] { MCL32 },
@@ -215,7 +215,7 @@ namespace PrinterPaperUtility.PrinterSpec
                 }
             );
             tempSpecDictionary.Add(
-                StarPrinterModel.MCL21,
+                StarPrinterModel.mCLabel2,
                 new PrinterSpec()
                 {
                     PrinterDriverModel = new string[] { MCL21 },

@@ -494,9 +494,8 @@ namespace PrinterPaperUtility.Win32Spooler
             devMode.dmOrientation = orientation;
             Marshal.StructureToPtr(devMode, pAddr, true);
 
-            // Both buffer pointers here are pi.pDevMode, which is still IntPtr.Zero at this point,
-            // not pAddr.
-            iRet = DocumentProperties(IntPtr.Zero, this.hPrinter, this.printerName, pi.pDevMode, pi.pDevMode, 0x02 | 0x08);
+            // The driver merges the edited DEVMODE in pAddr and writes the result back over it.
+            iRet = DocumentProperties(IntPtr.Zero, this.hPrinter, this.printerName, pAddr, pAddr, 0x02 | 0x08);
             if (iRet < 0)
             {
                 return false;
@@ -561,7 +560,7 @@ namespace PrinterPaperUtility.Win32Spooler
             devMode.dmOrientation = orientation;
             Marshal.StructureToPtr(devMode, pAddr, true);
 
-            iRet = DocumentProperties(IntPtr.Zero, this.hPrinter, this.printerName, pi.pDevMode, pi.pDevMode, 0x02 | 0x08);
+            iRet = DocumentProperties(IntPtr.Zero, this.hPrinter, this.printerName, pAddr, pAddr, 0x02 | 0x08);
             if (iRet < 0)
             {
                 return false;

@@ -109,7 +109,7 @@ namespace MivaDex.VelvoRia.Internal.Command
                 byte[] logInfoBytes = Encoding.UTF8.GetBytes(logInfo);
                 byte[] logInfoBytesNum = new byte[] { (byte)(logInfoBytes.Length % 256), (byte)(logInfoBytes.Length / 256) };
                 byte[] imageData = data.ToArray();
-                byte[] parameterLength = ObjectFormatter.c(function125.Length + retry.Length + timeout.Length + logInfoBytesNum.Length + logInfoBytes.Length + imageData.Length);
+                byte[] parameterLength = ObjectFormatter.IntToBytes(function125.Length + retry.Length + timeout.Length + logInfoBytesNum.Length + logInfoBytes.Length + imageData.Length);
                 result.AddRange(header.AsEnumerable());
                 result.AddRange(parameterLength.AsEnumerable());
                 result.AddRange(function125.AsEnumerable());
@@ -127,7 +127,7 @@ namespace MivaDex.VelvoRia.Internal.Command
                 var result = new List<byte>();
 
                 byte[] header = new byte[] { 0x1b, 0x1d, 0x29, 0x20 };
-                byte[] parameterLength = ObjectFormatter.c(3);
+                byte[] parameterLength = ObjectFormatter.IntToBytes(3);
                 byte[] function49 = new byte[] { 0x31 };
                 byte[] timeoutSec = { (byte)(seconds % 256), (byte)(seconds / 256) };
                 result.AddRange(header.AsEnumerable());
@@ -142,7 +142,7 @@ namespace MivaDex.VelvoRia.Internal.Command
                 var result = new List<byte>();
 
                 byte[] header = new byte[] { 0x1b, 0x1d, 0x29, 0x20 };
-                byte[] parameterLength = ObjectFormatter.c(3);
+                byte[] parameterLength = ObjectFormatter.IntToBytes(3);
                 byte[] function50 = new byte[] { 0x32 };
                 if (value > 2000)
                 {
@@ -172,7 +172,7 @@ namespace MivaDex.VelvoRia.Internal.Command
                 var textBytes = Encoding.UTF8.GetBytes(text);
                 var length = textBytes.Length;
                 var data = new List<byte> { 0x1B, 0x1D, 0x29, 0x23 };
-                data.AddRange(ObjectFormatter.c(length + 1));
+                data.AddRange(ObjectFormatter.IntToBytes(length + 1));
                 data.Add(0x30);
                 data.AddRange(textBytes);
                 return data.ToArray();
@@ -184,13 +184,13 @@ namespace MivaDex.VelvoRia.Internal.Command
 
                 if (string.IsNullOrEmpty(value))
                 {
-                    result.AddRange(ObjectFormatter.c(1));
+                    result.AddRange(ObjectFormatter.IntToBytes(1));
                     result.Add(0x31);
                 }
                 else
                 {
                     var valueBytes = Encoding.UTF8.GetBytes(value);
-                    result.AddRange(ObjectFormatter.c(valueBytes.Length + 1));
+                    result.AddRange(ObjectFormatter.IntToBytes(valueBytes.Length + 1));
                     result.Add(0x31);
                     result.AddRange(valueBytes);
                 }

@@ -12,6 +12,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     class CompactStatusParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => RequestBytes;
+
         readonly IReadOnlyList<byte> sendCommands = MiscCommands.QueryCommands.BuildEnquire().ToList();
 
         public IReadOnlyList<byte> RequestBytes => sendCommands;

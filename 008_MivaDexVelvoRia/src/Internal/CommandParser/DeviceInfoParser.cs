@@ -68,7 +68,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
             if (this.Fields == null)
             {
                 VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 34));
-                LogHelper.Create(this, 35).Error(() => LogHelper.Error(ex));
+                LogHelper.Create(this, 35).Log(() => LogHelper.Error(ex));
                 throw ex;
             }
             if (!this.Fields.ContainsKey(field))

@@ -14,6 +14,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 	/// </summary>
 	abstract class EmulationStatusParser : ParserBase
 	{
+		IReadOnlyList<byte> ParserBase.CommandBytes => RequestBytes;
+
 		protected abstract bool StopAtFirstFrame { get; }
 
 		IReadOnlyList<byte> sendCommands = System.Array.Empty<byte>().ToList();

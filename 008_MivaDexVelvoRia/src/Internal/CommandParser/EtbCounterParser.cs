@@ -33,7 +33,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 				if (this.etbCounter == -1)
 				{
 					VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 21));
-					LogHelper.Create(this, 22).Error(() => LogHelper.Error(ex));
+					LogHelper.Create(this, 22).Log(() => LogHelper.Error(ex));
 					throw ex;
 				}
 				return this.etbCounter;

@@ -32,8 +32,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
                 // The buffer and its length shrink together, so indices from the next counter
                 // search refer to the buffer after the removal.
-                array = ArrayExtensions.RemoveRange(array, counterResult.Range.Start, counterResult.Range.Length).ToArray();
-                num -= counterResult.Range.Length;
+                array = ArrayExtensions.RemoveRange(array, counterResult.Range.X, counterResult.Range.Y).ToArray();
+                num -= counterResult.Range.Y;
             }
             // If nothing is left after stripping, the last counter result is returned, which is
             // Incomplete or Invalid, never Success.

@@ -14,6 +14,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class ExtendedStatusParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => RequestBytes;
+
         /// <summary>
         /// The order here is the order of both the requests and the reply bytes.
         /// </summary>

@@ -11,6 +11,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class ModeSettingParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseModeSetting(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes;
         private bool isEnabled = false;
         private int settingValue = 255;

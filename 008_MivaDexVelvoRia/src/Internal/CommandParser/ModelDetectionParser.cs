@@ -25,7 +25,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (this._Information == null)
                 {
                     VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(ModelDetectionParser), 19));
-                    LogHelper.Create(typeof(ModelDetectionParser), 20).Error(() => LogHelper.Error(ex));
+                    LogHelper.Create(typeof(ModelDetectionParser), 20).Log(() => LogHelper.Error(ex));
                     throw ex;
                 }
                 return this._Information;
@@ -44,7 +44,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (this.modelName == null)
                 {
                     VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(ModelDetectionParser), 39));
-                    LogHelper.Create(typeof(ModelDetectionParser), 40).Error(() => LogHelper.Error(ex));
+                    LogHelper.Create(typeof(ModelDetectionParser), 40).Log(() => LogHelper.Error(ex));
                     throw ex;
                 }
                 return this.modelName;

@@ -94,7 +94,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (this._NicInformation == null)
                 {
                     VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 28));
-                    LogHelper.Create(this, 29).Error(() => LogHelper.Error(ex));
+                    LogHelper.Create(this, 29).Log(() => LogHelper.Error(ex));
                     throw ex;
                 }
                 return this._NicInformation;

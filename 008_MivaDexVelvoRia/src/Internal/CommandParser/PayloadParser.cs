@@ -15,6 +15,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class PayloadParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParsePayload(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes = Command.SelectCommands.SelectFrames.BuildSelectB().ToList();
         private IReadOnlyList<byte> payload;
 
@@ -34,7 +36,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (this.payload == null)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 22));
-                    Log.LogHelper.Create(this, 23).Write(() => Log.LogHelper.Error(error));
+                    Log.LogHelper.Create(this, 23).Log(() => Log.LogHelper.Error(error));
                     throw error;
                 }
                 return this.payload;

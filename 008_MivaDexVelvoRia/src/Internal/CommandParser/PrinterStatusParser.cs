@@ -52,7 +52,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (this.printerStatus == null)
                 {
                     VelvoRiaUnknownException ex = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterStatusParser), 23));
-                    LogHelper.Create(typeof(PrinterStatusParser), 24).Error(() => LogHelper.Error(ex));
+                    LogHelper.Create(typeof(PrinterStatusParser), 24).Log(() => LogHelper.Error(ex));
                     throw ex;
                 }
                 return this.printerStatus;

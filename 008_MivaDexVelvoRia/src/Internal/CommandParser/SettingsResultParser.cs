@@ -15,6 +15,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class SettingsResultParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseSettingsResult(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes;
         private int? jobId;
         private bool isSuccess = false;
@@ -31,7 +33,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!jobId.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 23));
-                    LogHelper.Create(this, 24).Write(() => LogHelper.Error(error));
+                    LogHelper.Create(this, 24).Log(() => LogHelper.Error(error));
                     throw error;
                 }
                 return jobId.Value;
@@ -52,7 +54,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!resultCode.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 45));
-                    LogHelper.Create(this, 46).Write(() => LogHelper.Error(error));
+                    LogHelper.Create(this, 46).Log(() => LogHelper.Error(error));
                     throw error;
                 }
                 return resultCode.Value;

@@ -13,6 +13,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     class SimpleStatusParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => RequestBytes;
+
         readonly IReadOnlyList<byte> sendCommands = MiscCommands.StatusCommands.BuildStatusRequest().ToList();
         
         public IReadOnlyList<byte> RequestBytes => sendCommands;

@@ -16,6 +16,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class SpoolJobEventParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseSpoolJobEvent(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes;
         private bool isEventValid = false;
         private bool isJobAdded = false;
@@ -35,7 +37,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (currentJob == null)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 27));
-                    LogHelper.Create(this, 28).Write(() => LogHelper.Error(error));
+                    LogHelper.Create(this, 28).Log(() => LogHelper.Error(error));
                     throw error;
                 }
                 return currentJob;

@@ -14,6 +14,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class SpoolJobListParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseSpoolJobList(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes;
         private bool isQueueActive = false;
         private int jobCount = 0;

@@ -16,6 +16,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class StatusAParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseStatusA(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes = Command.CapabilityCommands.ModelFrames.BuildModelA().ToList();
         private bool? isOnline;
         private bool? hasError;
@@ -36,7 +38,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!this.isOnline.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 23));
-                    Log.LogHelper.Create(this, 24).Write(() => Log.LogHelper.Error(error));
+                    Log.LogHelper.Create(this, 24).Log(() => Log.LogHelper.Error(error));
                     throw error;
                 }
                 return this.isOnline.Value;
@@ -56,7 +58,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!this.hasError.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 43));
-                    Log.LogHelper.Create(this, 44).Write(() => Log.LogHelper.Error(error));
+                    Log.LogHelper.Create(this, 44).Log(() => Log.LogHelper.Error(error));
                     throw error;
                 }
                 return this.hasError.Value;

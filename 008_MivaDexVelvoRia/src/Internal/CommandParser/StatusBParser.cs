@@ -16,6 +16,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class StatusBParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseStatusB(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes = Command.SelectCommands.SelectFrames.BuildSelectA().ToList();
         private bool? isReady;
         private bool? hasWarning;
@@ -33,7 +35,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!this.isReady.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 23));
-                    Log.LogHelper.Create(this, 24).Write(() => Log.LogHelper.Error(error));
+                    Log.LogHelper.Create(this, 24).Log(() => Log.LogHelper.Error(error));
                     throw error;
                 }
                 return this.isReady.Value;
@@ -52,7 +54,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 if (!this.hasWarning.HasValue)
                 {
                     VelvoRiaException error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 43));
-                    Log.LogHelper.Create(this, 44).Write(() => Log.LogHelper.Error(error));
+                    Log.LogHelper.Create(this, 44).Log(() => Log.LogHelper.Error(error));
                     throw error;
                 }
                 return this.hasWarning.Value;

@@ -9,6 +9,9 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 {
     internal class StatusParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => Payload;
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseResponse(data, length);
+
         private StarPrinterStatus status;
 
         public IReadOnlyList<byte> Payload
@@ -35,19 +38,22 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
         {
             if (length == 0)
             {
-                return new ParseResult2(ParseResult.a);
+                return new ParseResult2(ParseResult.Incomplete);
             }
             var a2 = data.ToArray();
             var printerStatus = new StarPrinterStatus();
             printerStatus.DrawerOpenCloseSignal = a2[0] >= 128;
             printerStatus.HasError = false;
             Status = printerStatus;
-            return new ParseResult2(ParseResult.b, new ByteRange(0, 1));
+            return new ParseResult2(ParseResult.Success, new ByteRange(0, 1));
         }
     }
 
     internal class DrawerStateParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => Payload;
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseResponse(data, length);
+
         private readonly IReadOnlyList<byte> payload;
 
         public IReadOnlyList<byte> Payload
@@ -72,7 +78,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
         {
             if (length < 12)
             {
-                return new ParseResult2(ParseResult.a);
+                return new ParseResult2(ParseResult.Incomplete);
             }
 
             var offset = 0;
@@ -81,7 +87,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
             {
                 if (length < offset + 12)
                 {
-                    return new ParseResult2(ParseResult.a);
+                    return new ParseResult2(ParseResult.Incomplete);
                 }
 
                 var f = new byte[5];
@@ -92,7 +98,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 {
                     if (length < offset + 12)
                     {
-                        return new ParseResult2(ParseResult.a);
+                        return new ParseResult2(ParseResult.Incomplete);
                     }
 
                     var signal = a2[offset + 11];
@@ -100,14 +106,14 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                     if (signal == 0x00)
                     {
                         DrawerOpen = false;
-                        return new ParseResult2(ParseResult.b);
+                        return new ParseResult2(ParseResult.Success);
                     }
                     if (signal == 0x01)
                     {
                         DrawerOpen = true;
-                        return new ParseResult2(ParseResult.b);
+                        return new ParseResult2(ParseResult.Success);
                     }
-                    return new ParseResult2(ParseResult.c);
+                    return new ParseResult2(ParseResult.Failure);
                 }
 
                 offset++;
@@ -137,6 +143,9 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
     internal class TextResponseParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => Payload;
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseResponse(data, length);
+
         private readonly IReadOnlyList<byte> payload;
         private readonly QueryCommand command;
 
@@ -163,40 +172,43 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
         {
             if (length < 8)
             {
-                return new ParseResult2(ParseResult.a);
+                return new ParseResult2(ParseResult.Incomplete);
             }
             var a2 = data.ToArray();
             for (var i = 0; i <= length - 8; i++)
             {
                 if (a2[i] == 0x1b && a2[i + 1] == 0x1d && a2[i + 2] == 0x29 && a2[i + 3] == (byte)command)
                 {
-                    var parameterLength = ObjectFormatter.d(a2.Skip(i + 4).Take(4).ToArray());
+                    var parameterLength = ObjectFormatter.BytesToInt(a2.Skip(i + 4).Take(4).ToArray());
                     if (length < i + 8 + parameterLength)
                     {
-                        return new ParseResult2(ParseResult.a);
+                        return new ParseResult2(ParseResult.Incomplete);
                     }
 
                     var kind = a2.Skip(i + 8).Take(1).ToArray()[0];
 
                     if (kind != 0x31)
                     {
-                        return new ParseResult2(ParseResult.c);
+                        return new ParseResult2(ParseResult.Failure);
                     }
 
                     var sBytes = a2.Skip(i + 8 + 1).Take(parameterLength - 1).ToArray();
 
                     Text = Encoding.UTF8.GetString(sBytes);
 
-                    return new ParseResult2(ParseResult.b);
+                    return new ParseResult2(ParseResult.Success);
                 }
             }
 
-            return new ParseResult2(ParseResult.a);
+            return new ParseResult2(ParseResult.Incomplete);
         }
     }
 
     internal class CapabilityResponseParser : ParserBase
     {
+        IReadOnlyList<byte> ParserBase.CommandBytes => Payload;
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseResponse(data, length);
+
         public IReadOnlyList<byte> Payload
         {
             get { return payload; }
@@ -208,7 +220,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
         {
             if (length < 9)
             {
-                return new ParseResult2(ParseResult.a);
+                return new ParseResult2(ParseResult.Incomplete);
             }
 
             var a2 = data.ToArray();
@@ -243,12 +255,12 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
             if (s == null)
             {
-                return new ParseResult2(ParseResult.a);
+                return new ParseResult2(ParseResult.Incomplete);
             }
 
             var models = s.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             Capabilities = new PrinterInterfaces(models);
-            return new ParseResult2(ParseResult.b, new ByteRange(indexBegin - 9, indexEnd + 2 + 1));
+            return new ParseResult2(ParseResult.Success, new ByteRange(indexBegin - 9, indexEnd + 2 + 1));
         }
 
         public PrinterInterfaces Capabilities = new PrinterInterfaces(false, false, false, false, false, false, false, false, false, false, false, false);

@@ -14,6 +14,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class WlanSettingParser : ParserBase
     {
+        ParseResult2 ParserBase.Parse(IEnumerable<byte> data, int length) => ParseWlanSettings(data, length);
+
         private readonly IReadOnlyList<byte> commandBytes = new List<byte>();
         private string macAddress = "";
         private string networkName = "";

@@ -11,5 +11,7 @@ namespace MivaDex.VelvoRia.Internal.Extensions
 		public static bool HasFlag(this byte target, ResponseConstants flag) => (target & (byte)flag) == (byte)flag;
 
 		public static byte SetFlag(this byte target, ResponseConstants flag) => (byte)(target | (byte)flag);
+
+		public static byte SetFlag(this byte target, BitPositions flag) => (byte)(target | (byte)flag);
 	}
 }

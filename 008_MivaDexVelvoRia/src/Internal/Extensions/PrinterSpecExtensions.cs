@@ -15,7 +15,7 @@ namespace MivaDex.VelvoRia.Internal.Extensions
 			if (!PrinterModelProfile.ProfilesByModel.ContainsKey(value))
 			{
 				var e = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterSpecExtensions), 15));
-				LogHelper.Create(typeof(PrinterSpecExtensions), 16).a(() => LogHelper.Error(e));
+				LogHelper.Create(typeof(PrinterSpecExtensions), 16).Log(() => LogHelper.Error(e));
 				throw e;
 			}
 
@@ -23,7 +23,7 @@ namespace MivaDex.VelvoRia.Internal.Extensions
 			if (result == null)
 			{
 				var e = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterSpecExtensions), 24));
-				LogHelper.Create(typeof(PrinterSpecExtensions), 25).a(() => LogHelper.Error(e));
+				LogHelper.Create(typeof(PrinterSpecExtensions), 25).Log(() => LogHelper.Error(e));
 				throw e;
 			}
 

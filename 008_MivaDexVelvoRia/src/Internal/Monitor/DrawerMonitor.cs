@@ -92,7 +92,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 
             // The detail fields are compared by value through the snapshot, so only a real change
             // raises a status callback.
-            if (previous is null || ObjectFormatter.AreEqual(previous, snapshot) == false)
+            if (previous is null || ObjectFormatter.PropertiesEqual(previous, snapshot) == false)
             {
                 this.RaiseStatusChanged(current.Detail);
             }

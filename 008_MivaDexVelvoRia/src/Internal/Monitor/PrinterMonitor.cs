@@ -54,7 +54,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
                 catch (System.Exception)
                 {
                     VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                    LogHelper.Create(typeof(PrinterPortBase), 36).Write(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterPortBase), 36).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }
@@ -85,7 +85,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
                 catch (System.Exception)
                 {
                     VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                    LogHelper.Create(typeof(PrinterPortBase), 57).Write(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterPortBase), 57).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }
@@ -112,7 +112,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
                 catch (System.Exception)
                 {
                     VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                    LogHelper.Create(typeof(PrinterPortBase), 78).Write(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterPortBase), 78).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }
@@ -141,7 +141,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
                 catch (System.Exception)
                 {
                     VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                    LogHelper.Create(typeof(PrinterPortBase), 99).Write(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterPortBase), 99).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }
@@ -170,7 +170,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
                 catch (System.Exception)
                 {
                     VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                    LogHelper.Create(typeof(PrinterPortBase), 120).Write(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterPortBase), 120).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }

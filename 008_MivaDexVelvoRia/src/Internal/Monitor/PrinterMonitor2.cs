@@ -39,7 +39,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 				}
 				return;
 			}
-			LogHelper.Create(this, 20).Message(() => 
+			LogHelper.Create(this, 20).Log(() => 
 			{
 				return UnexpectedState.Describe(this, 20);
 			});
@@ -58,8 +58,8 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 				IEnumerator<MonitorBase> enumerator;
 				foreach (MonitorBase item in enumerable)
 				{
-					flag |= item.IsAcceptingData;
-					list.AddRange(item.PendingBytes);
+					flag |= item.IsExclusive;
+					list.AddRange(item.Buffer);
 				}
 				try
 				{
@@ -135,9 +135,9 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 		private void NotifyCommunicationError(VelvoRiaException a)
 		{
 			PrinterLink?.RaiseCommunicationError(a);
-			DrawerLink?.RaiseCommunicationError(a);
-			base.InputDeviceLink?.RaiseCommunicationError(a);
-			DisplayLink?.RaiseCommunicationError(a);
+			DrawerLink?.RaiseError(a);
+			base.InputDeviceLink?.RaiseError(a);
+			DisplayLink?.RaiseError(a);
 			MonitorSink.OnCommunicationError(a);
 		}
 

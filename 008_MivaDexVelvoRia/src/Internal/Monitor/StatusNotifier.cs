@@ -12,7 +12,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 
 		private StarPrinterStatus lastStatus;
 
-		bool MonitorBase.IsAcceptingData
+		bool MonitorBase.IsExclusive
 		{
 			get
 			{
@@ -20,7 +20,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 			}
 		}
 
-		byte[] MonitorBase.PendingBytes
+		byte[] MonitorBase.Buffer
 		{
 			get
 			{
@@ -176,7 +176,7 @@ namespace MivaDex.VelvoRia.Internal.Monitor
 			return true;
 		}
 
-		void MonitorBase.NotifyError(VelvoRiaException a)
+		void MonitorBase.ReportError(VelvoRiaException a)
 		{
 			RaiseCommunicationError(a);
 		}

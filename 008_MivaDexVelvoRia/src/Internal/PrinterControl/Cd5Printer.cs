@@ -45,10 +45,10 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                 // timeout.
                 if (timeout < sw.ElapsedMilliseconds)
                 {
-                    var e = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.PrintTimedOut)) { ErrorCode = ErrorCode.PrintTimedOut };
+                    var e = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.PrintTimedOut)) { ErrorCode = (int)VelvoRiaErrorCode.PrintTimedOut };
                     // Logs under the base type, so entries carry the same source as the base write
                     // path.
-                    LogHelper.Create(typeof(PrinterCommandBase), 45).Error(() => LogHelper.Error(e));
+                    LogHelper.Create(typeof(PrinterCommandBase), 45).Log(() => LogHelper.Error(e));
                     throw e;
                 }
                 else

@@ -71,8 +71,8 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                 // earlier failures rethrow unchanged.
                 if (timeout < sw.ElapsedMilliseconds)
                 {
-                    var e = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.PrintTimedOut)) { ErrorCode = ErrorCode.PrintTimedOut };
-                    LogHelper.Create(typeof(PrinterCommandBase), 55).Error(() => LogHelper.Error(e));
+                    var e = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.PrintTimedOut)) { ErrorCode = (int)VelvoRiaErrorCode.PrintTimedOut };
+                    LogHelper.Create(typeof(PrinterCommandBase), 55).Log(() => LogHelper.Error(e));
                     throw e;
                 }
                 else
@@ -92,7 +92,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             // still gets the unknown exception below, since this base offers no spooling.
             EnsureModelSupported();
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterCommandBase), 71));
-            LogHelper.Create(this, 72).Error(() => LogHelper.Error(exception));
+            LogHelper.Create(this, 72).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -100,7 +100,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         {
             EnsureModelSupported();
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterCommandBase), 82));
-            LogHelper.Create(this, 83).Error(() => LogHelper.Error(exception));
+            LogHelper.Create(this, 83).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -108,7 +108,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         {
             EnsureModelSupported();
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterCommandBase), 93));
-            LogHelper.Create(this, 94).Error(() => LogHelper.Error(exception));
+            LogHelper.Create(this, 94).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -117,7 +117,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             // Configuration calls are gated by the extended flag, not the model flag.
             EnsureFeatureSupported();
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterCommandBase), 104));
-            LogHelper.Create(this, 105).Error(() => LogHelper.Error(exception));
+            LogHelper.Create(this, 105).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -125,7 +125,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         {
             EnsureFeatureSupported();
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterCommandBase), 115));
-            LogHelper.Create(this, 116).Error(() =>  LogHelper.Error(exception));
+            LogHelper.Create(this, 116).Log(() =>  LogHelper.Error(exception));
             throw exception;
         }
 
@@ -137,7 +137,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             if(!this.SupportsModel)
             {
                 var exception = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                LogHelper.Create(typeof(PrinterCommandBase), 125).Error(() => LogHelper.Error(exception));
+                LogHelper.Create(typeof(PrinterCommandBase), 125).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
         }
@@ -147,7 +147,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             if (!SupportsExtended)
             {
                 var exception = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                LogHelper.Create(typeof(PrinterCommandBase), 135).Error(() => LogHelper.Error(exception));
+                LogHelper.Create(typeof(PrinterCommandBase), 135).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
         }

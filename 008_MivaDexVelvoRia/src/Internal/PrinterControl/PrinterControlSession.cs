@@ -35,7 +35,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
       stopwatch.Start();
       // One stopwatch spans every step, so each port call gets only the time left of the caller's
       // budget; once that budget is spent, the value passed goes to zero or below.
-      StarPrinterStatus starPrinterStatus = await port.ap(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+      StarPrinterStatus starPrinterStatus = await port.GetStatusAsync(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
       if (starPrinterStatus.HasError)
       {
         VelvoRiaException velvoRiaException = new VelvoRiaUnprintableException(global::MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
@@ -43,7 +43,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
           ErrorCode = 1000,
           Status = (StarPrinterStatus)starPrinterStatus
         };
-        LogHelper.Create(this, 46).a(() => LogHelper.Error((VelvoRiaException)velvoRiaException));
+        LogHelper.Create(this, 46).Log(() => LogHelper.Error((VelvoRiaException)velvoRiaException));
         throw velvoRiaException;
       }
       // The light density and option selectors go out as one buffer, so the printer gets the whole
@@ -52,12 +52,12 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
       list.AddRange((IEnumerable<byte>) ModeCommands.DensityCommands.BuildLight());
       list.AddRange((IEnumerable<byte>) OptionCommands.OptionSelectors.BuildOptionTwo());
       list.AddRange((IEnumerable<byte>) OptionCommands.OptionSelectors.BuildOptionZero());
-      await port.at(list.ToArray(), timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+      await port.WriteAsync(list.ToArray(), timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
       while (true)
       {
         try
         {
-          starPrinterStatus = await port.ao(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+          starPrinterStatus = await port.RequestStatusAsync(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
           if (starPrinterStatus.HasError)
             throw new VelvoRiaUnprintableException(global::MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
             {
@@ -89,14 +89,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
           {
             ex1 = ex;
           }
-          LogHelper.Create(this, 100).a(() => LogHelper.Error((VelvoRiaException) ex1));
+          LogHelper.Create(this, 100).Log(() => LogHelper.Error((VelvoRiaException) ex1));
           throw ex1;
         }
       }
       // Dense mode is sent only after readiness is confirmed, so the job that follows prints with
       // it.
-      await port.at(ModeCommands.DensityCommands.BuildDense(), timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
-      await port.ai(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+      await port.WriteAsync(ModeCommands.DensityCommands.BuildDense(), timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+      await port.FlushAsync(timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
     }
 
     private async Task WaitForPrintCompletionAsync(PrinterPortConnection port, int timeout)
@@ -109,10 +109,10 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
       list.AddRange((IEnumerable<byte>)OptionCommands.OptionSelectors.BuildOptionZero());
       try
       {
-        await port.at(list.ToArray(), timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+        await port.WriteAsync(list.ToArray(), timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
         while (true)
         {
-          StarPrinterStatus starPrinterStatus = await port.ao(timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+          StarPrinterStatus starPrinterStatus = await port.RequestStatusAsync(timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
           if (starPrinterStatus.HasError)
           {
             throw new VelvoRiaUnprintableException(global::MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
@@ -146,7 +146,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         {
           ex1 = ex;
         }
-        LogHelper.Create(this, 170).a(() => LogHelper.Error((VelvoRiaException) ex1));
+        LogHelper.Create(this, 170).Log(() => LogHelper.Error((VelvoRiaException) ex1));
         throw ex1;
       }
     }
@@ -156,7 +156,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
     /// </summary>
     private static async Task SendCutAsync(PrinterPortConnection port, int timeout)
     {
-      await port.at(MiscCommands.DrawerCutCommands.BuildCutFull(), timeout).ConfigureAwait(false);
+      await port.WriteAsync(MiscCommands.DrawerCutCommands.BuildCutFull(), timeout).ConfigureAwait(false);
     }
   }
 }

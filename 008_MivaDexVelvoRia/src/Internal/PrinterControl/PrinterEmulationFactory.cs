@@ -57,7 +57,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             if (printerInstance == null)
             {
                 var e = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterEmulationFactory), 30));
-                LogHelper.Create(typeof(PrinterEmulationFactory), 31).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(PrinterEmulationFactory), 31).Log(() => LogHelper.Error(e));
                 throw e;
             }
 

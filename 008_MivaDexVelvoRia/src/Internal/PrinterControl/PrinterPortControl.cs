@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 			stopwatch.Start();
 
 			// Check printer for error.
-			StarPrinterStatus printerStatus = await printerPort.ap((int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+			StarPrinterStatus printerStatus = await printerPort.GetStatusAsync((int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 			if (printerStatus.HasError)
 			{
 				VelvoRiaUnprintableException cause =
@@ -43,7 +43,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 						ErrorCode = 1000,
 						Status = printerStatus
 					};
-				LogHelper.Create(this, 41).a(() => LogHelper.Error(cause));
+				LogHelper.Create(this, 41).Log(() => LogHelper.Error(cause));
 				throw cause;
 			}
 
@@ -58,23 +58,23 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 			commandToSend.AddRange(feedSlowCommand);
 
 			// Send commands.
-			await printerPort.at(commandToSend.ToArray(), (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+			await printerPort.WriteAsync(commandToSend.ToArray(), (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 
 			// Verify response from Printer
-			byte[] bytesReplyMsg = await printerPort.@as(1, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+			byte[] bytesReplyMsg = await printerPort.ReadExactAsync(1, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 			// Replies other than 38 or 39 count as a bad response. Only the first byte is checked,
 			// and the read asks for exactly one byte.
 			if ((bytesReplyMsg[0] != 38) && (bytesReplyMsg[0] != 39))
 			{
 				VelvoRiaBadResponseException cause =
 					new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
-				LogHelper.Create(this, 59).a(() => LogHelper.Error(cause));
+				LogHelper.Create(this, 59).Log(() => LogHelper.Error(cause));
 				throw cause;
 			}
 
 			// Sent only after a valid reply, so it follows the feed-fast and feed-slow pair sent
 			// above.
-			await printerPort.at(feedFastCommand, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+			await printerPort.WriteAsync(feedFastCommand, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 		}
 
 		private async Task CheckAfterSendAsync(PrinterPortConnection printerPort, int timeoutMillis)
@@ -84,9 +84,9 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 			byte[] bytesReplyMsg;
 			try
 			{
-				await printerPort.at(ModeCommands.FeedCommands.BuildFeedSlow(), (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+				await printerPort.WriteAsync(ModeCommands.FeedCommands.BuildFeedSlow(), (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 
-				bytesReplyMsg = await printerPort.@as(1, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+				bytesReplyMsg = await printerPort.ReadExactAsync(1, (int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 			}
 			catch (VelvoRiaException cause)
 			{
@@ -104,7 +104,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 				{
 					result = cause;
 				}
-				LogHelper.Create(this, 95).a(() => LogHelper.Error(result));
+				LogHelper.Create(this, 95).Log(() => LogHelper.Error(result));
 				throw result;
 			}
 
@@ -113,12 +113,12 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 			{
 				VelvoRiaBadResponseException cause =
 					new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
-				LogHelper.Create(this, 102).a(() => LogHelper.Error(cause));
+				LogHelper.Create(this, 102).Log(() => LogHelper.Error(cause));
 				throw cause;
 			}
 
 			// Check printer for error again.
-			StarPrinterStatus printerStatus = await printerPort.ap((int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
+			StarPrinterStatus printerStatus = await printerPort.GetStatusAsync((int) (timeoutMillis - stopwatch.ElapsedMilliseconds)).ConfigureAwait(false);
 			if (printerStatus.HasError)
 			{
 				VelvoRiaUnprintableException cause =
@@ -127,7 +127,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 						ErrorCode = 1000,
 						Status = printerStatus
 					};
-				LogHelper.Create(this, 115).a(() => LogHelper.Error(cause));
+				LogHelper.Create(this, 115).Log(() => LogHelper.Error(cause));
 				throw cause;
 			}
 		}

@@ -51,7 +51,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             stopwatch.Start();   // 計測開始
 
             // 状態取得
-            var status = await port.ap(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            var status = await port.GetStatusAsync(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
             if (status.HasError)
             {
                 var e1 = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
@@ -59,7 +59,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                     ErrorCode = 1000,
                     Status = status
                 };
-                LogHelper.Create(this, 57).a(() => LogHelper.Error(e1));
+                LogHelper.Create(this, 57).Log(() => LogHelper.Error(e1));
                 throw e1;
             }
 
@@ -70,7 +70,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             command.AddRange(ModeCommands.PrintModeCommands.BuildDisable());
             command.AddRange(OptionCommands.JobCommands.BuildEndJob());
             command.AddRange(MiscCommands.QueryCommands.BuildQuery());
-            await port.at(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await port.WriteAsync(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
             // From here on, the buffer holds only the query, and that is what the loop resends.
             command.Clear();
             command.AddRange(MiscCommands.QueryCommands.BuildQuery());
@@ -80,7 +80,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                 while (true)
                 {
                     // 状態取得
-                    status = await port.ap(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+                    status = await port.GetStatusAsync(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
                     if (status.HasError)
                     {
                         throw new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
@@ -99,7 +99,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                         || status.DetailInternal.ExternalDevice12Ready == false
                         || status.DetailInternal.ExternalDevice34Ready == false)
                     {
-                        await port.at(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+                        await port.WriteAsync(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
                     }
                     else
                     {
@@ -146,13 +146,13 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                     // device error keeps its ErrorCode 1000.
                     e1 = exception;
                 }
-                LogHelper.Create(this, 134).a(() => LogHelper.Error(e1));
+                LogHelper.Create(this, 134).Log(() => LogHelper.Error(e1));
                 throw e1;
             }
 
             // Printing is re-enabled only after the loop exits on an idle status. Every failure
             // path leaves printing disabled from the command sent before the loop.
-            await port.at(ModeCommands.PrintModeCommands.BuildEnable(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await port.WriteAsync(ModeCommands.PrintModeCommands.BuildEnable(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -170,12 +170,12 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 
             try
             {
-                await port.at(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+                await port.WriteAsync(command.ToArray(), timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
                 while (true)
                 {
                     // 状態取得
-                    var status = await port.ap(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+                    var status = await port.GetStatusAsync(timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
                     if (status.HasError)
                     {
                         throw new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
@@ -215,14 +215,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                 {
                     e1 = exception;
                 }
-                LogHelper.Create(this, 208).a(() => LogHelper.Error(e1));
+                LogHelper.Create(this, 208).Log(() => LogHelper.Error(e1));
                 throw e1;
             }
         }
 
         private static async Task SendResetAsync(PrinterPortConnection port, int timeoutMillisecond)
         {
-            await port.at(MiscCommands.QueryCommands.BuildSwitch(true, true), timeoutMillisecond).ConfigureAwait(false);
+            await port.WriteAsync(MiscCommands.QueryCommands.BuildSwitch(true, true), timeoutMillisecond).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -238,20 +238,20 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 
             // This write gets the full timeoutMillisecond, not the remaining budget, so the whole
             // call can take up to about twice the timeout.
-            await port.at(MiscCommands.QueryCommands.BuildSwitch(false, false), timeoutMillisecond).ConfigureAwait(false);
+            await port.WriteAsync(MiscCommands.QueryCommands.BuildSwitch(false, false), timeoutMillisecond).ConfigureAwait(false);
 
             var quietStopwatch = new Stopwatch();
             quietStopwatch.Start();
             while (true)
             {
                 // Reads up to 1024 bytes per pass. An empty read counts toward the quiet interval.
-                var temp = await port.aq(1024).ConfigureAwait(false);
+                var temp = await port.ReadAsync(1024).ConfigureAwait(false);
                 if (temp.Length > 0)
                 {
                     quietStopwatch.Restart();
                 }
                 if (QuietIntervalMilliseconds < quietStopwatch.ElapsedMilliseconds) { break; }
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.InitializeFailed)); LogHelper.Create(typeof(PrinterSession), 249).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.InitializeFailed)); LogHelper.Create(typeof(PrinterSession), 249).Log(() => LogHelper.Error(e1)); throw e1; }
                 await Task.Delay(10).ConfigureAwait(false);
             }
         }
@@ -269,14 +269,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             stopwatch.Start();   // 計測開始
 
             var inputData = new SettingsResultParser(data, settings, additionalInfo);
-            await Port.at(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await Port.WriteAsync(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             List<byte> receiveBytes = new List<byte>();
             // This loop has no delay between reads, unlike SetConfiguration and ExecuteCommand. It
             // keeps calling aq until the parser finishes or the deadline passes.
             while (true)
             {
-                var readData = await Port.aq(1024).ConfigureAwait(false);
+                var readData = await Port.ReadAsync(1024).ConfigureAwait(false);
 
                 receiveBytes.AddRange(readData);
 
@@ -284,7 +284,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                 // so partial replies are reparsed as they grow.
                 var result = inputData.ParseSettingsResult(receiveBytes, receiveBytes.Count);
 
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     if (inputData.IsSuccess == false)
                     {
@@ -294,17 +294,17 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                         if (inputData.ResultCode == 1) { e1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); }
                         if (inputData.ResultCode == 2) { e1 = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerBufferIsNotEnough)) { ErrorCode = 3001 }; }
                         if (inputData.ResultCode == 3) { e1 = new VelvoRiaUnprintableException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerIsDisabled)) { ErrorCode = 3000 }; }
-                        LogHelper.Create(this, 305).a(() => LogHelper.Error(e1));
+                        LogHelper.Create(this, 305).Log(() => LogHelper.Error(e1));
                         throw e1;
                     }
                     return inputData.JobId;
                 }
-                if (result.ReturnCode == ParseResult.c)
+                if (result.ReturnCode == ParseResult.Failure)
                 {
-                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 316).a(() => LogHelper.Error(e1)); throw e1;
+                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 316).Log(() => LogHelper.Error(e1)); throw e1;
                 }
 
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 324).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 324).Log(() => LogHelper.Error(e1)); throw e1; }
             }
         }
 
@@ -313,18 +313,18 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             EnsureModelSupported();
 
             // Job ids are limited to 0–65535 inclusive. The check runs before any timing or I/O.
-            if (jobId < 0 || 65535 < jobId) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 340).a(() => LogHelper.Error(exception1)); throw exception1; }
+            if (jobId < 0 || 65535 < jobId) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 340).Log(() => LogHelper.Error(exception1)); throw exception1; }
 
             var stopwatch = new Stopwatch(); // 計測用
             stopwatch.Start();   // 計測開始
 
             var inputData = new SpoolJobEventParser(jobId);
-            await Port.at(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await Port.WriteAsync(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             List<byte> receiveBytes = new List<byte>();
             while (true)
             {
-                var readData = await Port.aq(1024).ConfigureAwait(false);
+                var readData = await Port.ReadAsync(1024).ConfigureAwait(false);
 
                 receiveBytes.AddRange(readData);
 
@@ -332,24 +332,24 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 
                 // On a complete reply, a disabled spooler is checked before an unknown job id. A
                 // reply that fails both checks is reported as SpoolerIsDisabled.
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     if (inputData.IsEventValid == false)
                     {
-                        var e1 = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerIsDisabled)) { ErrorCode = 3000 }; LogHelper.Create(this, 369).a(() => LogHelper.Error(e1)); throw e1;
+                        var e1 = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerIsDisabled)) { ErrorCode = 3000 }; LogHelper.Create(this, 369).Log(() => LogHelper.Error(e1)); throw e1;
                     }
                     if (inputData.IsJobAdded == false)
                     {
-                        var e1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.jobIdNotExist)) { ErrorCode = 3002 }; LogHelper.Create(this, 381).a(() => LogHelper.Error(e1)); throw e1;
+                        var e1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.jobIdNotExist)) { ErrorCode = 3002 }; LogHelper.Create(this, 381).Log(() => LogHelper.Error(e1)); throw e1;
                     }
                     return inputData.CurrentJob;
                 }
-                if (result.ReturnCode == ParseResult.c)
+                if (result.ReturnCode == ParseResult.Failure)
                 {
-                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 391).a(() => LogHelper.Error(e1)); throw e1;
+                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 391).Log(() => LogHelper.Error(e1)); throw e1;
                 }
 
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 399).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 399).Log(() => LogHelper.Error(e1)); throw e1; }
             }
         }
 
@@ -358,37 +358,37 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             EnsureModelSupported();
 
             // Count is limited to 0–2000 inclusive, so zero is accepted.
-            if (count < 0 || 2000 < count) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 415).a(() => LogHelper.Error(exception1)); throw exception1; }
+            if (count < 0 || 2000 < count) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 415).Log(() => LogHelper.Error(exception1)); throw exception1; }
 
             var stopwatch = new Stopwatch(); // 計測用
             stopwatch.Start();   // 計測開始
 
             var inputData = new SpoolJobListParser(count);
-            await Port.at(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await Port.WriteAsync(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             List<byte> receiveBytes = new List<byte>();
             while (true)
             {
-                var readData = await Port.aq(1024).ConfigureAwait(false);
+                var readData = await Port.ReadAsync(1024).ConfigureAwait(false);
 
                 receiveBytes.AddRange(readData);
 
                 var result = inputData.ParseSpoolJobList(receiveBytes, receiveBytes.Count);
 
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     if (inputData.IsQueueActive == false)
                     {
-                        var e1 = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerIsDisabled)) { ErrorCode = 3000 }; LogHelper.Create(this, 444).a(() => LogHelper.Error(e1)); throw e1;
+                        var e1 = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpoolerIsDisabled)) { ErrorCode = 3000 }; LogHelper.Create(this, 444).Log(() => LogHelper.Error(e1)); throw e1;
                     }
                     return inputData.Jobs;
                 }
-                if (result.ReturnCode == ParseResult.c)
+                if (result.ReturnCode == ParseResult.Failure)
                 {
-                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 454).a(() => LogHelper.Error(e1)); throw e1;
+                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 454).Log(() => LogHelper.Error(e1)); throw e1;
                 }
 
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 462).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 462).Log(() => LogHelper.Error(e1)); throw e1; }
             }
         }
 
@@ -400,18 +400,18 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             stopwatch.Start();   // 計測開始
 
             var inputData = new ModeSettingParser(configuration);
-            await Port.at(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await Port.WriteAsync(inputData.CommandBytes, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             List<byte> receiveBytes = new List<byte>();
             while (true)
             {
-                var readData = await Port.aq(1024).ConfigureAwait(false);
+                var readData = await Port.ReadAsync(1024).ConfigureAwait(false);
 
                 receiveBytes.AddRange(readData);
 
                 var result = inputData.ParseModeSetting(receiveBytes, receiveBytes.Count);
 
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     // The device result is read in two ways depending on IsEnabled. When enabled,
                     // 0 means applied, 1 means accepted and any other value is unknown. When
@@ -431,7 +431,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                 }
                             default:
                                 {
-                                    var e1 = new VelvoRiaUnknownException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError)); LogHelper.Create(this, 500).a(() => LogHelper.Error(e1)); throw e1;
+                                    var e1 = new VelvoRiaUnknownException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError)); LogHelper.Create(this, 500).Log(() => LogHelper.Error(e1)); throw e1;
                                 }
                         }
                     }
@@ -445,7 +445,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 6000
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 };
                             case 6:
@@ -454,7 +454,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 5000
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 }
                             case 7:
@@ -463,7 +463,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 6001
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 }
                             case 8:
@@ -472,7 +472,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 6002
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 }
                             case 10:
@@ -481,7 +481,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 4000
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 }
                             case 11:
@@ -490,22 +490,22 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
                                     {
                                         ErrorCode = 4001
                                     };
-                                    LogHelper.Create(this, 552).a(() => LogHelper.Error(e1));
+                                    LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1));
                                     throw e1;
                                 }
                             default:
                                 {
-                                    var e1 = new VelvoRiaUnknownException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError)); LogHelper.Create(this, 552).a(() => LogHelper.Error(e1)); throw e1;
+                                    var e1 = new VelvoRiaUnknownException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError)); LogHelper.Create(this, 552).Log(() => LogHelper.Error(e1)); throw e1;
                                 }
                         }
                     }
                 }
-                if (result.ReturnCode == ParseResult.c)
+                if (result.ReturnCode == ParseResult.Failure)
                 {
-                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 561).a(() => LogHelper.Error(e1)); throw e1;
+                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 561).Log(() => LogHelper.Error(e1)); throw e1;
                 }
 
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 569).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 569).Log(() => LogHelper.Error(e1)); throw e1; }
                 await Task.Delay(10).ConfigureAwait(false);
             }
         }
@@ -516,35 +516,35 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 
             // A null query skips the length check and goes straight to the parser. Non-null
             // queries are limited to 31 characters.
-            if (query != null && 31 < query.Length) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 587).a(() => LogHelper.Error(exception1)); throw exception1; }
+            if (query != null && 31 < query.Length) { var exception1 = new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.SpecifiedArgumentValueIsOutOfSpecification)); LogHelper.Create(this, 587).Log(() => LogHelper.Error(exception1)); throw exception1; }
 
             var stopwatch = new Stopwatch(); // 計測用
             stopwatch.Start();   // 計測開始
 
             var inputData = new TextResponseParser(commandType, query);
-            await Port.at(inputData.Payload, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await Port.WriteAsync(inputData.Payload, timeoutMillisecond - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             List<byte> receiveBytes = new List<byte>();
             while (true)
             {
-                var readData = await Port.aq(1024).ConfigureAwait(false);
+                var readData = await Port.ReadAsync(1024).ConfigureAwait(false);
 
                 receiveBytes.AddRange(readData);
 
                 var result = inputData.ParseResponse(receiveBytes, receiveBytes.Count);
 
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     // Success returns the parsed text as is. There is no status check like the
                     // spool methods have.
                     return inputData.Text;
                 }
-                if (result.ReturnCode == ParseResult.c)
+                if (result.ReturnCode == ParseResult.Failure)
                 {
-                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 615).a(() => LogHelper.Error(e1)); throw e1;
+                    var e1 = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice)); LogHelper.Create(this, 615).Log(() => LogHelper.Error(e1)); throw e1;
                 }
 
-                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 623).a(() => LogHelper.Error(e1)); throw e1; }
+                if (timeoutMillisecond < stopwatch.ElapsedMilliseconds) { var e1 = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)); LogHelper.Create(this, 623).Log(() => LogHelper.Error(e1)); throw e1; }
                 await Task.Delay(10).ConfigureAwait(false);
             }
         }

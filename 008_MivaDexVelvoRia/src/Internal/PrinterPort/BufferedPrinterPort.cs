@@ -37,7 +37,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             await InitializeAsync().ConfigureAwait(false);
             EmulationDisabledParser parser = new EmulationDisabledParser(Emulation);
             parser.RequestBytes = MiscCommands.QueryCommands.BuildQuery();
-            await CommandDispatcher.a(RawPort, parser, timeout, true).ConfigureAwait(false);
+            await CommandDispatcher.SendRawPortCommandAsync(RawPort, parser, timeout, true).ConfigureAwait(false);
             return parser.Status;
         }
 

@@ -37,7 +37,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
         private async Task<StarPrinterStatus> ReadStatusAsync(RawPort2 port, int timeout)
         {
             EtbStatusParser parser = new EtbStatusParser();
-            await CommandDispatcher.a(port, parser, timeout, true).ConfigureAwait(false);
+            await CommandDispatcher.SendRawPortCommandAsync(port, parser, timeout, true).ConfigureAwait(false);
             return parser.Status;
         }
 

@@ -54,7 +54,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             if (status == null)
             {
                 VelvoRiaCommunicationException exception = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
-                LogHelper.Create(this, 54).a(new Func<string>(() => LogHelper.Error(exception)));
+                LogHelper.Create(this, 54).Log(new Func<string>(() => LogHelper.Error(exception)));
                 throw exception;
             }
 
@@ -87,7 +87,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 EmulationDisabledParser parser = new EmulationDisabledParser(Emulation);
                 byte[] data = await ReadAsync(1024).ConfigureAwait(false);
                 ParseResult2 result = parser.Parse(data, data.Length);
-                if (result.ReturnCode == ParseResult.b)
+                if (result.ReturnCode == ParseResult.Success)
                 {
                     receivedCount++;
                     status = parser.Status;
@@ -102,7 +102,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 
                 // Stops once a whole chunk was consumed and at least two statuses have been seen,
                 // so the returned one is the newest rather than a stale one.
-                if (result.Range.d == data.Length && 2 <= receivedCount)
+                if (result.Range.Y == data.Length && 2 <= receivedCount)
                 {
                     break;
                 }

@@ -37,6 +37,18 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 			}
 		}
 
+		/// <summary>
+		/// Lock object that serialises the users of this port: the raw port, which StarPrinter's
+		/// calls lock as well, so the monitor's poll and those calls never interleave.
+		/// </summary>
+		public object SyncObject
+		{
+			get
+			{
+				return this.rawPort;
+			}
+		}
+
 		public bool IsOpen
 		{
 			get
@@ -78,14 +90,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 		public async Task<StarPrinterStatus> GetStatusAsync(int timeout)
 		{
 			StarPrinterStatus status = await this.QueryStatusAsync(timeout).ConfigureAwait(false);
-			LogHelper.Create(typeof(PrinterPortBase), 55).a(new Func<string>(() => LogHelper.Status(status)));
+			LogHelper.Create(typeof(PrinterPortBase), 55).Log(new Func<string>(() => LogHelper.Status(status)));
 			return status;
 		}
 
 		public async Task<StarPrinterStatus> RequestStatusAsync(int timeout)
 		{
 			StarPrinterStatus status = await this.SendStatusRequestAsync(timeout).ConfigureAwait(false);
-			LogHelper.Create(typeof(PrinterPortBase), 64).a(new Func<string>(() => LogHelper.Status(status)));
+			LogHelper.Create(typeof(PrinterPortBase), 64).Log(new Func<string>(() => LogHelper.Status(status)));
 			return status;
 		}
 
@@ -115,7 +127,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 			if (!this.RawPort.IsOpen)
 			{
 				VelvoRiaException notOpened = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-				LogHelper.Create(typeof(PrinterPortBase), 89).a(new Func<string>(() => LogHelper.Error(notOpened)));
+				LogHelper.Create(typeof(PrinterPortBase), 89).Log(new Func<string>(() => LogHelper.Error(notOpened)));
 				throw notOpened;
 			}
 
@@ -139,13 +151,21 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 				if (timeout < stopwatch.ElapsedMilliseconds)
 				{
 					VelvoRiaException timedOut = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
-					LogHelper.Create(typeof(PrinterPortBase), 113).a(new Func<string>(() => LogHelper.Error(timedOut)));
+					LogHelper.Create(typeof(PrinterPortBase), 113).Log(new Func<string>(() => LogHelper.Error(timedOut)));
 					throw timedOut;
 				}
 
 				// The short pause keeps the loop from spinning hot while the port has no data.
 				await Task.Delay(10).ConfigureAwait(false);
 			}
+		}
+
+		/// <summary>
+		/// Sends nothing: an empty write fails when the port is closed or the connection is lost.
+		/// </summary>
+		public Task CheckConnectionAsync()
+		{
+			return this.RawPort.WriteAsync(Array.Empty<byte>(), 1000);
 		}
 
 		public virtual Task InitializeAsync()

@@ -45,7 +45,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 				if (port == null)
 				{
 					VelvoRiaException streamPortError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 30));
-					LogHelper.Create(typeof(PrinterPortFactory), 31).a(new Func<string>(() => LogHelper.Error(streamPortError)));
+					LogHelper.Create(typeof(PrinterPortFactory), 31).Log(new Func<string>(() => LogHelper.Error(streamPortError)));
 					throw streamPortError;
 				}
 			}
@@ -85,7 +85,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 					if (port == null)
 					{
 						VelvoRiaException rawPortError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 50));
-						LogHelper.Create(typeof(PrinterPortFactory), 51).a(new Func<string>(() => LogHelper.Error(rawPortError)));
+						LogHelper.Create(typeof(PrinterPortFactory), 51).Log(new Func<string>(() => LogHelper.Error(rawPortError)));
 						throw rawPortError;
 					}
 				}
@@ -101,7 +101,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 						if (port == null)
 						{
 							VelvoRiaException byteStreamError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 65));
-							LogHelper.Create(typeof(PrinterPortFactory), 66).a(new Func<string>(() => LogHelper.Error(byteStreamError)));
+							LogHelper.Create(typeof(PrinterPortFactory), 66).Log(new Func<string>(() => LogHelper.Error(byteStreamError)));
 							throw byteStreamError;
 						}
 					}
@@ -150,7 +150,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 							if (port == null)
 							{
 								VelvoRiaException linePortError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 85));
-								LogHelper.Create(typeof(PrinterPortFactory), 86).a(new Func<string>(() => LogHelper.Error(linePortError)));
+								LogHelper.Create(typeof(PrinterPortFactory), 86).Log(new Func<string>(() => LogHelper.Error(linePortError)));
 								throw linePortError;
 							}
 						}
@@ -161,7 +161,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 							if (usbPort == null)
 							{
 								VelvoRiaException unsupportedPortError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 107));
-								LogHelper.Create(typeof(PrinterPortFactory), 108).a(new Func<string>(() => LogHelper.Error(unsupportedPortError)));
+								LogHelper.Create(typeof(PrinterPortFactory), 108).Log(new Func<string>(() => LogHelper.Error(unsupportedPortError)));
 								throw unsupportedPortError;
 							}
 							else
@@ -172,7 +172,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 								if (port == null)
 								{
 									VelvoRiaException transportError = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterPortFactory), 100));
-									LogHelper.Create(typeof(PrinterPortFactory), 101).a(new Func<string>(() => LogHelper.Error(transportError)));
+									LogHelper.Create(typeof(PrinterPortFactory), 101).Log(new Func<string>(() => LogHelper.Error(transportError)));
 									throw transportError;
 								}
 							}

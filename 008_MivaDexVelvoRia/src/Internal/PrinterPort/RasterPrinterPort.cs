@@ -72,7 +72,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 else
                 {
                     VelvoRiaUnknownException velvoRiaUnknownException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 72));
-                    LogHelper.Create(this, 73).a(() =>
+                    LogHelper.Create(this, 73).Log(() =>
                     {
                         return LogHelper.Error(velvoRiaUnknownException);
                     });
@@ -90,11 +90,11 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             {
                 await InitializeAsync().ConfigureAwait(false);
 
-                parser.p = MiscCommands.QueryCommands.BuildQuery();
+                parser.RequestBytes = MiscCommands.QueryCommands.BuildQuery();
 
                 await CommandDispatcher.SendRawPortCommandAsync(RawPort, parser, timeout - (int)stopwatch.ElapsedMilliseconds, true).ConfigureAwait(false);
 
-                return parser.aw_;
+                return parser.Status;
             }
             else
             {
@@ -103,23 +103,23 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 {
                     // Port 9101 is the secondary port. A new connection is opened on each attempt
                     // and retried every 100 ms until the timeout is spent.
-                    TcpPort statusPort = new TcpPort(((TcpPort)RawPort).f, 9101, null) { NicInformation = ((TcpPort)RawPort).NicInformation };
-                    parser.p = MiscCommands.BlankLineCommands.BuildBlankLines();
+                    TcpPort statusPort = new TcpPort(((TcpPort)RawPort).Identifier, 9101, null) { NicInformation = ((TcpPort)RawPort).NicInformation };
+                    parser.RequestBytes = MiscCommands.BlankLineCommands.BuildBlankLines();
                     try
                     {
-                        await statusPort.m(timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+                        await statusPort.OpenTimedAsync(timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
                         // Each step gets only the time left. With a 3000 ms timeout and 1200 ms
                         // already used, this send gets 1800 ms.
                         await CommandDispatcher.SendRawPortCommandAsync(statusPort, parser, timeout - (int)stopwatch.ElapsedMilliseconds, true).ConfigureAwait(false);
-                        statusPort.r();
-                        status = parser.aw_;
+                        statusPort.Close2();
+                        status = parser.Status;
                         break;
                     }
                     catch (VelvoRiaException ex)
                     {
                         // The status connection is closed on failure as well as on success, so a
                         // retry never leaves an earlier connection open.
-                        statusPort.r();
+                        statusPort.Close2();
 
                         // Once the timeout has passed, the last failure is rethrown with its
                         // original stack trace instead of trying again.
@@ -139,8 +139,8 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
         public override void Purge()
         {
             base.Purge();
-            receivedBuffer.i();
-            dataBuffer.i();
+            receivedBuffer.Clear();
+            dataBuffer.Clear();
         }
 
         public override async Task<byte[]> ReadAsync(int length)
@@ -149,19 +149,19 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             // frames.
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.d(length).ToArray();
+            return dataBuffer.Take(length).ToArray();
         }
         public override async Task<byte[]> ReadAsync(int offset, int length)
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.e(offset, length).ToArray();
+            return dataBuffer.TakeRange(offset, length).ToArray();
         }
         public override async Task<byte[]> ReadAvailableAsync(int length)
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.h(length).ToArray();
+            return dataBuffer.Peek(length).ToArray();
         }
 
         #endregion Override
@@ -181,13 +181,13 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 
                     EmulationDisabledParser parser = new EmulationDisabledParser(Emulation);
                     await CommandDispatcher.SendRawPortCommandAsync(RawPort, parser, timeout - (int)stopwatch.ElapsedMilliseconds, false).ConfigureAwait(false);
-                    lastStatus = parser.aw_;
+                    lastStatus = parser.Status;
                 }
             }
             catch (Exception)
             {
                 VelvoRiaInUseException portInUseException = new VelvoRiaInUseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.TheDeviceIsInUseByAnotherHost));
-                LogHelper.Create(typeof(PortRegistry), 192).a(() =>
+                LogHelper.Create(typeof(PortRegistry), 192).Log(() =>
                 {
                     return LogHelper.Error(portInUseException);
                 });
@@ -206,11 +206,11 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 if (readBytes.Length == 0)
                     break;
 
-                receivedBuffer.b(readBytes);
+                receivedBuffer.AddRange(readBytes);
             }
 
             EmulationDisabledParser parser = new EmulationDisabledParser(Emulation);
-            byte[] byteArray = receivedBuffer.f().ToArray();
+            byte[] byteArray = receivedBuffer.ToArray().ToArray();
             List<byte> byteList = new List<byte>();
 
             for (int i = 0; i < byteArray.Length; i++)
@@ -219,17 +219,17 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 
                 // The whole growing prefix is handed to the parser after each byte. A 100-byte
                 // frame therefore costs 100 calls that scan 5050 bytes in total.
-                ParseResult2 parseResult = parser.bc(byteList.ToArray(), byteList.Count);
-                if (parseResult.ReturnCode == ParseResult.b)
+                ParseResult2 parseResult = parser.Parse(byteList.ToArray(), byteList.Count);
+                if (parseResult.ReturnCode == ParseResult.Success)
                 {
-                    lastStatus = parser.aw_;
-                    dataBuffer.b(parser.f);
+                    lastStatus = parser.Status;
+                    dataBuffer.AddRange(parser.Payload);
 
-                    receivedBuffer.j(0, byteList.Count);
+                    receivedBuffer.RemoveRange(0, byteList.Count);
 
                     byteList.Clear();
                 }
-                else if (parseResult.ReturnCode == ParseResult.c)
+                else if (parseResult.ReturnCode == ParseResult.Failure)
                 {
                     // The collected bytes are dropped and matching starts over at the next byte.
                     byteList.Clear();

@@ -49,7 +49,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 {
                     var exception          = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
                     var objectLogger = LogHelper.Create(this, 57);
-                    objectLogger.Error(() => LogHelper.Error(exception));
+                    objectLogger.Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
                 await Task.Delay(TimeSpan.FromMilliseconds(10)).ConfigureAwait(false);
@@ -59,7 +59,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             {
                 var exception          = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
                 var objectLogger = LogHelper.Create(this, 67);
-                objectLogger.Error(() => LogHelper.Error(exception));
+                objectLogger.Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 

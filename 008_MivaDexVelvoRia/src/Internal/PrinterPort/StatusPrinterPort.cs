@@ -29,7 +29,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort {
             await this.InitializeAsync().ConfigureAwait(false);
             var x = new EmulationDisabledParser(this.Emulation) { RequestBytes = MiscCommands.QueryCommands.BuildQuery() };
             // The status is read from the parser once the exchange finishes.
-            await CommandDispatcher.ExecuteAsync(this.RawPort, x, i, true).ConfigureAwait(false);
+            await CommandDispatcher.SendRawPortCommandAsync(this.RawPort, x, i, true).ConfigureAwait(false);
             return x.Status;
         }
 

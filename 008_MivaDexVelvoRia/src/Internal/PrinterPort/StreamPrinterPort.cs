@@ -29,7 +29,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 			await this.InitializeAsync().ConfigureAwait(false);
 
 			var parser = new EmulationDisabledParser(Emulation) { RequestBytes = MiscCommands.QueryCommands.BuildQuery() };
-			await CommandDispatcher.a(this.RawPort, parser, timeout, true).ConfigureAwait(false);
+			await CommandDispatcher.SendRawPortCommandAsync(this.RawPort, parser, timeout, true).ConfigureAwait(false);
 
 			return parser.Status;
 		}

@@ -81,13 +81,13 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 
             ParseResult2 result = parser.Parse(this._rxBuffer.ToArray(), this._rxBuffer.Count);
 
-            // Only a successful parse consumes bytes: Range.c is the start index and Range.d the
+            // Only a successful parse consumes bytes: Range.X is the start index and Range.Y the
             // count. Otherwise the bytes stay for the next query.
-            if (result.ReturnCode == ParseResult.b)
+            if (result.ReturnCode == ParseResult.Success)
             {
                 status.DetailInternal.EtbCounter = parser.EtbCounter;
 
-                this._rxBuffer.RemoveRange(result.Range.c, result.Range.d);
+                this._rxBuffer.RemoveRange(result.Range.X, result.Range.Y);
             }
 
             return status;
@@ -104,7 +104,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             {
                 // Status is read over a separate connection to the same host on port 9101,
                 // carrying over the NIC information. A fresh port is built on every attempt.
-                TcpPort tcpPort = new TcpPort(((TcpPort)this.RawPort).f, 9101, null);
+                TcpPort tcpPort = new TcpPort(((TcpPort)this.RawPort).Identifier, 9101, null);
                 tcpPort.NicInformation = ((TcpPort)this.RawPort).NicInformation;
                 TcpPort ethernetTemporaryPort = tcpPort;
 
@@ -114,21 +114,21 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 {
                     // Each step gets only what is left of the overall budget. For example, a 3000
                     // ms timeout with 1200 ms elapsed leaves 1800 ms.
-                    await ethernetTemporaryPort.m(timeoutMillis - (int)s.ElapsedMilliseconds).ConfigureAwait(false);
+                    await ethernetTemporaryPort.OpenTimedAsync(timeoutMillis - (int)s.ElapsedMilliseconds).ConfigureAwait(false);
 
                     await CommandDispatcher.SendRawPortCommandAsync(ethernetTemporaryPort, parserGetExtendedStatusForEthernetTemporaryPort, timeoutMillis - (int)s.ElapsedMilliseconds, true).ConfigureAwait(false);
 
                     // r() is called on the temporary port on both the success and the failure
                     // path.
-                    ethernetTemporaryPort.r();
+                    ethernetTemporaryPort.Close2();
 
-                    ret = parserGetExtendedStatusForEthernetTemporaryPort.av_;
+                    ret = parserGetExtendedStatusForEthernetTemporaryPort.PrinterStatus;
 
                     break;
                 }
                 catch (VelvoRiaException ex)
                 {
-                    ethernetTemporaryPort.r();
+                    ethernetTemporaryPort.Close2();
 
                     // Failures are retried every 100 ms until the budget is spent. The last
                     // exception is then rethrown with its original stack trace.
@@ -224,11 +224,11 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             EmulationDisabledParser cg = new EmulationDisabledParser(this.Emulation);
 
             // The query command is attached to the parser before it is dispatched.
-            cg.p = MiscCommands.QueryCommands.BuildQuery();
+            cg.RequestBytes = MiscCommands.QueryCommands.BuildQuery();
 
             await CommandDispatcher.SendRawPortCommandAsync(this.RawPort, cg, timeoutMillis, true).ConfigureAwait(false);
 
-            return cg.aw_;
+            return cg.Status;
         }
 
         private async Task ClearInputAsync(int timeoutMillis)

@@ -24,7 +24,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             if (!(a is UsbPort))
             {
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 20));
-                LogHelper.Create(this, 21).Print(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 21).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 
@@ -37,7 +37,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
         {
             if (a.Printer != null)
             {
-                this.ModelDetectionInformation = ModelDetector.DetectModel(a.Printer);
+                this.ModelDetectionInformation = PrinterModelProfile.DetectModel(a.Printer);
                 this.Emulation = this.ModelDetectionInformation.Model.GetEmulation();
             }
             else
@@ -46,7 +46,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                 var is_finished = false;
                 // The caller's timeout value is used as the discovery duration.
                 var stopper = new PrinterDiscovery { DiscoveryTime = b };
-                stopper.Found += (s, e) =>
+                stopper.PrinterFound2 += (s, e) =>
                 {
                     if (a.Printer.PortNumber == e.Printer.Information.UsbPrinterInformation.PortNumber)
                     {
@@ -55,7 +55,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                         stopper.StopDiscovery();
                     }
                 };
-                stopper.Finished += (s, e) => is_finished = true;
+                stopper.Started += (s, e) => is_finished = true;
                 stopper.StartDiscovery();
                 // Polls every 10 ms until the Finished handler sets the flag.
                 while (!is_finished)
@@ -67,7 +67,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                 if (findPrinter == null)
                 {
                     var exception = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                    LogHelper.Create(this, 74).Print(() => LogHelper.Error(exception));
+                    LogHelper.Create(this, 74).Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
 

@@ -16,7 +16,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
         {
         }
 
-        protected override Task ProbeAsync(RawPort2 port, int timeout)
+        protected override Task DetectModelAsync(RawPort2 port, int timeout)
         {
             if (port is UsbPort2)
             {
@@ -25,7 +25,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             }
 
             var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 21));
-            LogHelper.Create(this, 22).a(() => LogHelper.Error(exception));
+            LogHelper.Create(this, 22).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             if (port.Printer != null)
             {
                 // Known printer details skip discovery entirely.
-                ModelDetectionInformation = ModelDetector.DetectModel(port.Printer);
+                ModelDetectionInformation = PrinterModelProfile.DetectModel(port.Printer);
                 Emulation = PrinterSpecExtensions.GetEmulation(ModelDetectionInformation.Model);
                 return;
             }
@@ -67,7 +67,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             if (foundPrinter == null)
             {
                 var exception = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                LogHelper.Create(this, 74).a(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 74).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
             ModelDetectionInformation = foundPrinter.Information.ModelDetectionInformation;

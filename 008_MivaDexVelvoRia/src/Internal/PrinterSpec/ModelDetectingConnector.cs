@@ -17,7 +17,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             : base(port)
         { }
 
-        protected override async Task ConnectAsync(RawPort2 port, int timeout)
+        protected override async Task DetectModelAsync(RawPort2 port, int timeout)
         {
             await Task.Run(() =>
                 {
@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                     if (!(port is BleRawPort))
                     {
                         VelvoRiaUnknownException exception = new VelvoRiaUnknownException(MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.UnknownError));
-                        LogHelper.Create(this, 22).Write(() => LogHelper.Error(exception));
+                        LogHelper.Create(this, 22).Log(() => LogHelper.Error(exception));
                         throw exception;
                     }
 

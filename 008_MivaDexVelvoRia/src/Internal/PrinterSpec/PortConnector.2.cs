@@ -1,4 +1,5 @@
 using MivaDex.VelvoRia.Internal.Extensions;
+using MivaDex.VelvoRia.Internal.Log;
 using MivaDex.VelvoRia.Internal.RawPort;
 using MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager;
 using System;
@@ -13,6 +14,24 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
     /// </summary>
     internal class PortConnector : PrinterDetectorBase
     {
+        public PortConnector(RawPort2 port) : base(port)
+        {
+        }
+
+        protected override async Task DetectModelAsync(RawPort2 port, int timeout)
+        {
+            if (port is NetworkRawPort)
+            {
+                await ConfirmConnectionAsync((NetworkRawPort)port, timeout).ConfigureAwait(false);
+            }
+            else
+            {
+                var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 21));
+                LogHelper.Create(this, 22).Log(() => LogHelper.Error(exception));
+                throw exception;
+            }
+        }
+
         private async Task ConfirmConnectionAsync(NetworkRawPort port, int timeout)
         {
             StarPrinter printer;

@@ -44,7 +44,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             if (!this.port.IsOpen)
             {
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterDetectorBase), 30));
-                LogHelper.Create(typeof(PrinterDetectorBase), 31).Print(() => LogHelper.Error(exception));
+                LogHelper.Create(typeof(PrinterDetectorBase), 31).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 

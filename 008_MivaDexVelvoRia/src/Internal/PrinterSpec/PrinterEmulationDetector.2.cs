@@ -19,6 +19,26 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
     /// </summary>
     internal class PrinterEmulationDetector : PrinterDetectorBase
     {
+        public PrinterEmulationDetector(RawPort2 port) : base(port)
+        {
+        }
+
+        protected override async Task DetectModelAsync(RawPort2 port, int timeout)
+        {
+            // Only BluetoothRawPort is handled; every other port type ends in an unknown-state
+            // exception that is logged before being thrown.
+            if (port is BluetoothRawPort)
+            {
+                await ConfirmPrinterAsync((BluetoothRawPort)port, timeout).ConfigureAwait(false);
+            }
+            else
+            {
+                var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 25));
+                LogHelper.Create(this, 26).Log(() => LogHelper.Error(exception));
+                throw exception;
+            }
+        }
+
         private async Task ConfirmPrinterAsync(RawPortBase port, int timeout)
         {
             var stopWatch = new Stopwatch();
@@ -86,7 +106,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                 {
                     var exception          = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
                     var objectLogger = LogHelper.Create(typeof(PrinterEmulationDetector), 224);
-                    objectLogger.Error(() => LogHelper.Error(exception));
+                    objectLogger.Log(() => LogHelper.Error(exception));
                     throw exception;
                 }
             }
@@ -109,13 +129,13 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             {
                 var exception          = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterEmulationDetector), 239));
                 var objectLogger = LogHelper.Create(typeof(PrinterEmulationDetector), 240);
-                objectLogger.Error(() => LogHelper.Error(exception));
+                objectLogger.Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 
             try
             {
-                await CommandDispatcher.ExecuteAsync(port, printerCommandParser, timeout - (int)stopWatch.ElapsedMilliseconds, true)
+                await CommandDispatcher.SendRawPortCommandAsync(port, printerCommandParser, timeout - (int)stopWatch.ElapsedMilliseconds, true)
                     .ConfigureAwait(false);
             }
             catch (VelvoRiaBadResponseException)
@@ -134,7 +154,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             FirmwareNameParser printerCommandParser = new FirmwareNameParser();
             try
             {
-                await CommandDispatcher.ExecuteAsync(port, printerCommandParser, timeout, true).ConfigureAwait(false);
+                await CommandDispatcher.SendRawPortCommandAsync(port, printerCommandParser, timeout, true).ConfigureAwait(false);
             }
             catch (VelvoRiaBadResponseException)
             {
@@ -226,7 +246,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                         {
                             var exception          = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
                             var objectLogger = LogHelper.Create(typeof(PrinterEmulationDetector), 150);
-                            objectLogger.Error(() => LogHelper.Error(exception));
+                            objectLogger.Log(() => LogHelper.Error(exception));
                             throw exception;
                         }
                     }

@@ -35,7 +35,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             {
                 // An unsupported port type throws instead of returning null.
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(PrinterSpecProvider), 37));
-                LogHelper.Create(typeof(PrinterSpecProvider), 38).Print(() => LogHelper.Error(exception));
+                LogHelper.Create(typeof(PrinterSpecProvider), 38).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 

@@ -43,7 +43,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort {
             // instead of a lookup failure.
             if (!SystemManager.BluetoothDeviceLocator.IsSupported) {
                 var x = new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BluetoothUnavailable));
-                Log.LogHelper.Create(this, 103).Write(() => (Log.LogHelper.Error(x)));
+                Log.LogHelper.Create(this, 103).Log(() => (Log.LogHelper.Error(x)));
                 throw x;
             }
         }
@@ -62,7 +62,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort {
             // confirmation would need.
             if (Device == null) {
                 var x = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 68));
-                Log.LogHelper.Create(this, 69).Write(() => (Log.LogHelper.Error(x)));
+                Log.LogHelper.Create(this, 69).Log(() => (Log.LogHelper.Error(x)));
                 throw x;
             }
 

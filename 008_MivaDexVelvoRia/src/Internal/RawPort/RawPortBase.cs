@@ -142,7 +142,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.AlreadyOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 70).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 70).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
 
@@ -169,7 +169,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.AlreadyOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 87).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 87).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
 
@@ -202,7 +202,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 111).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 111).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             return ReadBytes(count);
@@ -216,7 +216,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 123).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 123).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             return ReadBytes(count, timeout);
@@ -230,7 +230,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 135).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 135).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             return ReadFrameAsync(timeout);
@@ -250,7 +250,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 147).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 147).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             // PrepareOpen runs again before every exact read, as in WriteAsync, even though the
@@ -285,7 +285,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     {
                         Error = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut)),
                     };
-                    LogHelper.Create(typeof(RawPortBase), 173).Error(scope.GetLogMessage);
+                    LogHelper.Create(typeof(RawPortBase), 173).Log(scope.GetLogMessage);
                     throw scope.Error;
                 }
 
@@ -308,7 +308,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 188).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 188).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             // Drains in 1024-byte chunks and stops only when a read returns no bytes, so data that
@@ -324,7 +324,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     Error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened)),
                 };
-                LogHelper.Create(typeof(RawPortBase), 208).Error(scope.GetLogMessage);
+                LogHelper.Create(typeof(RawPortBase), 208).Log(scope.GetLogMessage);
                 throw scope.Error;
             }
             PrepareOpen();

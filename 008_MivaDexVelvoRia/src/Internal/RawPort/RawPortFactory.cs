@@ -64,11 +64,11 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                                     return new UsbPort(context.Identifier);
                                 default:
                                     context.Error = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                                    LogHelper.Create(typeof(RawPortFactory), 69).Error(context.GetNotFoundMessage);
+                                    LogHelper.Create(typeof(RawPortFactory), 69).Log(context.GetNotFoundMessage);
                                     throw context.Error;
                             }
                         default:
-                            LogHelper.Create(typeof(RawPortFactory), 72).Error(context.GetUnsupportedMessage);
+                            LogHelper.Create(typeof(RawPortFactory), 72).Log(context.GetUnsupportedMessage);
                             throw context.Error;
                     }
                 // Strict mode supports only Bluetooth LE, and its port gets no passkey, unlike the
@@ -80,13 +80,13 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     }
                     else
                     {
-                        LogHelper.Create(typeof(RawPortFactory), 40).Error(context.GetLogMessage);
+                        LogHelper.Create(typeof(RawPortFactory), 40).Log(context.GetLogMessage);
                         throw context.Error;
                     }
                 // Reached only by a PortMode value outside the defined members, for example a cast
                 // integer.
                 default:
-                    LogHelper.Create(typeof(RawPortFactory), 76).Error(context.GetDefaultMessage);
+                    LogHelper.Create(typeof(RawPortFactory), 76).Log(context.GetDefaultMessage);
                     throw context.Error;
             }
         }

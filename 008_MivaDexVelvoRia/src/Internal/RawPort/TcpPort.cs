@@ -24,7 +24,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return x;
+                return port;
             }
         }
 
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         public override bool IsOpen => Client != null;
 
-        public override InterfaceType Interface => v;
+        public override InterfaceType Interface => InterfaceType.Lan;
 
         public override IEnumerable<string> PortNames
         {
@@ -45,9 +45,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     identifiers.Add(NicInformation.MacAddress);
                 }
 
-                if (ab != null)
+                if (macAddresses != null)
                 {
-                    identifiers.AddRange(ab);
+                    identifiers.AddRange(macAddresses);
                 }
 
                 return identifiers;
@@ -56,29 +56,29 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private TcpClient Client
         {
-            get => ac;
-            set => ac = value;
+            get => client;
+            set => client = value;
         }
 
         private BoundedCollection<byte> ReceiveBuffer
         {
-            get => z;
-            set => z = value;
+            get => receiveBuffer;
+            set => receiveBuffer = value;
         }
 
         private CancellationTokenSource ReceiveCancellation
         {
-            get => aa;
-            set => aa = value;
+            get => receiveCancellation;
+            set => receiveCancellation = value;
         }
 
         public TcpPort(string identifier, int port, List<string> macAddresses = null)
             : base(identifier)
         {
-            z = new BoundedCollection<byte>(8 * 1024 * 1024);
+            receiveBuffer = new BoundedCollection<byte>(8 * 1024 * 1024);
 
-            x = port;
-            ab = macAddresses;
+            this.port = port;
+            this.macAddresses = macAddresses;
         }
 
         protected override void PrepareOpen()
@@ -96,9 +96,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 // Get NicInformation.
                 var identifiers = new List<string> { Identifier };
-                if (ab != null)
+                if (macAddresses != null)
                 {
-                    identifiers.AddRange(ab);
+                    identifiers.AddRange(macAddresses);
                 }
 
                 if (NicInformation == null)
@@ -120,7 +120,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             if (NicInformation == null)
             {
                 var error = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 109));
-                LogHelper.Create(this, 110).a(() => LogHelper.Error(error));
+                LogHelper.Create(this, 110).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -146,7 +146,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             Client?.Close();
             Client = null;
 
-            ReceiveBuffer.i();
+            ReceiveBuffer.Clear();
         }
 
         protected override Task<byte[]> ReadBytes(int bufferSize)
@@ -166,17 +166,17 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private byte[] GetBufferedBytes(int bufferSize)
         {
-            return ReceiveBuffer.d(bufferSize).ToArray();
+            return ReceiveBuffer.Take(bufferSize).ToArray();
         }
 
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
-            return ReceiveBuffer.e(offset, bufferSize).ToArray();
+            return ReceiveBuffer.TakeRange(offset, bufferSize).ToArray();
         }
 
         private byte[] GetBufferedFrame(int position)
         {
-            return ReceiveBuffer.h(position).ToArray();
+            return ReceiveBuffer.Peek(position).ToArray();
         }
 
         protected override Task WriteBytes(IEnumerable<byte> data, int timeout)
@@ -263,7 +263,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     {
                         var inUseError = new VelvoRiaInUseException(
                             ErrorMessages.GetMessage(VelvoRiaErrorMessage.TheDeviceIsInUseByAnotherHost), error);
-                        LogHelper.Create(this, 251).a(() => LogHelper.Error(inUseError));
+                        LogHelper.Create(this, 251).Log(() => LogHelper.Error(inUseError));
                         throw inUseError;
                     }
                 }
@@ -273,7 +273,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     {
                         var communicationError = new VelvoRiaCommunicationException(
                             ErrorMessages.GetMessage(VelvoRiaErrorMessage.OpenFailed), error);
-                        LogHelper.Create(this, 258).a(() => LogHelper.Error(communicationError));
+                        LogHelper.Create(this, 258).Log(() => LogHelper.Error(communicationError));
                         throw communicationError;
                     }
 
@@ -332,9 +332,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private void OnDataReceived(byte[] data)
         {
-            LogHelper.Create(this, 314).a(() => LogHelper.Received(data));
+            LogHelper.Create(this, 314).Log(() => LogHelper.Received(data));
 
-            ReceiveBuffer.b(data);
+            ReceiveBuffer.AddRange(data);
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 TaskExtensions.WaitSync(Task.Delay(10));
             }
 
-            LogHelper.Create(this, 348).a(() => LogHelper.WriteData(data));
+            LogHelper.Create(this, 348).Log(() => LogHelper.WriteData(data));
         }
 
         private async Task<StarNicInformation> GetNicInformationAsync(List<string> identifiers, int timeout)
@@ -379,8 +379,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             // Network discovery accepts only these identifier forms; any other identifier is
             // rejected before the network search starts.
             if (!(Identifier.Equals("FirstFoundDevice__DefinedByStar") ||
-                BluetoothPatterns.f(Identifier) ||
-                BluetoothPatterns.g(Identifier)))
+                BluetoothPatterns.IsIPv4Address(Identifier) ||
+                BluetoothPatterns.IsMacAddress(Identifier)))
             {
                 throw new VelvoRiaArgumentException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.InvalidIdentifier));
             }
@@ -399,7 +399,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 {
                     ErrorCode = 2001,
                 };
-                LogHelper.Create(this, 371).a(() => LogHelper.Error(error));
+                LogHelper.Create(this, 371).Log(() => LogHelper.Error(error));
                 throw error;
             }
         }

@@ -18,7 +18,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.af;
+                return this.localAddress;
             }
         }
 
@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return adr;
+                return localPort;
             }
         }
 
@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.ah;
+                return this.remoteAddress;
             }
         }
 
@@ -42,7 +42,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.ai;
+                return this.remotePort;
             }
         }
 
@@ -50,8 +50,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private UdpClient Client
         {
-            get => ac;
-            set => ac = value;
+            get => client;
+            set => client = value;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// </summary>
         private BoundedCollection<byte[]> ReceiveBuffer
         {
-            get => this.z;
+            get => this.receiveBuffer;
         }
 
         protected override void PrepareOpen()
@@ -82,7 +82,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             Client?.Close();
             Client = null;
 
-            ReceiveBuffer.i();
+            ReceiveBuffer.Clear();
         }
 
         protected override Task<byte[]> ReadBytes(int bufferSize)
@@ -106,7 +106,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// </summary>
         private byte[] GetBufferedBytes(int bufferSize)
         {
-            var buffer = ReceiveBuffer.c();
+            var buffer = ReceiveBuffer.TakeFirst();
             if (buffer == null)
             {
                 return Array.Empty<byte>();
@@ -123,7 +123,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
             // Unlike GetBufferedBytes, this has no null check on the result of c().
-            return ReceiveBuffer.c().Skip(offset).Take(bufferSize).ToArray();
+            return ReceiveBuffer.TakeFirst().Skip(offset).Take(bufferSize).ToArray();
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// </summary>
         private byte[] GetBufferedFrame(int position)
         {
-            var buffers = ReceiveBuffer.f();
+            var buffers = ReceiveBuffer.ToArray();
             if (!buffers.Any())
             {
                 return Array.Empty<byte>();
@@ -196,11 +196,11 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             catch (Exception e)
             {
                 var error = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.WriteFailed), e);
-                LogHelper.Create(this, 200).a(() => LogHelper.Error(error));
+                LogHelper.Create(this, 200).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
-            LogHelper.Create(this, 204).a(() => LogHelper.WriteData(data));
+            LogHelper.Create(this, 204).Log(() => LogHelper.WriteData(data));
         }
 
         /// <summary>
@@ -214,9 +214,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             try
             {
                 byte[] response = client.EndReceive(ar, ref remoteEndPoint);
-                ReceiveBuffer.a(response);
+                ReceiveBuffer.Add(response);
 
-                LogHelper.Create(this, 219).a(() => LogHelper.Received(response));
+                LogHelper.Create(this, 219).Log(() => LogHelper.Received(response));
                 client.BeginReceive(OnReceive, client);
             }
             catch (Exception)

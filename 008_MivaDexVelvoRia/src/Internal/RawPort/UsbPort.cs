@@ -12,7 +12,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 {
     internal partial class UsbPort : SerialRawPort
     {
-        public override InterfaceType Interface => aea;
+        public override InterfaceType Interface => interfaceType;
 
         public override IEnumerable<string> PortNames
         {
@@ -20,7 +20,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 var identifiers = new List<string> { Identifier };
 
-                if ((Printer != null) && (Printer.DeviceClass == PrinterConnectionType.c))
+                if ((Printer != null) && (Printer.DeviceClass == PrinterConnectionType.Win7))
                 {
                     identifiers.Add(ConnectionConstants.ComInterface + Printer.PortNumber);
                 }
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         public UsbPort(string identifier)
             : base(identifier)
         {
-            aea = InterfaceType.Usb;
+            interfaceType = InterfaceType.Usb;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             if (printer == null)
             {
                 var error = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                LogHelper.Create(this, 73).a(() => LogHelper.Error(error));
+                LogHelper.Create(this, 73).Log(() => LogHelper.Error(error));
                 throw error;
             }
 

@@ -112,7 +112,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             if (Printer == null)
             {
                 var ex = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 98));
-                LogHelper.Create(this, 99).a(() => LogHelper.Error(ex));
+                LogHelper.Create(this, 99).Log(() => LogHelper.Error(ex));
                 throw ex;
             }
             else
@@ -263,21 +263,21 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
             // The amount returned and any blocking depend on BoundedCollection; only one device
             // read happens before Pop.
-            return this._cache.Pop(length).ToArray();
+            return this._cache.Take(length).ToArray();
         }
 
         private byte[] InternalRead(IntPtr handle, int length, int timeout)
         {
             this.Flush(handle);
 
-            return this._cache.Pop(length, timeout).ToArray();
+            return this._cache.Take(length, timeout).ToArray();
         }
 
         private byte[] InternalReadAll(IntPtr handle, int timeout)
         {
             this.Flush(handle);
 
-            return this._cache.PopAll(timeout).ToArray();
+            return this._cache.TakeAll(timeout).ToArray();
         }
 
         /// <summary>
@@ -294,9 +294,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 bytes = bytes.Take((int)numberOfBytesReceived).ToArray();
 
                 // Only non-empty reads are pushed and logged.
-                this._cache.Push(bytes);
+                this._cache.AddRange(bytes);
 
-                LogHelper.Create(this, 279).a(() => LogHelper.Received(bytes));
+                LogHelper.Create(this, 279).Log(() => LogHelper.Received(bytes));
             }
         }
 
@@ -353,10 +353,10 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 var ex = new Win32Exception(Marshal.GetLastWin32Error());
                 var exception = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.WriteFailed), ex);
-                LogHelper.Create(this, 339).a(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 339).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
-            LogHelper.Create(this, 343).a(() => LogHelper.WriteData(bytes.Take((int)numberOfBytesWritten).ToArray()));
+            LogHelper.Create(this, 343).Log(() => LogHelper.WriteData(bytes.Take((int)numberOfBytesWritten).ToArray()));
 
             if (Printer?.DeviceClass == PrinterConnectionType.Cups)
             {

@@ -114,7 +114,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 			if (BleInfo == null)
 			{
 				var exception = new VelvoRiaUnknownException( UnexpectedState.Describe( this, 132 ) );
-				LogHelper.Create( this, 133 ).Write( () => LogHelper.Error( exception ) );
+				LogHelper.Create( this, 133 ).Log( () => LogHelper.Error( exception ) );
 				throw exception;
 			}
 
@@ -135,7 +135,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 				if (gattDeviceServices.Count == 0)
 				{
 					var exception = new VelvoRiaCommunicationException( ErrorMessages.GetMessage( VelvoRiaErrorMessage.OpenFailed ) );
-					LogHelper.Create( this, 153 ).Write( () => LogHelper.Error( exception ) );
+					LogHelper.Create( this, 153 ).Log( () => LogHelper.Error( exception ) );
 					throw exception;
 				}
 				gattDeviceService = gattDeviceServices[ 0 ];
@@ -174,7 +174,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 				if (GattCharacteristic_share == null || GattCharacteristic_write == null)
 				{
 					var exception = new VelvoRiaCommunicationException( ErrorMessages.GetMessage( VelvoRiaErrorMessage.OpenFailed ) );
-					LogHelper.Create( this, 184 ).Write( () => LogHelper.Error( exception ) );
+					LogHelper.Create( this, 184 ).Log( () => LogHelper.Error( exception ) );
 					throw exception;
 				}
 			}
@@ -201,7 +201,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 					// reported as device not found, with the cause kept as the inner exception.
 					exception = new VelvoRiaNotFoundException( ErrorMessages.GetMessage( VelvoRiaErrorMessage.DeviceNotFound ), e );
 				}
-				LogHelper.Create( this, 210 ).Write( () => LogHelper.Error( exception ) );
+				LogHelper.Create( this, 210 ).Log( () => LogHelper.Error( exception ) );
 				throw exception;
 			}
 		}
@@ -221,7 +221,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 				{
 					ErrorCode = 2000
 				};
-				LogHelper.Create( this, 296 ).Write( () => LogHelper.Error( exception ) );
+				LogHelper.Create( this, 296 ).Log( () => LogHelper.Error( exception ) );
 				throw exception;
 			}
 		}
@@ -255,7 +255,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 				{
 					// Data goes out in chunks of at most the negotiated write size, all written to
 					// the share characteristic.
-					var bufferList = ObjectFormatter.SplitByteArray(bytes, _mtuSize);
+					var bufferList = ObjectFormatter.ChunkBytes(bytes, _mtuSize);
 
 					foreach (var bufferArray in bufferList)
 					{
@@ -274,14 +274,14 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 				else
 				{
 					var exception = new VelvoRiaUnknownException( UnexpectedState.Describe( this, 268 ) );
-					LogHelper.Create( this, 269 ).Write( () => LogHelper.Error( exception ) );
+					LogHelper.Create( this, 269 ).Log( () => LogHelper.Error( exception ) );
 					throw exception;
 				}
 			}
 			catch
 			{
 				var exception = new VelvoRiaCommunicationException( ErrorMessages.GetMessage( VelvoRiaErrorMessage.WriteFailed ) );
-				LogHelper.Create( this, 276 ).Write( () => LogHelper.Error( exception ) );
+				LogHelper.Create( this, 276 ).Log( () => LogHelper.Error( exception ) );
 				throw exception;
 			}
 		}

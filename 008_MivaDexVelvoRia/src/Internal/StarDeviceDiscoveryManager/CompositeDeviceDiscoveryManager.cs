@@ -64,7 +64,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
             var starDeviceDiscoveryManagerList = new List<IStarDeviceDiscoveryManager>(StarDeviceDiscoveryManagerList);
             var startedStarDeviceDiscoveryManagerList = new List<IStarDeviceDiscoveryManager>();
 
-            EventHandler<PrinterFoundEventArgs> printerFoundEventHandler = (sender, e) =>
+            EventHandler<StarPrinterFoundEventArgs> printerFoundEventHandler = (sender, e) =>
             {
                 if (StarDeviceDiscoveryManagerDelegate != null)
                 {

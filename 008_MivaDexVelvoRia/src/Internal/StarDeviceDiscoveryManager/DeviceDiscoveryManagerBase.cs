@@ -27,6 +27,12 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
         private EventHandler<PrinterFoundEventArgs> _printerFoundEventHandler;
         private EventHandler<EventArgs> _discoveryFinishedEventHandler;
 
+        /// <summary>
+        /// The public PrinterFound handlers and the internal handlers that hand them the public
+        /// event arguments.
+        /// </summary>
+        private readonly Dictionary<EventHandler<StarPrinterFoundEventArgs>, EventHandler<PrinterFoundEventArgs>> _publicPrinterFoundHandlers = new Dictionary<EventHandler<StarPrinterFoundEventArgs>, EventHandler<PrinterFoundEventArgs>>();
+
         internal event EventHandler<PrinterFoundEventArgs> PrinterFound2
         {
             add
@@ -39,7 +45,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 do
                 {
                     localEventHandler = eventHandler;
-                    EventHandler<PrinterFoundEventArgs> value2 = (EventHandler<PrinterFoundEventArgs>)Delegate.Combine(localEventHandler, value);
+                    EventHandler<PrinterFoundEventArgs> value2 = (EventHandler<PrinterFoundEventArgs>)System.Delegate.Combine(localEventHandler, value);
                     eventHandler = Interlocked.CompareExchange(ref _printerFoundEventHandler, value2, localEventHandler);
                 }
                 while (eventHandler != localEventHandler);
@@ -52,7 +58,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 do
                 {
                     localEventHandler = eventHandler;
-                    EventHandler<PrinterFoundEventArgs> value2 = (EventHandler<PrinterFoundEventArgs>)Delegate.Remove(localEventHandler, value);
+                    EventHandler<PrinterFoundEventArgs> value2 = (EventHandler<PrinterFoundEventArgs>)System.Delegate.Remove(localEventHandler, value);
                     eventHandler = Interlocked.CompareExchange(ref _printerFoundEventHandler, value2, localEventHandler);
                 }
                 while (eventHandler != localEventHandler);
@@ -73,7 +79,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 do
                 {
                     localEventHandler = eventHandler;
-                    EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(localEventHandler, value);
+                    EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)System.Delegate.Combine(localEventHandler, value);
                     eventHandler = Interlocked.CompareExchange(ref _discoveryFinishedEventHandler, value2, localEventHandler);
                 }
                 while (eventHandler != localEventHandler);
@@ -86,7 +92,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 do
                 {
                     localEventHandler = eventHandler;
-                    EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(localEventHandler, value);
+                    EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)System.Delegate.Remove(localEventHandler, value);
                     eventHandler = Interlocked.CompareExchange(ref _discoveryFinishedEventHandler, value2, localEventHandler);
                 }
                 while (eventHandler != localEventHandler);
@@ -96,15 +102,29 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
         /// <summary>
         /// Interface events map onto the internal lock-free events.
         /// </summary>
-        event EventHandler<PrinterFoundEventArgs> IStarDeviceDiscoveryManager.PrinterFound
+        event EventHandler<StarPrinterFoundEventArgs> IStarDeviceDiscoveryManager.PrinterFound
         {
             add
             {
-                PrinterFound2 += value;
+                EventHandler<PrinterFoundEventArgs> handler = (sender, e) => value(sender, new StarPrinterFoundEventArgs(e.Printer));
+                lock (_publicPrinterFoundHandlers)
+                {
+                    _publicPrinterFoundHandlers[value] = handler;
+                }
+                PrinterFound2 += handler;
             }
             remove
             {
-                PrinterFound2 -= value;
+                EventHandler<PrinterFoundEventArgs> handler;
+                lock (_publicPrinterFoundHandlers)
+                {
+                    if (!_publicPrinterFoundHandlers.TryGetValue(value, out handler))
+                    {
+                        return;
+                    }
+                    _publicPrinterFoundHandlers.Remove(value);
+                }
+                PrinterFound2 -= handler;
             }
 
         }
@@ -158,7 +178,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
             // Check and push are not done under one lock, so two threads finding the same printer
             // together can both report it.
-            _foundPrinterList.Push(printer);
+            _foundPrinterList.Add(printer);
 
             RaisePrinterFound(new PrinterFoundEventArgs(printer));
         }
@@ -199,14 +219,14 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
         public void StartDiscovery()
         {
-            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 103).Write(() => LogHelper.Parameters());
+            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 103).Log(() => LogHelper.Parameters());
 
             Start();
         }
 
         public void StopDiscovery()
         {
-            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 110).Write(() => LogHelper.Parameters());
+            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 110).Log(() => LogHelper.Parameters());
 
             // Requests cancellation; the finished event still follows once the run ends.
             Cancel2();
@@ -214,14 +234,14 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
         internal void RaisePrinterFound(PrinterFoundEventArgs printerFoundArgs)
         {
-            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 117).Write(() => LogHelper.Parameters(printerFoundArgs));
+            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 117).Log(() => LogHelper.Parameters(printerFoundArgs));
 
             _printerFoundEventHandler?.Invoke(this, printerFoundArgs);
         }
 
         internal void RaiseStarted(EventArgs eventArgs)
         {
-            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 124).Write(() => LogHelper.Parameters(eventArgs));
+            LogHelper.Create(typeof(DeviceDiscoveryManagerBase), 124).Log(() => LogHelper.Parameters(eventArgs));
 
             _discoveryFinishedEventHandler?.Invoke(this, eventArgs);
         }

@@ -16,7 +16,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager {
             byte[] rtqCommand = Command.SpoolCommands.BuildBroadcast(Command.SpoolCommands.SpoolerVersion.VersionFourZero);
             byte[] queryCommand = Command.SpoolCommands.BuildBroadcast(Command.SpoolCommands.SpoolerVersion.VersionOneZero);
 
-            RawPort.UdpPort rawPort = new RawPort.UdpPort(localAddress, RawPort.UdpPort.LocalPort, "", DiscoveryPort);
+            RawPort.UdpPort rawPort = new RawPort.UdpPort(localAddress, RawPort.UdpPort.AnyLocalPort, "", DiscoveryPort);
 
             while (true) {
                 try {
@@ -39,7 +39,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager {
                         var data = await rawPort.ReadAsync(1024).ConfigureAwait(false);
                         // The parser instance is shared across reads, so NicInformation reflects
                         // only the most recent successful parse.
-                        var responseStatus = parser.Parse(data, data.Length).ResponseStatusFlag;
+                        var responseStatus = parser.Parse(data, data.Length).ReturnCode;
 
                         if (responseStatus == CommandParser.ParseResult.Success) {
                             var nicInformation = parser.NicInformation;

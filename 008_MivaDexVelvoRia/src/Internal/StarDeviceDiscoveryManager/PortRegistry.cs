@@ -41,7 +41,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
             // Each wait gets what remains of one shared budget, e.g. timeout 5000 with 1200 ms
             // elapsed leaves 3800.
-            await rawPortAccessible.WaitIfOpenedAsync(timeout - (int)stopWatch.ElapsedMilliseconds).ConfigureAwait(false);
+            await rawPortAccessible.OpenAsync(timeout - (int)stopWatch.ElapsedMilliseconds).ConfigureAwait(false);
 
             // Check and add happen under one lock so two callers cannot both claim the same
             // device.
@@ -51,7 +51,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 {
                     var ex = new VelvoRiaInUseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.TheDeviceIsInUseByAnotherProcess));
 
-                    LogHelper.Create(typeof(PortRegistry), 37).Write(() => LogHelper.Error(ex));
+                    LogHelper.Create(typeof(PortRegistry), 37).Log(() => LogHelper.Error(ex));
                     throw ex;
                 }
 
@@ -62,7 +62,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
             {
                 // Opens after registering, so a concurrent call for the same device sees it as
                 // taken.
-                await rawPortAccessible.WaitUntilOpenedAsync(timeout - (int)stopWatch.ElapsedMilliseconds).ConfigureAwait(false);
+                await rawPortAccessible.OpenTimedAsync(timeout - (int)stopWatch.ElapsedMilliseconds).ConfigureAwait(false);
             }
             catch
             {
@@ -77,7 +77,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
         public static void RemoveDiscoveredPrinter(PrinterPort.PrinterPortConnection printerPort)
         {
-            RemovePort(printerPort.RawPortAccessible);
+            RemovePort(printerPort.RawPort);
         }
 
         #endregion
@@ -95,7 +95,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
         private static bool RawPortAccessibleListHasOpenedRawPortAccessible(RawPort2 target)
         {
             // Matching is decided by HasOpenedRawPortAccessible, not by reference equality.
-            return RawPortAccessibleList.Find(n => n.HasOpenedRawPortAccessible(target)) != null;
+            return RawPortAccessibleList.Find(n => n.SharesIdentifierWith(target)) != null;
         }
 
         #endregion

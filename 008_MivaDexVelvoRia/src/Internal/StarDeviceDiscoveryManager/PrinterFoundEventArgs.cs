@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
         public override string ToString()
         {
-            return ObjectFormatter.Format(this);
+            return ObjectFormatter.ObjectToString(this);
         }
     }
 }

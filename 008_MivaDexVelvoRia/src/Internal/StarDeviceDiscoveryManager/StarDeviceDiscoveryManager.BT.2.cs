@@ -150,7 +150,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
             if (retval == null)
             {
                 var e = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                LogHelper.Create(typeof(NetworkDiscovery), 135).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(NetworkDiscovery), 135).Log(() => LogHelper.Error(e));
                 throw e;
             }
 

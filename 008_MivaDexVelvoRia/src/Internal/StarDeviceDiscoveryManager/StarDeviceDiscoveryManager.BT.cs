@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 {
                     ErrorCode = 2000
                 };
-                LogHelper.Create(typeof(BluetoothDiscovery), 32).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(BluetoothDiscovery), 32).Log(() => LogHelper.Error(e));
 
                 throw e;
             }

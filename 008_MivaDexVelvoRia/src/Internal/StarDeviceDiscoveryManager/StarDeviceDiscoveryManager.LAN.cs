@@ -28,7 +28,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
                 {
                     ErrorCode = 2001
                 };
-                LogHelper.Create(typeof(NetworkDiscovery), 109).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(NetworkDiscovery), 109).Log(() => LogHelper.Error(e));
 
                 throw e;
             }
@@ -158,7 +158,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
             if (retval == null)
             {
                 var e = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                LogHelper.Create(typeof(NetworkDiscovery), 94).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(NetworkDiscovery), 94).Log(() => LogHelper.Error(e));
                 throw e;
             }
 
@@ -170,7 +170,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
             if (!(BluetoothPatterns.IsIPv4Address(ipAddress) && BluetoothPatterns.IsIPv4Address(subnetMask)))
             {
                 var e = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(NetworkDiscovery), 263));
-                LogHelper.Create(typeof(NetworkDiscovery), 264).Error(() => LogHelper.Error(e));
+                LogHelper.Create(typeof(NetworkDiscovery), 264).Log(() => LogHelper.Error(e));
                 throw e;
             }
 

@@ -9,7 +9,6 @@ using Windows.Devices.SerialCommunication;
 using Windows.Storage.Streams;
 
 using MivaDex.VelvoRia.Internal.Extensions;
-using MivaDex.VelvoRia.SystemManager;
 
 namespace MivaDex.VelvoRia.Internal.SystemManager
 {
@@ -109,7 +108,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
                                 {
                                     case InterfaceType.Bluetooth:
                                         {
-                                            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(strDevid, Util.BluetoothPatterns.RegularExpressionPattern_PortNameKeyword);
+                                            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(strDevid, Util.BluetoothPatterns.ComPortPattern);
                                             if(!match.Success) {continue;}
 
                                             // The port number is the digits after the port name
@@ -259,7 +258,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
                 isSame |= strModifiedIdentifier.Equals("FirstFoundDevice__DefinedByStar");
                 isSame |= (cachedBluetoothDeviceInformation.Name != null && cachedBluetoothDeviceInformation.Name.Equals(strModifiedIdentifier));
                 isSame |= (cachedBluetoothDeviceInformation.Address != null && cachedBluetoothDeviceInformation.Address.Equals(strModifiedIdentifier));
-                if(Util.BluetoothPatterns.IsMatchPortNumber(strModifiedIdentifier))
+                if(Util.BluetoothPatterns.IsComPort(strModifiedIdentifier))
                 {
                     // This runs only when the identifier has port-name form, so the substring
                     // after the prefix is meant to hold the digits.
@@ -393,7 +392,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         {
             // The leading dash anchors the address to the part after a dash in the WinRT id, and
             // Substring(1) then removes that dash.
-            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(strId, "-" + Util.BluetoothPatterns.RegularExpressionPattern_MacAddress);
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(strId, "-" + Util.BluetoothPatterns.MacAddressPattern);
             if(!match.Success) {return null;}
 
             return Util.StringHelpers.NormalizeAddress(match.Value.Substring(1));

@@ -117,11 +117,11 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
                     // the pattern check above is what keeps that input well formed.
                     printerMatch = (usbPrinterInformationTemp.PortNumber == int.Parse(identifier.Substring(ConnectionConstants.UsbInterface.Length)));
                 }
-                else if (BluetoothPatterns.IsUsbEndPoint(identifier))
+                else if (BluetoothPatterns.IsVidPidPort(identifier))
                 {
                     printerMatch = (usbPrinterInformationTemp.Name == identifier);
                 }
-                else if (BluetoothPatterns.IsEthernetUri(identifier))
+                else if (BluetoothPatterns.IsComPort(identifier))
                 {
                     // Builds the COM form from the port number, e.g. port 3 gives the interface
                     // prefix followed by "3".
@@ -205,7 +205,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
                     string validSerialNumberStr = null;
                     // Serial numbers the OS generates for devices without a real one fail this
                     // check and are resolved through the parent device instead.
-                    if (BluetoothPatterns.IsValidSerialNumber(serialSubKey))
+                    if (BluetoothPatterns.IsAlphanumeric(serialSubKey))
                     {
                         validSerialNumberStr = serialSubKey;
                     }
@@ -287,7 +287,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
 
                 foreach (string serialKey in RegistryExtensions.GetSubKeyNames(Registry.LocalMachine, path))
                 {
-                    if (BluetoothPatterns.IsValidSerialNumber(serialKey))
+                    if (BluetoothPatterns.IsAlphanumeric(serialKey))
                     {
                         string deviceSubPath = Path.Combine(path, serialKey);
 
@@ -712,7 +712,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
                                         if (!string.IsNullOrEmpty(parentEnumDeviceId)
                                             && enumDeviceId == parentEnumDeviceId)
                                         {
-                                            if (!BluetoothPatterns.IsValidSerialNumber(serialNumber))
+                                            if (!BluetoothPatterns.IsAlphanumeric(serialNumber))
                                             {
                                                 // A parent with the same container but an
                                                 // OS-generated serial ends the search for this
@@ -728,7 +728,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
 
                                 }
                             }
-                            else if (BluetoothPatterns.IsValidSerialNumber(serialSubKey))
+                            else if (BluetoothPatterns.IsAlphanumeric(serialSubKey))
                             {
                                 usbSerialNumber = serialSubKey;
                             }

@@ -1,4 +1,4 @@
-using Log = MivaDex.VelvoRia.Internal.Log.LogHelper;
+using MivaDex.VelvoRia.Internal.Log;
 
 using System;
 using System.Collections.Generic;
@@ -222,7 +222,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             {
                 VelvoRiaUnknownException e = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 182));
 
-                Log.Create(this, 183).a(() => Log.Error(e));
+                LogHelper.Create(this, 183).Log(() => LogHelper.Error(e));
 
                 throw e;
             }
@@ -401,24 +401,24 @@ namespace MivaDex.VelvoRia.Internal.Util
             // The event buffer is copied into an array before it is stored and logged.
             byte[] receivedData = args.CharacteristicValue.ToArray();
 
-            _receivedBuffer.b(receivedData);
+            _receivedBuffer.AddRange(receivedData);
 
-            Log.Create(this, 347).a(() => Log.Received(receivedData));
+            LogHelper.Create(this, 347).Log(() => LogHelper.Received(receivedData));
         }
 
         public byte[] PeekBytes(int pLength)
         {
-            return _receivedBuffer.d(pLength).ToArray();
+            return _receivedBuffer.Take(pLength).ToArray();
         }
 
         public byte[] ReadRange(int pOffset, int pLength)
         {
-            return _receivedBuffer.e(pOffset, pLength).ToArray();
+            return _receivedBuffer.TakeRange(pOffset, pLength).ToArray();
         }
 
         public byte[] ReadBytes(int pLength)
         {
-            return _receivedBuffer.h(pLength).ToArray();
+            return _receivedBuffer.Peek(pLength).ToArray();
         }
 
         public async Task<int> GetMaxWriteSizeAsync(int timeout)
@@ -433,7 +433,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             {
                 VelvoRiaUnknownException e = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 373));
 
-                Log.Create(this, 374).a(() => Log.Error(e));
+                LogHelper.Create(this, 374).Log(() => LogHelper.Error(e));
 
                 throw e;
             }
@@ -523,7 +523,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 
                             if (gattWriteResult.Status == GattCommunicationStatus.Success)
                             {
-                                Log.Create(this, 439).a(() => Log.Received(writeData));
+                                LogHelper.Create(this, 439).Log(() => LogHelper.Received(writeData));
                                 break;
                             }
                         }
@@ -573,7 +573,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         private void ThrowVelvoRiaCommunicationException(VelvoRiaErrorMessage pVelvoRiaErrorMessage)
         {
             var e = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(pVelvoRiaErrorMessage));
-            Log.Create(this, 477).a(() => Log.Error(e));
+            LogHelper.Create(this, 477).Log(() => LogHelper.Error(e));
             throw e;
         }
 
@@ -588,7 +588,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             }
 
             var e = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 489));
-            Log.Create(this, 490).a(() => Log.Error(e));
+            LogHelper.Create(this, 490).Log(() => LogHelper.Error(e));
 
             throw e;
         }

@@ -28,11 +28,11 @@ namespace MivaDex.VelvoRia.Internal.Util
 
 			if (port is RawPort2 rawPort)
 			{
-				result = rawPort.h;
+				result = rawPort.IsOpen;
 			}
 			else if (port is PrinterPortConnection printerPort)
 			{
-				result = printerPort.o;
+				result = printerPort.IsOpen;
 			}
 
 			return result;
@@ -60,7 +60,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 			{
 				// The write gets only what is left of the overall timeout, so writing and polling
 				// share one budget in milliseconds.
-				await WriteDataAsync(port, command.p, timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
+				await WriteDataAsync(port, command.CommandBytes, timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
 			}
 
 			while (true)
@@ -71,7 +71,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 				{
 					var exception = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.OpenFailed));
 
-					LogHelper.Create(typeof(CommandDispatcher), 42).a(() => LogHelper.Error(exception));
+					LogHelper.Create(typeof(CommandDispatcher), 42).Log(() => LogHelper.Error(exception));
 					throw exception;
 				}
 
@@ -81,21 +81,21 @@ namespace MivaDex.VelvoRia.Internal.Util
 
 				if (response.Any())
 				{
-					var parseResult = command.bc(response, response.Length);
+					var parseResult = command.Parse(response, response.Length);
 
-					// On ParseResult.b, the range the parser reports is read off the port before
+					// On ParseResult.Success, the range the parser reports is read off the port before
 					// returning. Codes other than b and c keep polling.
-					if (parseResult.ReturnCode == ParseResult.b)
+					if (parseResult.ReturnCode == ParseResult.Success)
 					{
-						await ReadBlockAsync(port, parseResult.Range.c, parseResult.Range.d).ConfigureAwait(false);
+						await ReadBlockAsync(port, parseResult.Range.X, parseResult.Range.Y).ConfigureAwait(false);
 						return;
 					}
 
-					if (parseResult.ReturnCode == ParseResult.c)
+					if (parseResult.ReturnCode == ParseResult.Failure)
 					{
 						var exception = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
 
-						LogHelper.Create(typeof(CommandDispatcher), 62).a(() => LogHelper.Error(exception));
+						LogHelper.Create(typeof(CommandDispatcher), 62).Log(() => LogHelper.Error(exception));
 						throw exception;
 					}
 				}
@@ -106,7 +106,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 				{
 					var exception = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.RequestTimedOut));
 
-					LogHelper.Create(typeof(CommandDispatcher), 71).a(() => LogHelper.Error(exception));
+					LogHelper.Create(typeof(CommandDispatcher), 71).Log(() => LogHelper.Error(exception));
 					throw exception;
 				}
 
@@ -122,11 +122,11 @@ namespace MivaDex.VelvoRia.Internal.Util
 
 			if (port is RawPort2 rawPort)
 			{
-				result = await rawPort.w(offset, length).ConfigureAwait(false);
+				result = await rawPort.ReadAsync(offset, length).ConfigureAwait(false);
 			}
 			else if (port is PrinterPortConnection printerPort)
 			{
-				result = await printerPort.aq(offset, length).ConfigureAwait(false);
+				result = await printerPort.ReadAsync(offset, length).ConfigureAwait(false);
 			}
 
 			return result;
@@ -138,11 +138,11 @@ namespace MivaDex.VelvoRia.Internal.Util
 
 			if (port is RawPort2 rawPort)
 			{
-				result = await rawPort.x(length).ConfigureAwait(false);
+				result = await rawPort.ReadResponseAsync(length).ConfigureAwait(false);
 			}
 			else if (port is PrinterPortConnection printerPort)
 			{
-				result = await printerPort.ar(length).ConfigureAwait(false);
+				result = await printerPort.ReadAvailableAsync(length).ConfigureAwait(false);
 			}
 
 			return result;
@@ -152,11 +152,11 @@ namespace MivaDex.VelvoRia.Internal.Util
 		{
 			if (port is RawPort2 rawPort)
 			{
-				await rawPort.aa(data, timeout).ConfigureAwait(false);
+				await rawPort.WriteAsync(data, timeout).ConfigureAwait(false);
 			}
 			else if (port is PrinterPortConnection printerPort)
 			{
-				await printerPort.at(data, timeout).ConfigureAwait(false);
+				await printerPort.WriteAsync(data, timeout).ConfigureAwait(false);
 			}
 		}
 		#endregion

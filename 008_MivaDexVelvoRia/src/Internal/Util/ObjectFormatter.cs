@@ -172,7 +172,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             if (unitSize <= 0)
             {
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(typeof(ObjectFormatter), 165));
-                LogHelper.Create(typeof(ObjectFormatter), 166).Write(() => LogHelper.Error(exception));
+                LogHelper.Create(typeof(ObjectFormatter), 166).Log(() => LogHelper.Error(exception));
                 throw exception;
             }
 

@@ -55,7 +55,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 
 					// The first BitPositions value takes the rightmost of the eight pixels (y +
 					// 7), and the last value takes pixel y.
-					foreach (BitPositions value in Enum.GetValues(typeof(BitPositions)))
+					foreach (BitPositions value in System.Enum.GetValues(typeof(BitPositions)))
 					{
 						if (y + index <= width - 1 && pixels[x][y + index].IsBlack())
 						{

@@ -96,7 +96,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                 if (this.IsRunning)
                 {
                     var exception = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.AlreadyStarted));
-                    LogHelper.Create(typeof(CancellableOperation), 61).a(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(CancellableOperation), 61).Log(() => LogHelper.Error(exception));
 
                     throw exception;
                 }
@@ -169,7 +169,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                 if (timeoutMs <= stopwatch.ElapsedMilliseconds)
                 {
                     var exception = new VelvoRiaUnknownException("Unknown error.");
-                    LogHelper.Create(typeof(CancellableOperation), 122).a(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(CancellableOperation), 122).Log(() => LogHelper.Error(exception));
 
                     throw exception;
                 }

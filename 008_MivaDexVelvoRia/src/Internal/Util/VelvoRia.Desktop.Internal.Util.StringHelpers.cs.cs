@@ -20,7 +20,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             var result = address;
             // Only addresses that match the Bluetooth pattern are changed; for example,
             // "00:11:62-aa:bb:cc" becomes "001162AABBCC".
-            if (BluetoothPatterns.g(result))
+            if (BluetoothPatterns.IsMacAddress(result))
             {
                 result = result.Replace(":", "").Replace("-", "").ToUpper();
             }

@@ -22,7 +22,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
         {
         }
 
-        public virtual void OnFirmwareUpdateError(object sender, Exception.VelvoRiaException exception)
+        public virtual void OnFirmwareUpdateError(object sender, VelvoRiaException exception)
         {
             // Callback when an error has occurred at the time of FW update.
         }

@@ -55,7 +55,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
         // MARK: Private property
 
         private PrinterPortConnection mPort = null;
-        private Information.StarPrinterInformation mPrinter = null;
+        private StarPrinterInformation mPrinter = null;
         private PrinterControlChannel mPrinterControl = null;
 
         private WeakReference<object> mContext;
@@ -73,7 +73,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
 
         internal StarPrinterSettingFirmware(
             PrinterPortConnection port,
-            Information.StarPrinterInformation printer,
+            StarPrinterInformation printer,
             PrinterControlChannel printerControl,
             object context)
         {
@@ -90,7 +90,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             // The context is held weakly. It is used as the lock key for the public async methods.
             mContext = new WeakReference<object>(context);
             // A model with no spec is treated as not updatable.
-            mIsSupportedLatestVersion = PrinterSpecExtensions.GetSpec(mPrinter.Model)?.IsUpdatable ?? false;
+            mIsSupportedLatestVersion = PrinterSpecExtensions.GetSpec(mPrinter.Model)?.SupportsEncryption ?? false;
             mFirmwareUpdater = UpdaterFactory.Create(port, printer.Model, printerControl);
         }
 
@@ -98,7 +98,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
 
         public Task<string> GetCurrentVersionAsync()
         {
-            LogHelper.Create(this).Print(() => LogHelper.Parameters());
+            LogHelper.Create(this).Log(() => LogHelper.Parameters());
             // Every public operation runs under the same context lock, so version reads, checks
             // and updates on one context do not interleave.
             return AsyncLockHelpers.RunLockedAsync<string>(mContext, () => GetCurrentVersionAsyncPrivate(), -1);
@@ -111,7 +111,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
         /// </summary>
         public Task CheckVersionsAsync()
         {
-            LogHelper.Create(this).Print(() => LogHelper.Parameters());
+            LogHelper.Create(this).Log(() => LogHelper.Parameters());
             return AsyncLockHelpers.RunLockedAsync2(mContext, () => CheckVersionsAsyncPrivate(), -1);
         }
 
@@ -122,7 +122,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
         /// </summary>
         public Task UpdateAsync()
         {
-            LogHelper.Create(this).Print(() => LogHelper.Parameters());
+            LogHelper.Create(this).Log(() => LogHelper.Parameters());
             return AsyncLockHelpers.RunLockedAsync2(mContext, () => UpdateAsyncPrivate(), -1);
         }
 
@@ -130,10 +130,10 @@ namespace MivaDex.VelvoRia.Setting.Firmware
 
         async private Task<string> GetCurrentVersionAsyncPrivate()
         {
-            if (!mPort.isOpen)
+            if (!mPort.IsOpen)
             {
                 var error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -146,21 +146,21 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             if (!IsUpdatable)
             {
                 var error = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
             if (!Ipv4NetworkHelper.HasIPv4Address)
             {
                 var error = new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NetworkUnavailable)) { ErrorCode = 2001 };
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
-            if (!mPort.isOpen)
+            if (!mPort.IsOpen)
             {
                 var error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -172,21 +172,21 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             if (!IsUpdatable)
             {
                 var error = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
             if (!Ipv4NetworkHelper.HasIPv4Address)
             {
                 var error = new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NetworkUnavailable)) { ErrorCode = 2001 };
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
-            if (!mPort.isOpen)
+            if (!mPort.IsOpen)
             {
                 var error = new VelvoRiaInvalidOperationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotOpened));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -198,25 +198,25 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             var commandParser = new FirmwareNameParser();
             // An empty or null Version here counts as a bad response only in
             // checkLatestVersionAsync. GetCurrentVersionAsync returns it unchanged.
-            await CommandDispatcher.SendCommand(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
-            return commandParser.Version;
+            await CommandDispatcher.SendPrinterPortCommandAsync(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
+            return commandParser.ModelName;
         }
 
         async private Task<PrinterModelId> getFirmwareModelAsync()
         {
             var commandParser = new CapabilityResponseParser();
 
-            if (PrinterSpecExtensions.GetSpec(mPrinter.Model)?.NeedsCapabilities ?? false)
+            if (PrinterSpecExtensions.GetSpec(mPrinter.Model)?.SupportsDiscovery ?? false)
             {
                 // mPOP firmware older than 4.0 maps straight to the legacy model id without
                 // sending the capability query. For example, "3.1" returns mPOPLegacy and "4.0"
                 // goes on to the query.
-                if (mPrinter.Model == StarPrinterModel.mPOP && new StarFirmwareVersion(CurrentVersion) < new StarFirmwareVersion("4.0"))
+                if (mPrinter.Model == StarPrinterModel.mPOP && new FirmwareVersion(CurrentVersion) < new FirmwareVersion("4.0"))
                 {
                     return PrinterModelId.mPOPLegacy;
                 }
 
-                await CommandDispatcher.SendCommand(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
+                await CommandDispatcher.SendPrinterPortCommandAsync(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
             }
 
             // When capabilities are not needed, the parser was never sent, so FindVariant gets the
@@ -236,7 +236,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             if (String.IsNullOrEmpty(this.CurrentVersion))
             {
                 var error = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -247,7 +247,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             if (mFirmwareModel == PrinterModelId.Unknown)
             {
                 var error = new VelvoRiaUnsupportedModelException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedModel));
-                LogHelper.Create(this).Print(() => LogHelper.Error(error));
+                LogHelper.Create(this).Log(() => LogHelper.Error(error));
                 throw error;
             }
 
@@ -287,7 +287,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
                     exception = new VelvoRiaServerCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.ServerAuthenticationError)) { ErrorCode = 8003 };
                     break;
             }
-            LogHelper.Create(this).Print(() => LogHelper.Error(exception));
+            LogHelper.Create(this).Log(() => LogHelper.Error(exception));
             throw exception;
         }
 
@@ -298,7 +298,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             Int32? connectedInterface = status.DetailInternal.ConnectedInterface;
 
             var commandParser = new DeviceInfoParser();
-            await CommandDispatcher.SendCommand(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
+            await CommandDispatcher.SendPrinterPortCommandAsync(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
 
             var serialNumber = commandParser.GetField(DeviceInfoField.SerialNumber) ?? "";
             // NUL characters are stripped because the device field can contain them. A missing
@@ -390,7 +390,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
                     exception = new VelvoRiaServerCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.ServerAuthenticationError)) { ErrorCode = 8003 };
                     break;
             }
-            LogHelper.Create(this).Print(() => LogHelper.Error(exception));
+            LogHelper.Create(this).Log(() => LogHelper.Error(exception));
             throw exception;
         }
         private void UpdateAsyncProgress(FirmwareUpdateStep step)

@@ -28,12 +28,12 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             int num;
             // Bluetooth LE writes go in 512-byte chunks with 3000 ms allowed per write. Other
             // interfaces use 131072-byte chunks with 15000 ms per write.
-            bool isBluetoothLE = Port.n.Interface == InterfaceType.BluetoothLE;
+            bool isBluetoothLE = Port.RawPort.Interface == InterfaceType.BluetoothLE;
             if (isBluetoothLE)
             {
                 chunkSize = 512;
                 num = 3000;
-                ((BleRawPort) Port.n).WriteOption = GattWriteOption.WriteWithResponse;
+                ((BleRawPort) Port.RawPort).WriteOption = GattWriteOption.WriteWithResponse;
             }
             else
             {
@@ -49,20 +49,20 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             {
                 foreach (byte[] ac in chunks)
                 {
-                    await Port.at(ac, num).ConfigureAwait(false);
+                    await Port.WriteAsync(ac, num).ConfigureAwait(false);
                     // This is checked only after a write returns, so the chunk that crosses the
                     // budget has already been sent.
                     if (totalTimeout <= stopwatch.ElapsedMilliseconds)
                     {
                         VelvoRiaCommunicationException writeException = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.WriteFailed));
-                        LogHelper.Create(this, 70).a(() => LogHelper.Error(writeException));
+                        LogHelper.Create(this, 70).Log(() => LogHelper.Error(writeException));
                         throw writeException;
                     }
                 }
             }
             catch (Exception exception)
             {
-                LogHelper.Create(this, 77).a(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 77).Log(() => LogHelper.Error(exception));
                 throw;
             }
             Thread.Sleep(10000);

@@ -33,14 +33,14 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             IEnumerable<byte[]> enumerable = ObjectFormatter.ChunkBytes(array, 131072);
             List<byte> list = new List<byte>();
             // The query frame goes out once, before any chunk.
-            await Port.at(FrameQueryCommands.QueryFrame.BuildQuery(), num).ConfigureAwait(false);
+            await Port.WriteAsync(FrameQueryCommands.QueryFrame.BuildQuery(), num).ConfigureAwait(false);
             Stopwatch stopwatch = Stopwatch.StartNew();
             using (IEnumerator<byte[]> enumerator = enumerable.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
                     byte[] current = enumerator.Current;
-                    await Port.at(current, num).ConfigureAwait(false);
+                    await Port.WriteAsync(current, num).ConfigureAwait(false);
                     // Restarting here makes the 15000 ms response timeout apply to each chunk,
                     // counted from the end of its write.
                     stopwatch.Restart();
@@ -50,26 +50,26 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
                         // split across reads is parsed as a whole.
                         await Task.Delay(10).ConfigureAwait(false);
                         List<byte> list2 = list;
-                        byte[] item = await Port.aq(1024).ConfigureAwait(false);
+                        byte[] item = await Port.ReadAsync(1024).ConfigureAwait(false);
                         list2.AddRange(item);
                         ParseResult2 result = parser.ParseResponse(list, list.Count);
-                        if (result.ReturnCode == ParseResult.b)
+                        if (result.ReturnCode == ParseResult.Success)
                         {
                             // Emptied so the next chunk's reply is parsed without leftover bytes.
                             list.Clear();
                             break;
                         }
-                        if (result.ReturnCode == ParseResult.c)
+                        if (result.ReturnCode == ParseResult.Failure)
                         {
                             VelvoRiaBadResponseException velvoRiaBadResponseException = new VelvoRiaBadResponseException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BadResponseFromDevice));
-                            LogHelper.Create(typeof(CommandDispatcher), 148).a(() => LogHelper.Error(velvoRiaBadResponseException));
+                            LogHelper.Create(typeof(CommandDispatcher), 148).Log(() => LogHelper.Error(velvoRiaBadResponseException));
                             throw velvoRiaBadResponseException;
                         }
                         // Only an undecided result counts toward the timeout.
                         if (result.ReturnCode == default(ParseResult) && responseTimeout <= stopwatch.ElapsedMilliseconds)
                         {
                             VelvoRiaCommunicationException velvoRiaCommunicationException = new VelvoRiaCommunicationException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.WriteFailed));
-                            LogHelper.Create(typeof(CommandDispatcher), 158).a(() => LogHelper.Error(velvoRiaCommunicationException));
+                            LogHelper.Create(typeof(CommandDispatcher), 158).Log(() => LogHelper.Error(velvoRiaCommunicationException));
                             throw velvoRiaCommunicationException;
                         }
                     }
@@ -82,7 +82,7 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
         /// </summary>
         public override async Task SendAsync(IEnumerable<byte> data)
         {
-            string text = await Control.bb(QueryCommand.a, null, 30000).ConfigureAwait(false);
+            string text = await Control.ExecuteCommand(QueryCommand.GetStarConfiguration, null, 30000).ConfigureAwait(false);
             StarConfigurationRoot starConfigurationRoot;
             try
             {
@@ -92,7 +92,7 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             catch (Exception)
             {
                 VelvoRiaUnknownException velvoRiaUnknownException = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 38));
-                LogHelper.Create(this, 39).a(() => LogHelper.Error(velvoRiaUnknownException));
+                LogHelper.Create(this, 39).Log(() => LogHelper.Error(velvoRiaUnknownException));
                 throw velvoRiaUnknownException;
             }
             string text2 = "";
@@ -105,7 +105,7 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             if (string.IsNullOrEmpty(text2))
             {
                 VelvoRiaUnknownException velvoRiaUnknownException2 = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 51));
-                LogHelper.Create(this, 52).a(() => LogHelper.Error(velvoRiaUnknownException2));
+                LogHelper.Create(this, 52).Log(() => LogHelper.Error(velvoRiaUnknownException2));
                 throw velvoRiaUnknownException2;
             }
             global::MivaDex.VelvoRia.Internal.StarConfiguration.Firmware firmware = new global::MivaDex.VelvoRia.Internal.StarConfiguration.Firmware
@@ -142,7 +142,7 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
             // The file is uploaded before the setting is applied, because the setting installs
             // firmware.bin from the device's internal files.
             await WriteFileAsync("firmware.bin", data).ConfigureAwait(false);
-            await Control.ba(a2, 90000).ConfigureAwait(false);
+            await Control.SetConfiguration(a2, 90000).ConfigureAwait(false);
         }
     }
 }

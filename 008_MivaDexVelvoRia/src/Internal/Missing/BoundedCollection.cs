@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace MivaDex.VelvoRia.Internal.Util
+{
+    /// <summary>
+    /// Thread-safe FIFO buffer with a maximum size: the ports' receive buffers and the discovery
+    /// caches. Adding past the capacity drops the oldest items.
+    /// </summary>
+    internal class BoundedCollection<T> : IEnumerable<T>
+    {
+        private readonly List<T> items = new List<T>();
+
+        private readonly int capacity;
+
+        public BoundedCollection(int capacity)
+        {
+            this.capacity = capacity;
+        }
+
+        public int Count
+        {
+            get { lock (items) { return items.Count; } }
+        }
+
+        public void Add(T item)
+        {
+            lock (items)
+            {
+                items.Add(item);
+                Trim();
+            }
+        }
+
+        public void AddRange(IEnumerable<T> values)
+        {
+            lock (items)
+            {
+                items.AddRange(values);
+                Trim();
+            }
+        }
+
+        /// <summary>Removes and returns the first item, or the default value when empty.</summary>
+        public T TakeFirst()
+        {
+            lock (items)
+            {
+                if (items.Count == 0)
+                {
+                    return default(T);
+                }
+
+                T item = items[0];
+                items.RemoveAt(0);
+                return item;
+            }
+        }
+
+        /// <summary>Removes and returns up to count items from the front.</summary>
+        public T[] Take(int count)
+        {
+            return TakeRange(0, count);
+        }
+
+        /// <summary>
+        /// Waits until count items are there or timeout ms have passed, then removes and returns
+        /// up to count items from the front.
+        /// </summary>
+        public T[] Take(int count, int timeout)
+        {
+            WaitFor(() => count <= Count, timeout);
+            return Take(count);
+        }
+
+        /// <summary>Waits up to timeout ms for an item, then removes and returns every item.</summary>
+        public T[] TakeAll(int timeout)
+        {
+            WaitFor(() => 0 < Count, timeout);
+            return Take(int.MaxValue);
+        }
+
+        /// <summary>Removes and returns up to length items starting at offset.</summary>
+        public T[] TakeRange(int offset, int length)
+        {
+            lock (items)
+            {
+                if (offset < 0 || items.Count <= offset || length <= 0)
+                {
+                    return Array.Empty<T>();
+                }
+
+                int n = Math.Min(length, items.Count - offset);
+                T[] result = items.GetRange(offset, n).ToArray();
+                items.RemoveRange(offset, n);
+                return result;
+            }
+        }
+
+        /// <summary>Returns up to count items from the front without removing them.</summary>
+        public T[] Peek(int count)
+        {
+            lock (items)
+            {
+                return items.Take(Math.Max(count, 0)).ToArray();
+            }
+        }
+
+        public void RemoveRange(int offset, int length)
+        {
+            lock (items)
+            {
+                if (offset < 0 || items.Count <= offset)
+                {
+                    return;
+                }
+
+                items.RemoveRange(offset, Math.Min(length, items.Count - offset));
+            }
+        }
+
+        public bool Contains(T item)
+        {
+            lock (items) { return items.Contains(item); }
+        }
+
+        public T[] ToArray()
+        {
+            lock (items) { return items.ToArray(); }
+        }
+
+        public void Clear()
+        {
+            lock (items) { items.Clear(); }
+        }
+
+        /// <summary>Enumerates a snapshot, so other threads may add while it runs.</summary>
+        public IEnumerator<T> GetEnumerator()
+        {
+            return ((IEnumerable<T>)ToArray()).GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private static void WaitFor(Func<bool> condition, int timeout)
+        {
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && stopwatch.ElapsedMilliseconds < timeout)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        private void Trim()
+        {
+            if (capacity < items.Count)
+            {
+                items.RemoveRange(0, items.Count - capacity);
+            }
+        }
+    }
+}

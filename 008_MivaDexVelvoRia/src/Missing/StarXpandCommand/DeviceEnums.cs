@@ -1,0 +1,13 @@
+namespace MivaDex.VelvoRia.StarXpandCommand
+{
+    // Value types shared by the peripheral builders (drawer, buzzer, melody speaker, bezel, presenter).
+
+    /// <summary>Drawer / buzzer channel.</summary>
+    public enum Channel { No1, No2 }
+
+    /// <summary>LED of a bezel or presenter that blinks automatically.</summary>
+    public enum LedType { Holding, Error, Idle }
+
+    /// <summary>Storage area of a registered melody speaker sound.</summary>
+    public enum SoundStorageArea { Area1, Area2 }
+}
