@@ -672,7 +672,7 @@ namespace MivaDex.VelvoRia
                 }
 
                 this.CurrentPort = PrinterPortFactory.CreatePort(rawPort, this.Information.Emulation, this.Information.Model);
-                await this.CurrentPort.WaitForReadyAsync(_timeout - (int)sw.ElapsedMilliseconds).ConfigureAwait(false);
+                await this.CurrentPort.FlushAsync(_timeout - (int)sw.ElapsedMilliseconds).ConfigureAwait(false);
 
                 // Save Connection Identifier for AutoSwitchInterface
                 if (PrinterSpecExtensions.HasPaperCutter(this.Information.Model) && this.ConnectionSettings.AutoSwitchInterface)

@@ -1,20 +1,15 @@
-// Stand-in for the maker's MivaDex.VelvoRiaHelpers.StarPrinterWrapper (not in the tree). It is meant
-// to hand on to 008's MivaDex.VelvoRia.StarPrinter, which does not build yet: until it does, every
-// call throws NotSupportedException saying so.
+// Stand-in for the maker's MivaDex.VelvoRiaHelpers.StarPrinterWrapper (not in the tree): hands each call on
+// to 008's MivaDex.VelvoRia.StarPrinter.
 using System;
+using System.Diagnostics;
 using System.Threading.Tasks;
+using MivaDex.VelvoRia;
 
 namespace MivaDex.VelvoRiaHelpers.StarPrinterWrapper
 {
-    /// <summary>Status as the callers read it (008's StarPrinterStatus.HasError once handed on).</summary>
-    public class PrinterStatus
-    {
-        public bool HasError { get; set; }
-    }
-
     public interface IStarPrinterWrapper
     {
-        Task<PrinterStatus> GetStatusAsync();
+        Task<StarPrinterStatus> GetStatusAsync();
 
         /// <summary>The configuration document (JSON); password may be null.</summary>
         Task<string> GetStarConfigurationAsync(string password, int timeoutMs);
@@ -45,44 +40,81 @@ namespace MivaDex.VelvoRiaHelpers.StarPrinterWrapper
     }
 
     /// <summary>
-    /// Hand-on plan, once 008 builds: the port name's prefix picks 008's InterfaceType
-    /// (TCP: → Lan, BT: → Bluetooth, USBPRN:/USBCDC: → Usb) and the rest is the identifier;
-    /// each call opens a StarPrinter(new StarConnectionSettings(type, identifier)), sets
-    /// StarConfigurationTimeout from timeoutMs, calls the same-named method and closes it;
-    /// WaitForReconnection retries OpenAsync + GetStatusAsync every 500 ms until timeoutMs.
+    /// The port name's prefix picks 008's interface (TCP: → Lan, BT: → Bluetooth, USBPRN:/USBCDC: → Usb)
+    /// and the rest is the identifier. Like the MivaDex.StarIO stand-in, every port name goes to the
+    /// stand-in printer over LAN while STANDIN_PRINTER ("host:port") is set (008's LAN port is fixed, so
+    /// only the host is used). 008's LAN look-up is pointed at loopback (VELVORIA_LAN_ADAPTERS) unless
+    /// that is set already. Each call opens a StarPrinter, makes the same-named call and closes it.
     /// </summary>
     internal class StarPrinterWrapper : IStarPrinterWrapper
     {
-        private readonly string portName;
+        private readonly StarConnectionSettings settings;
 
         public StarPrinterWrapper(string portName)
         {
-            this.portName = portName;
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("VELVORIA_LAN_ADAPTERS")))
+            {
+                Environment.SetEnvironmentVariable("VELVORIA_LAN_ADAPTERS", "127.0.0.1/255.255.255.255");
+            }
+            string standIn = Environment.GetEnvironmentVariable("STANDIN_PRINTER");
+            int colon = portName.IndexOf(':');
+            string prefix = colon < 0 ? "" : portName.Substring(0, colon).ToUpperInvariant();
+            string identifier = portName.Substring(colon + 1);
+            InterfaceType type = prefix == "TCP" ? InterfaceType.Lan : prefix == "BT" ? InterfaceType.Bluetooth : InterfaceType.Usb;
+            if (!string.IsNullOrEmpty(standIn))
+            {
+                type = InterfaceType.Lan;
+                identifier = standIn.Split(':')[0];
+            }
+            settings = new StarConnectionSettings(type, identifier);
         }
 
-        private Exception NotAvailable()
+        private async Task<T> WithPrinterAsync<T>(int timeoutMs, Func<StarPrinter, Task<T>> call)
         {
-            return new NotSupportedException("MivaDex.VelvoRiaHelpers: the configuration-document path (port " + portName + ") is not available until 008_MivaDexVelvoRia builds.");
+            var printer = new StarPrinter(settings);
+            if (timeoutMs > 0) { printer.StarConfigurationTimeout = timeoutMs; }
+            await printer.OpenAsync().ConfigureAwait(false);
+            try
+            {
+                return await call(printer).ConfigureAwait(false);
+            }
+            finally
+            {
+                await printer.CloseAsync().ConfigureAwait(false);
+            }
         }
 
-        public Task<PrinterStatus> GetStatusAsync()
+        public Task<StarPrinterStatus> GetStatusAsync()
         {
-            throw NotAvailable();
+            return WithPrinterAsync(0, p => p.GetStatusAsync());
         }
 
         public Task<string> GetStarConfigurationAsync(string password, int timeoutMs)
         {
-            throw NotAvailable();
+            return WithPrinterAsync(timeoutMs, p => p.GetStarConfigurationAsync(password));
         }
 
         public Task SetStarConfigurationAsync(string json, int timeoutMs)
         {
-            throw NotAvailable();
+            return WithPrinterAsync(timeoutMs, p => p.SetStarConfigurationAsync(json));
         }
 
-        public Task WaitForReconnection(int timeoutMs)
+        public async Task WaitForReconnection(int timeoutMs)
         {
-            throw NotAvailable();
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    await GetStatusAsync().ConfigureAwait(false);
+                    return;
+                }
+                catch (VelvoRiaException)
+                {
+                    if (watch.ElapsedMilliseconds > timeoutMs) { throw; }
+                }
+                await Task.Delay(500).ConfigureAwait(false);
+            }
         }
     }
 }

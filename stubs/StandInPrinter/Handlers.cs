@@ -10,6 +10,7 @@ namespace StandInPrinter
         {
             return new List<Handler>
             {
+                new FirmwareUpdateHandler(),    // first: takes a file transfer's data while it runs
                 new FirmwareInformationHandler(),
                 new StatusHandler(),
                 new CloudPrntHandler(),
@@ -18,6 +19,11 @@ namespace StandInPrinter
                 new BluetoothSettingsHandler(),
                 new MemorySwitchHandler(),
                 new SerialNumberHandler(),
+                new VelvoRiaLookupHandler(),
+                new VelvoRiaStatusHandler(),
+                new VelvoRiaDeviceInfoHandler(),
+                new VelvoRiaSpoolHandler(),
+                new VelvoRiaConfigurationHandler(),
             };
         }
     }

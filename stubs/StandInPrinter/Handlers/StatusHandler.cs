@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace StandInPrinter
 {
     /// <summary>
-    /// ESC ACK SOH → 9 status bytes: 0x23, 0x86, then byte 2 with bit 3 set while offline, the
-    /// rest 0. Setting: offline (true/false).
+    /// ESC ACK SOH → the 9 status bytes of StatusFrame.Build: 0x23, 0x06, then byte 2 with bit 3 set
+    /// while offline, byte 7 the ETB counter, the rest 0. Setting: offline (true/false).
     /// </summary>
     public class StatusHandler : Handler
     {
@@ -20,7 +20,7 @@ namespace StandInPrinter
         {
             int m = Match(buf, offset, count, Command);
             if (m != 1) { return m; }
-            reply.AddRange(new byte[] { 0x23, 0x86, (byte)(printer.State.Offline ? 0x08 : 0x00), 0, 0, 0, 0, 0, 0 });
+            reply.AddRange(StatusFrame.Build(printer.State));
             printer.Log("CMD status");
             return Command.Length;
         }

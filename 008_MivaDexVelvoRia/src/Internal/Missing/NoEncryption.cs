@@ -225,13 +225,13 @@ namespace MivaDex.VelvoRia.Internal.NoEncryption
 
         public int? EtbCounter { get; set; }
 
-        public bool ExternalDevice12Ready { get; set; }
+        public bool? ExternalDevice12Ready { get; set; }
 
         public bool? ExternalDevice1Connected { get; set; }
 
         public bool? ExternalDevice2Connected { get; set; }
 
-        public bool ExternalDevice34Ready { get; set; }
+        public bool? ExternalDevice34Ready { get; set; }
 
         public bool? ExternalDevice3Connected { get; set; }
 

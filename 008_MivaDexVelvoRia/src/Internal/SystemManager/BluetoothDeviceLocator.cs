@@ -29,11 +29,14 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
 
         #region IsSupported
 
+        /// <summary>
+        /// WMI and the Windows Bluetooth APIs exist only on Windows (not under Mono on Linux).
+        /// </summary>
         public static bool IsSupported
         {
             get
             {
-                return true;
+                return Environment.OSVersion.Platform == PlatformID.Win32NT;
             }
         }
 
@@ -48,6 +51,11 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         /// </summary>
         public static IEnumerable<Internal.NoEncryption.BluetoothDeviceInformation> GetDevices(InterfaceType interfaceType = InterfaceType.Bluetooth)
         {
+            if (!IsSupported)
+            {
+                throw new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BluetoothUnavailable)) { ErrorCode = 2000 };
+            }
+
             if(IsWin32ManagementObjectChanged(interfaceType))
             {
                 switch(interfaceType)

@@ -25,10 +25,16 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
 
         /// <summary>
         /// Returns address and mask pairs for interfaces that are up, support IPv4 and are not
-        /// loopback; an empty list means no usable address.
+        /// loopback; an empty list means no usable address. The environment variable
+        /// VELVORIA_LAN_ADAPTERS ("address/mask,...", e.g. "127.0.0.1/255.255.255.255") replaces
+        /// that list, so a run or a test can point the LAN look-up at loopback.
         /// </summary>
         public static IEnumerable<Tuple<string, string>> GetIPv4Addresses()
         {
+            string adapters = Environment.GetEnvironmentVariable("VELVORIA_LAN_ADAPTERS");
+            if (!string.IsNullOrEmpty(adapters))
+                return adapters.Split(',').Select(a => a.Split('/')).Select(p => Tuple.Create(p[0].Trim(), p[1].Trim())).ToList();
+
             List<Tuple<string, string>> list_AddressInformation = new List<Tuple<string, string>>();
 
             foreach(System.Net.NetworkInformation.NetworkInterface networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())

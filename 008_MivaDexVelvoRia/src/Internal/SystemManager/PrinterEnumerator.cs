@@ -25,11 +25,23 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         private static readonly string USBPRINT = "USBPRINT";
 
         /// <summary>
+        /// SetupAPI and the printer registry exist only on Windows: elsewhere USB ends in NotSupportedInterface.
+        /// </summary>
+        public static void CheckAvailability()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                throw new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedInterface));
+            }
+        }
+
+        /// <summary>
         /// Get Available printers currently recongnized by the OS.
         /// </summary>
         /// <returns>Printers.</returns>
         public static IEnumerable<UsbPrinterInformation> GetPrinters()
         {
+            CheckAvailability();
             List<UsbPrinterInformation> printerList = new List<UsbPrinterInformation>();
 
             // Get Usb/Class printer
