@@ -1,5 +1,5 @@
 // Example for 008 (MivaDex.VelvoRia): discover LAN printers on loopback, open the stand-in printer by its
-// address, print a few bytes, read the status, read and change the USB serial number in the configuration
+// address, print a few bytes and a document built with the StarXpandCommand builders, read the status, read and change the USB serial number in the configuration
 // document, close. Start stubs/StandInPrinter first (--model mC-Label3: a model with configuration document).
 // Argument: the printer's address (default 127.0.0.1). The LAN adapters come from VELVORIA_LAN_ADAPTERS,
 // set here to loopback when it is unset, so nothing is sent to any other address.
@@ -11,6 +11,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using MivaDex.StarConfigurationFormatHelpers;
 using MivaDex.VelvoRia;
+using MivaDex.VelvoRia.StarXpandCommand;
+using MivaDex.VelvoRia.StarXpandCommand.Printer;
 
 public static class Program
 {
@@ -38,6 +40,11 @@ public static class Program
             byte[] data = Encoding.ASCII.GetBytes("Hello from VelvoRia\n");
             await printer.PrintAsync(data);
             Console.WriteLine("printed: {0}", BitConverter.ToString(data).Replace("-", " "));
+
+            string document = new StarXpandCommandBuilder().AddDocument(new DocumentBuilder().AddPrinter(
+                new PrinterBuilder().StyleAlignment(Alignment.Center).ActionPrintText("VelvoRia document\n").ActionCut(CutType.Partial))).GetCommand();
+            await printer.PrintAsync(document);
+            Console.WriteLine("printed document: {0} characters of StarXpandCommand JSON (centred text, partial cut)", document.Length);
 
             StarPrinterStatus status = await printer.GetStatusAsync();
             Console.WriteLine("status: error {0}, cover open {1}, paper empty {2}", status.HasError, status.CoverOpen, status.PaperEmpty);
