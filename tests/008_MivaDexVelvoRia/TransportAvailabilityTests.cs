@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using MivaDex.VelvoRia;
+using Xunit;
+
+namespace Tests.Part008
+{
+    /// <summary>USB, Bluetooth and Bluetooth LE need Windows APIs: here their discovery and open end in 008's "not available" error.</summary>
+    public class TransportAvailabilityTests
+    {
+        [Theory]
+        [InlineData(InterfaceType.Usb, "USB001")]
+        [InlineData(InterfaceType.Bluetooth, "00:11:62:00:00:01")]
+        [InlineData(InterfaceType.BluetoothLE, "00:11:62:00:00:01")]
+        public async Task DiscoveryAndOpenAreNotAvailable(InterfaceType type, string identifier)
+        {
+            Assert.Throws<VelvoRiaIllegalDeviceStateException>(() => StarDeviceDiscoveryManagerFactory.Create(new[] { type }).StartDiscovery());
+            await Assert.ThrowsAsync<VelvoRiaIllegalDeviceStateException>(() => new StarPrinter(new StarConnectionSettings(type, identifier)).OpenAsync());
+        }
+    }
+}
