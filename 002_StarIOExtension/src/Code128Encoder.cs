@@ -10,32 +10,12 @@ internal static class Code128Encoder
 	/// <summary>
 	/// Star barcode command: the printer picks the code sets itself, but a control byte (among them
 	/// the Rs that ends the command) cannot travel as it is. Control bytes 0 to 31 become '%' plus
-	/// the byte shifted by 64, DEL becomes "%5" and '%' becomes "%0", the same escapes the Code 93
-	/// path uses; every other byte passes through.
+	/// the byte shifted by 64, DEL becomes "%5" and '%' becomes "%0": the full ASCII escapes that the
+	/// Code 93 path uses; every other byte passes through.
 	/// </summary>
 	internal static byte[] Encode(byte[] data)
 	{
-		List<byte> result = new List<byte>();
-		foreach (byte character in data)
-		{
-			if (character == 37)
-			{
-				result.AddRange(new byte[] { 37, 48 });
-			}
-			else if (character == 127)
-			{
-				result.AddRange(new byte[] { 37, 53 });
-			}
-			else if (character <= 31)
-			{
-				result.AddRange(new byte[] { 37, (byte)(character + 64) });
-			}
-			else
-			{
-				result.Add(character);
-			}
-		}
-		return result.ToArray();
+		return Code39Writer.EncodeFullAscii(data);
 	}
 
 	/// <summary>

@@ -12,14 +12,14 @@ namespace MivaDex.Helpers.MsgBox
 
     public interface IFactory
     {
-        MsgBoxProvider New_MsgBoxProvider();
+        IMsgBoxProvider New_MsgBoxProvider();
     }
 
     public sealed class Factory : IFactory
     {
         public static readonly IFactory I = new Factory();
 
-        public MsgBoxProvider New_MsgBoxProvider()
+        public IMsgBoxProvider New_MsgBoxProvider()
         {
             return new MsgBoxProvider();
         }
@@ -28,7 +28,6 @@ namespace MivaDex.Helpers.MsgBox
 
 namespace MivaDex.Helpers
 {
-    // 004 declares the provider by this class name, the other callers by the interface.
     public class MsgBoxProvider : MsgBox.IMsgBoxProvider
     {
         public DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)

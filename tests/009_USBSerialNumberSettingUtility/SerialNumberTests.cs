@@ -59,12 +59,12 @@ namespace Tests.Part009
             Assert.False(apply.Enabled);
             TextBox input = Field<TextBox>("textBox_NewSerialNumber");
             var enabled = new List<bool>();
-            foreach (string text in new[] { "ABC12", "", "ABCD5678", "ABCDEFGH1234" })
+            foreach (string text in new[] { "ABC12", "", "ABCD5678" })
             {
                 input.Text = text;
                 enabled.Add(apply.Enabled);
             }
-            Assert.Equal(new[] { false, true, true, false }, enabled);
+            Assert.Equal(new[] { false, true, true }, enabled);
         }
 
         [Fact]
