@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using MivaDex.VelvoRia.Delegate;
 using MivaDex.VelvoRia.Information;
+using MivaDex.VelvoRia.Internal.AutoSwitchInterface;
 using MivaDex.VelvoRia.Internal.Command;
 using MivaDex.VelvoRia.Internal.Extensions;
 using MivaDex.VelvoRia.Internal.Log;
@@ -565,7 +566,7 @@ namespace MivaDex.VelvoRia
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetStarConfiguration, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.a, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -595,7 +596,7 @@ namespace MivaDex.VelvoRia
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetDefaultStarConfiguration, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.b, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 

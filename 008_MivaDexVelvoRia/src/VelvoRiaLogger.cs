@@ -90,7 +90,7 @@ namespace MivaDex.VelvoRia
             WriteDelegate starInfoLog;
             try
             {
-                starInfoLog = this._loader.GetFunction<WriteDelegate>("Info");
+                starInfoLog = this._loader.GetDelegate<WriteDelegate>("Info");
             }
             catch (Exception)
             {
@@ -119,7 +119,7 @@ namespace MivaDex.VelvoRia
             LogDelegate starOutputMemoryLog;
             try
             {
-                starOutputMemoryLog = this._loader.GetFunction<LogDelegate>("OutputMemoryLog");
+                starOutputMemoryLog = this._loader.GetDelegate<LogDelegate>("OutputMemoryLog");
             }
             catch (Exception)
             {
@@ -139,7 +139,7 @@ namespace MivaDex.VelvoRia
             InitializeDelegate starSetLogSetting;
             try
             {
-                starSetLogSetting = this._loader.GetFunction<InitializeDelegate>("SetLogSetting");
+                starSetLogSetting = this._loader.GetDelegate<InitializeDelegate>("SetLogSetting");
             }
             catch (Exception)
             {

@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using MivaDex.StarCommandManager.Command;
+using MivaDex.StarCommandManager.CommandParser;
 
 namespace MivaDex.StarIO.StarBluetoothManager
 {
@@ -98,7 +100,7 @@ namespace MivaDex.StarIO.StarBluetoothManager
             {
                 using (var link = Connect())
                 {
-                    if (!string.IsNullOrEmpty(LoginPassword)) { link.Send(DeviceLink.Login, LoginPassword); }
+                    if (!string.IsNullOrEmpty(LoginPassword)) { link.Send(CloudPrntCommand.CreateLogin(LoginPassword)); }
                     return link.Query(DeviceLink.SettingsWrite, string.Join("\n", lines))[0] == 1;
                 }
             }
@@ -112,12 +114,16 @@ namespace MivaDex.StarIO.StarBluetoothManager
         {
             using (var link = Connect())
             {
-                link.Send(DeviceLink.Login, password);
-                if (link.Query(DeviceLink.LoginStateQuery, "")[0] == 0)
+                link.Send(CloudPrntCommand.CreateLogin(password));
+                var loginState = new CloudPrntLoginStateParser();
+                link.Query(loginState);
+                if (!loginState.IsLoggedIn)
                 {
                     return LoginState.WrongPassword;
                 }
-                return link.Query(DeviceLink.PasswordChangedQuery, "")[0] == 0 ? LoginState.NeedNewPassword : LoginState.Success;
+                var passwordChanged = new CloudPrntLoginPasswordChangedStateParser();
+                link.Query(passwordChanged);
+                return passwordChanged.IsChanged ? LoginState.Success : LoginState.NeedNewPassword;
             }
         }
 
@@ -126,9 +132,9 @@ namespace MivaDex.StarIO.StarBluetoothManager
         {
             using (var link = Connect())
             {
-                link.Send(DeviceLink.Login, oldPassword);
-                link.Send(DeviceLink.SetPassword, newPassword);
-                link.Send(DeviceLink.Save, "");
+                link.Send(CloudPrntCommand.CreateLogin(oldPassword));
+                link.Send(CloudPrntCommand.CreateSetLoginPassword(newPassword));
+                link.Send(CloudPrntCommand.CreateSaveNetworkParameter());
             }
             var watch = Stopwatch.StartNew();
             while (true)
@@ -136,7 +142,7 @@ namespace MivaDex.StarIO.StarBluetoothManager
                 Thread.Sleep(500);
                 try
                 {
-                    using (var link = new DeviceLink(device, timeoutMs)) { link.Query(DeviceLink.LoginStateQuery, ""); return; }
+                    using (var link = new DeviceLink(device, timeoutMs)) { link.Query(new CloudPrntLoginStateParser()); return; }
                 }
                 catch (PortException) when (watch.ElapsedMilliseconds < timeoutMs)
                 {

@@ -42,9 +42,10 @@ namespace MivaDex.VelvoRiaHelpers.StarPrinterWrapper
     /// <summary>
     /// The port name's prefix picks 008's interface (TCP: → Lan, BT: → Bluetooth, USBPRN:/USBCDC: → Usb)
     /// and the rest is the identifier. Like the MivaDex.StarIO stand-in, every port name goes to the
-    /// stand-in printer over LAN while STANDIN_PRINTER ("host:port") is set (008's LAN port is fixed, so
-    /// only the host is used). 008's LAN look-up is pointed at loopback (VELVORIA_LAN_ADAPTERS) unless
-    /// that is set already. Each call opens a StarPrinter, makes the same-named call and closes it.
+    /// stand-in printer over LAN while STANDIN_PRINTER ("host:port") is set, without auto switch (008's
+    /// LAN port is fixed: a port other than 9100 is refused). 008's LAN look-up is pointed at loopback
+    /// (VELVORIA_LAN_ADAPTERS) unless that is set already. Each call opens a StarPrinter, makes the
+    /// same-named call and closes it.
     /// </summary>
     internal class StarPrinterWrapper : IStarPrinterWrapper
     {
@@ -63,10 +64,15 @@ namespace MivaDex.VelvoRiaHelpers.StarPrinterWrapper
             InterfaceType type = prefix == "TCP" ? InterfaceType.Lan : prefix == "BT" ? InterfaceType.Bluetooth : InterfaceType.Usb;
             if (!string.IsNullOrEmpty(standIn))
             {
+                string[] address = standIn.Split(':');
+                if (address.Length > 1 && address[1] != "9100")
+                {
+                    throw new InvalidOperationException("STANDIN_PRINTER=" + standIn + ": 008 reaches a LAN printer on port 9100 only; run the stand-in printer there.");
+                }
                 type = InterfaceType.Lan;
-                identifier = standIn.Split(':')[0];
+                identifier = address[0];
             }
-            settings = new StarConnectionSettings(type, identifier);
+            settings = new StarConnectionSettings(type, identifier, string.IsNullOrEmpty(standIn));
         }
 
         private async Task<T> WithPrinterAsync<T>(int timeoutMs, Func<StarPrinter, Task<T>> call)

@@ -132,7 +132,7 @@ namespace MivaDex.VelvoRia.NativeLibraries
                     {
                         throw Unbuildable("Action.Print.Barcode bar_dots/bar_ratio_level");
                     }
-                    builder.AppendBarcode(Encoding.ASCII.GetBytes((string)p["content"]), Symbology((string)p["symbology"]),
+                    builder.AppendBarcode(Encoding.ASCII.GetBytes((string)p["content"]), Name<Sx.BarcodeSymbology>(p["symbology"]),
                         Sx.BarcodeWidth.Mode1 + (barDots - 2), Dots(p["height"]), (bool)p["print_hri"]);
                     break;
                 case "Action.Print.QRCode":
@@ -181,11 +181,6 @@ namespace MivaDex.VelvoRia.NativeLibraries
                 case "partial_direct": return Sx.CutPaperAction.PartialCut;
                 default: throw Unbuildable(type);
             }
-        }
-
-        private static Sx.BarcodeSymbology Symbology(string symbology)
-        {
-            return symbology == "ean8" ? Sx.BarcodeSymbology.JAN8 : symbology == "ean13" ? Sx.BarcodeSymbology.JAN13 : Name<Sx.BarcodeSymbology>(symbology);
         }
 
         /// <summary>The packed rows of an image action (leftmost dot in the high bit, 1 = black) as a bitmap.</summary>

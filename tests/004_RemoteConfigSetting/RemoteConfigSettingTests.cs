@@ -89,6 +89,21 @@ namespace Tests.Part004
         }
 
         [Fact]
+        public async Task ConfigurationDocumentModeReadsAndSetsSmcsThrough008()
+        {
+            printer = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label2").Set("reboot-ms", "300")
+                .Set("password-changed", "true").Set("smcs", "true"));
+            printer.Start();
+            Environment.SetEnvironmentVariable("STANDIN_PRINTER", "127.0.0.1:9100"); // 008's fixed LAN port
+            var smcs = await new RemoteConfigSetting.StarConfigType.GetSmcsSettingUseCase().Execute("TCP:127.0.0.1", "public");
+            Assert.True(smcs.IsSmcsEnabled);
+            smcs.IsSmcsEnabled = false;
+            smcs.webConfigurationPassword = "public";
+            await new RemoteConfigSetting.StarConfigType.SetSmcsSettingUseCase().Execute("TCP:127.0.0.1", smcs);
+            Assert.False(printer.State.SmcsEnabled);
+        }
+
+        [Fact]
         public void FirmwareBelowRangeIsRejectedAndVersionIsReadWithoutCulture()
         {
             Communication c = Start("--model", "mC-Print3", "--firmware", "2.0");

@@ -23,7 +23,7 @@ namespace Tests.Part008
             Environment.SetEnvironmentVariable("VELVORIA_LAN_ADAPTERS", "127.0.0.1/255.255.255.255");
             standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label3"));
             standIn.Start();
-            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1"));
+            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1", false));
         }
 
         public void Dispose()

@@ -3,9 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using MivaDex.VelvoRia;
-using MivaDex.VelvoRia.Internal.CommandParser;
-using MivaDex.VelvoRia.Internal.Enum;
-using MivaDex.VelvoRia.Internal.Extensions;
 using MivaDex.VelvoRia.Setting.Firmware;
 using StandInPrinter;
 using Xunit;
@@ -27,7 +24,7 @@ namespace Tests.Part008
             Directory.CreateDirectory(folder);
             standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label3").Set("firmware", "1.0"));
             standIn.Start();
-            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1"));
+            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1", false));
         }
 
         public void Dispose()
@@ -48,8 +45,8 @@ namespace Tests.Part008
             var missing = await Assert.ThrowsAsync<VelvoRiaServerCommunicationException>(() => firmware.CheckVersionsAsync());
             Assert.Equal(8002, missing.ErrorCode);
 
-            // The model's folder, named as the code names the variant the printer's interfaces pick.
-            string model = PrinterModelMap.FindVariant(StarPrinterModel.mCLabel3, new PrinterInterfaces(standIn.State.Interfaces.Split(','))).ToModelName();
+            // The model's folder: the mC-Label3 variant the stand-in's interfaces pick.
+            string model = "MCL32CI";
             Directory.CreateDirectory(Path.Combine(folder, model));
             File.WriteAllText(Path.Combine(folder, model, "version.txt"), "2.0\n");
             byte[] data = Enumerable.Range(0, 140000).Select(i => (byte)(i * 7)).ToArray(); // more than one 131072-byte chunk

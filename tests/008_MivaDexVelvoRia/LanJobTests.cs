@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -28,12 +30,13 @@ namespace Tests.Part008
             Environment.SetEnvironmentVariable("VELVORIA_LAN_ADAPTERS", "127.0.0.1/255.255.255.255");
         }
 
-        private async Task<StarPrinter> Open(string model = "mC-Label3", PrinterDelegate monitor = null)
+        /// <summary>Auto switch off unless asked: on, an open writes 008's ConnectionIdentifiers.json and a later one reads it.</summary>
+        private async Task<StarPrinter> Open(string model = "mC-Label3", PrinterDelegate monitor = null, bool autoSwitch = false)
         {
             standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", model).Set("reboot-ms", "300")
                 .Set("password-changed", "true"));
             standIn.Start();
-            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1")) { PrinterDelegate = monitor };
+            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "127.0.0.1", autoSwitch)) { PrinterDelegate = monitor };
             await printer.OpenAsync();
             return printer;
         }
@@ -47,10 +50,38 @@ namespace Tests.Part008
         [Fact]
         public async Task OpenLooksUpTheAddressThenConnects()
         {
-            StarPrinter p = await Open();
+            // With auto switch the open stores the printer's identifiers in this file: put back what was there.
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MivaDex", "VelvoRia", "ConnectionIdentifiers.json");
+            byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            try
+            {
+                StarPrinter p = await Open(autoSwitch: true);
+                Assert.Equal(StarPrinterModel.mCLabel3, p.Information.Model);
+                Assert.Contains("CMD lan-lookup RQ1.0.0", standIn.Record);
+                Assert.Contains("CMD device-info", standIn.Record);
+            }
+            finally
+            {
+                if (before == null) { File.Delete(file); } else { File.WriteAllBytes(file, before); }
+            }
+        }
+
+        [Fact]
+        public void DiscoveryOnLoopbackFindsTheStandInThenFinishes()
+        {
+            standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label3"));
+            standIn.Start();
+            var found = new List<StarPrinter>();
+            var finished = new ManualResetEventSlim();
+            IStarDeviceDiscoveryManager discovery = StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan });
+            discovery.DiscoveryTime = 2000;
+            discovery.PrinterFound += (sender, e) => { lock (found) { found.Add(e.Printer); } };
+            discovery.DiscoveryFinished += (sender, e) => finished.Set();
+            discovery.StartDiscovery();
+            Assert.True(finished.Wait(10000));
+            StarPrinter p = Assert.Single(found);
             Assert.Equal(StarPrinterModel.mCLabel3, p.Information.Model);
-            Assert.Contains("CMD lan-lookup RQ1.0.0", standIn.Record);
-            Assert.Contains("CMD device-info", standIn.Record);
+            Assert.Equal("001162000001", p.ConnectionSettings.Identifier);
         }
 
         [Fact]
@@ -137,27 +168,8 @@ namespace Tests.Part008
         [Fact]
         public async Task OpeningAPrinterThatDoesNotAnswerFailsNotFound()
         {
-            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "00:11:62:99:99:99")) { OpenTimeout = 1000 };
+            printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "00:11:62:99:99:99", false)) { OpenTimeout = 1000 };
             await Assert.ThrowsAsync<VelvoRiaNotFoundException>(() => printer.OpenAsync());
-        }
-
-        [Fact]
-        public async Task RemoteConfigSettingReadsAndSetsSmcsThroughTheDocument()
-        {
-            standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label2").Set("reboot-ms", "300")
-                .Set("password-changed", "true").Set("smcs", "true"));
-            standIn.Start();
-            var get = new RemoteConfigSetting.StarConfigType.GetSmcsSettingUseCase();
-            var smcs = await get.Execute("TCP:127.0.0.1", "public");
-            Assert.True(smcs.IsSmcsEnabled);
-            Assert.Equal("mC-Label2", smcs.DeviceName);
-            Assert.Null((await get.Execute("TCP:127.0.0.1", "nope")).IsSmcsEnabled);
-
-            smcs.IsSmcsEnabled = false;
-            smcs.webConfigurationPassword = "public";
-            await new RemoteConfigSetting.StarConfigType.SetSmcsSettingUseCase().Execute("TCP:127.0.0.1", smcs);
-            Assert.False(standIn.State.SmcsEnabled);
-            Assert.Contains("CMD reboot", standIn.Record);
         }
     }
 }

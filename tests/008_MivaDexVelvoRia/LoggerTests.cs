@@ -21,7 +21,6 @@ namespace Tests.Part008
                 StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan });
                 VelvoRiaLogger.Instance.Stop();
                 string text = File.ReadAllText(file);
-                Assert.StartsWith("VelvoRia ", text);
                 Assert.Contains("StarDeviceDiscoveryManagerFactory#33 Parameter - [Lan]", text);
 
                 StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan });

@@ -15,7 +15,7 @@ namespace Tests.Part008
 		private static readonly byte[] StatusFrame = { 0x23, 0x00, 0x28, 0x00, 0x00, 0x08, 0x00, 0x00, 0x00 };
 
 		[Fact]
-		public void StatusFrameAfterStrayByteGivesPrinterState()
+		public void StatusFrameAfterStrayByteGivesPrinterStateOnceWhole()
 		{
 			byte[] reply = new byte[] { 0xFF }.Concat(StatusFrame).ToArray();
 			var parser = new EmulationDisabledParser(StarPrinterEmulation.StarPRNT);
@@ -25,14 +25,7 @@ namespace Tests.Part008
 			Assert.True(parser.Status.HasError);
 			Assert.True(parser.Status.PaperEmpty);
 			Assert.False(parser.Status.DrawerOpenCloseSignal);
-		}
-
-		[Fact]
-		public void StatusFrameNotYetWholeAsksForMore()
-		{
-			var parser = new EmulationDisabledParser(StarPrinterEmulation.StarPRNT);
-
-			Assert.Equal(ParseResult.Incomplete, parser.Parse(StatusFrame.Take(5), 5).ReturnCode);
+			Assert.Equal(ParseResult.Incomplete, new EmulationDisabledParser(StarPrinterEmulation.StarPRNT).Parse(StatusFrame.Take(5), 5).ReturnCode);
 		}
 
 		private static void BigEndian(byte[] target, int offset, int value)
@@ -69,7 +62,7 @@ namespace Tests.Part008
 		}
 
 		[Fact]
-		public void NicReplyGivesAddressesAndVersions()
+		public void WholeNicReplyGivesAddressesAndVersions()
 		{
 			byte[] reply = NicReply();
 			var parser = new NicInfoParser();
@@ -82,14 +75,8 @@ namespace Tests.Part008
 			Assert.Equal("0011620A0B0C", parser.NicInformation.MacAddress);
 			Assert.Equal("127.0.0.1", parser.NicInformation.IPAddress);
 			Assert.Equal("255.0.0.0", parser.NicInformation.SubnetMask);
-		}
 
-		[Fact]
-		public void NicReplyShorterThanItsDeclaredLengthAsksForMore()
-		{
-			byte[] reply = NicReply();
-			BigEndian(reply, 24, 400);
-
+			BigEndian(reply, 24, 400); // shorter than its declared length
 			Assert.Equal(ParseResult.Incomplete, new NicInfoParser().Parse(reply, reply.Length).ReturnCode);
 		}
 
@@ -99,7 +86,7 @@ namespace Tests.Part008
 		}
 
 		[Fact]
-		public void FirmwareNameGivesModelAndVersion()
+		public void WholeFirmwareNameGivesModelAndVersion()
 		{
 			byte[] reply = Ascii("\x1b\x1e" + "SM-T300Ver1.2\n\0");
 			var parser = new FirmwareVersionParser();
@@ -107,16 +94,15 @@ namespace Tests.Part008
 			Assert.Equal(ParseResult.Success, parser.Parse(reply, reply.Length).ReturnCode);
 			Assert.Equal(StarPrinterModel.SMT300, parser.Information.Model);
 			Assert.Equal("1.2", parser.ModelName);
+			Assert.Equal(ParseResult.Incomplete, new FirmwareVersionParser().Parse(Ascii("SM-T300Ver1"), 11).ReturnCode);
 		}
 
 		[Fact]
-		public void FirmwareNameOfUnknownModelFailsAndUnfinishedNameWaits()
+		public void FirmwareNameOfUnknownModelFails()
 		{
 			byte[] unknown = Ascii("SM-X999Ver1.0\n\0");
-			byte[] unfinished = Ascii("SM-T300Ver1");
 
 			Assert.Equal(ParseResult.Failure, new FirmwareVersionParser().Parse(unknown, unknown.Length).ReturnCode);
-			Assert.Equal(ParseResult.Incomplete, new FirmwareVersionParser().Parse(unfinished, unfinished.Length).ReturnCode);
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using MivaDex.VelvoRia;
 using Xunit;
@@ -5,8 +6,14 @@ using Xunit;
 namespace Tests.Part008
 {
     /// <summary>USB, Bluetooth and Bluetooth LE need Windows APIs: here their discovery and open end in 008's "not available" error.</summary>
+    [Collection("StandInPrinter")]
     public class TransportAvailabilityTests
     {
+        public TransportAvailabilityTests()
+        {
+            Environment.SetEnvironmentVariable("VELVORIA_LAN_ADAPTERS", "127.0.0.1/255.255.255.255");
+        }
+
         [Theory]
         [InlineData(InterfaceType.Usb, "USB001")]
         [InlineData(InterfaceType.Bluetooth, "00:11:62:00:00:01")]
@@ -14,7 +21,7 @@ namespace Tests.Part008
         public async Task DiscoveryAndOpenAreNotAvailable(InterfaceType type, string identifier)
         {
             Assert.Throws<VelvoRiaIllegalDeviceStateException>(() => StarDeviceDiscoveryManagerFactory.Create(new[] { type }).StartDiscovery());
-            await Assert.ThrowsAsync<VelvoRiaIllegalDeviceStateException>(() => new StarPrinter(new StarConnectionSettings(type, identifier)).OpenAsync());
+            await Assert.ThrowsAsync<VelvoRiaIllegalDeviceStateException>(() => new StarPrinter(new StarConnectionSettings(type, identifier, false)).OpenAsync());
         }
     }
 }

@@ -28,7 +28,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>The function as a delegate: from the managed replacement where there is one, else from the loaded DLL.</summary>
-        public new T GetFunction<T>(string FunctionName) where T : class
+        public T GetDelegate<T>(string FunctionName) where T : class
         {
             var replacement = Replacements.FirstOrDefault(r => LibraryName.EndsWith(r.Key, StringComparison.Ordinal)).Value;
             if (replacement == null)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using MivaDex.VelvoRia.Internal.Util;
+using MivaDex.VelvoRia.Internal.Validator;
 using MivaDex.VelvoRia.StarXpandCommand.Printer;
 
 namespace MivaDex.VelvoRia.StarXpandCommand

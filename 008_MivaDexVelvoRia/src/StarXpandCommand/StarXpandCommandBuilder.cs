@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using MivaDex.VelvoRia.Internal.Extensions;
 using MivaDex.VelvoRia.Internal.Json;
 using MivaDex.VelvoRia.Internal.Util;
+using MivaDex.VelvoRia.Internal.Validator;
 
 namespace MivaDex.VelvoRia.StarXpandCommand
 {

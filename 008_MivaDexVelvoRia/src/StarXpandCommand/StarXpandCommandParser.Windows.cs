@@ -81,7 +81,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseDelegate parser0;
             try
             {
-                parser0 = arg.GetFunction<ParseDelegate>("aKSQuX");
+                parser0 = arg.GetDelegate<ParseDelegate>("aKSQuX");
             }
             catch (Exception)
             {
@@ -119,7 +119,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseWithHeaderDelegate parser1;
             try
             {
-                parser1 = arg.GetFunction<ParseWithHeaderDelegate>("");
+                parser1 = arg.GetDelegate<ParseWithHeaderDelegate>("");
             }
             catch (Exception)
             {

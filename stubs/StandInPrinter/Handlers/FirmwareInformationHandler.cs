@@ -4,7 +4,10 @@ using System.Text;
 
 namespace StandInPrinter
 {
-    /// <summary>ESC # * LF NUL → "&lt;model&gt; Ver&lt;firmware&gt;" LF NUL. Settings: model, firmware.</summary>
+    /// <summary>
+    /// ESC # * LF NUL → "&lt;model&gt; Ver&lt;firmware&gt;" LF NUL; on a connection that asked for status
+    /// frames (008's open) ESC # * , and that, wrapped by StatusFrame.Wrap. Settings: model, firmware.
+    /// </summary>
     public class FirmwareInformationHandler : Handler
     {
         private static readonly byte[] Command = { 0x1b, 0x23, 0x2a, 0x0a, 0x00 };
@@ -13,7 +16,13 @@ namespace StandInPrinter
         {
             int m = Match(buf, offset, count, Command);
             if (m != 1) { return m; }
-            reply.AddRange(Encoding.ASCII.GetBytes(printer.State.ModelName + " Ver" + printer.State.FirmwareVersion + "\n\0"));
+            var answer = new List<byte>(Encoding.ASCII.GetBytes(printer.State.ModelName + " Ver" + printer.State.FirmwareVersion + "\n\0"));
+            if (VelvoRiaStatusHandler.StatusFrames)
+            {
+                answer.InsertRange(0, new byte[] { 0x1b, 0x23, 0x2a, 0x2c });
+                answer = new List<byte>(StatusFrame.Wrap(printer.State, answer));
+            }
+            reply.AddRange(answer);
             printer.Log("CMD firmware-information");
             return Command.Length;
         }

@@ -18,9 +18,6 @@ namespace StandInPrinter
     }
 
     /// <summary>
-    /// On a connection that has sent ESC RS a n (008's open: replies come as status frames), the
-    /// firmware query ESC # * LF NUL is answered ESC # * , "&lt;model&gt; Ver&lt;firmware&gt;" LF NUL
-    /// (other clients get FirmwareInformationHandler's plain answer).
     /// ESC GS ) I 03 00 '3' 00 00 (interface query) → the same 9 bytes, the interface tags (comma
     /// separated), 0A 00. ESC GS ] F '2' (before a transfer) is taken without answer. ESC GS ] F '1'
     /// nL nH name n1..n4 data (lengths little endian) is a file: the client sends it in chunks of
@@ -34,11 +31,6 @@ namespace StandInPrinter
         private static readonly byte[] InterfaceQuery = { 0x1b, 0x1d, 0x29, 0x49, 0x03, 0x00, 0x33, 0x00, 0x00 };
         private static readonly byte[] TransferStart = { 0x1b, 0x1d, 0x5d, 0x46, 0x32 };
         private static readonly byte[] File = { 0x1b, 0x1d, 0x5d, 0x46, 0x31 };
-        private static readonly byte[] StatusSetting = { 0x1b, 0x1e, 0x61 };
-        private static readonly byte[] FirmwareQuery = { 0x1b, 0x23, 0x2a, 0x0a, 0x00 };
-
-        /// <summary>Per connection (each is served on its own thread): it asked for status frames.</summary>
-        [ThreadStatic] private static bool statusFrames;
 
         private string fileName;
         private List<byte> fileData;
@@ -55,16 +47,6 @@ namespace StandInPrinter
             if (fileData != null)
             {
                 return Receive(printer, buf, offset, count, reply);
-            }
-
-            statusFrames |= Match(buf, offset, count, StatusSetting) == 1;
-            if (statusFrames && Match(buf, offset, count, FirmwareQuery) == 1)
-            {
-                var r = new List<byte> { 0x1b, 0x23, 0x2a, 0x2c };
-                r.AddRange(Encoding.ASCII.GetBytes(printer.State.ModelName + " Ver" + printer.State.FirmwareVersion + "\n\0"));
-                reply.AddRange(StatusFrame.Wrap(printer.State, r));
-                printer.Log("CMD firmware-information");
-                return FirmwareQuery.Length;
             }
 
             int m = Match(buf, offset, count, InterfaceQuery);

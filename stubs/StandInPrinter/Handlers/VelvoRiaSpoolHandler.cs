@@ -28,10 +28,11 @@ namespace StandInPrinter
     /// <summary>
     /// Frames ESC GS ) SP n1..n4 fn data (n = 1 + data length, 32-bit little endian); replies use the
     /// same frame, wrapped by StatusFrame.Wrap.
-    /// fn '0' retry timeout(2) info-length(2) info data: the job is printed at once (its data recorded as
-    /// DATA), reply '0' id(2) 00 00. fn '1' id(2): that job's record, or '1' id(2) 01 when there is none.
-    /// fn '2' count(2): the latest count jobs, '2' count(2) 00 records. A record: [id(2)] state
-    /// elapsed-seconds(4) interface(4 = LAN) retry timeout(2) info-length(2) info.
+    /// fn '0' retry timeout(2) info-length(2) info data: the job is printed at once (state 6; offline it
+    /// stays accepted, 1) and its data recorded as DATA, reply '0' id(2) 00 00. fn '1' id(2): that job's
+    /// record, or '1' id(2) 01 when there is none. fn '2' count(2): the latest count jobs, '2' count(2)
+    /// 00 records. A record: [id(2)] state elapsed-seconds(4) interface(4 = LAN) retry timeout(2)
+    /// info-length(2) info.
     /// </summary>
     public class VelvoRiaSpoolHandler : Handler
     {
@@ -76,7 +77,7 @@ namespace StandInPrinter
                 var job = new SpoolJob
                 {
                     Id = s.SpoolJobs.Count == 0 ? 1 : s.SpoolJobs.Last().Id % 65535 + 1,
-                    State = 6,
+                    State = (byte)(s.Offline ? 1 : 6),
                     Retry = body[1] == 1,
                     Timeout = body[2] | (body[3] << 8),
                     Info = body.Skip(6).Take(infoLength).ToArray(),

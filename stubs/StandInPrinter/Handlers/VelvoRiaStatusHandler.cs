@@ -46,9 +46,10 @@ namespace StandInPrinter
     }
 
     /// <summary>
-    /// Data port: ETB (0x17) counts up, ESC RS E 0 resets the count, ESC GS ETX 3/4 0 0 enable/disable
-    /// printing and ESC * r B ends raster mode (recorded only). Status port: TCP 9101 on the printer's
-    /// address (run only while the data port is 9100, the one 008 connects to); whatever a client sends
+    /// Data port: ESC RS a n (008's open) makes the connection's replies status frames (StatusFrames),
+    /// ETB (0x17) counts up, ESC RS E 0 resets the count, ESC GS ETX 3/4 0 0 enable/disable printing and
+    /// ESC * r B ends raster mode (recorded only). Status port: TCP 9101 on the printer's address (run
+    /// only while the data port is 9100, the one 008 connects to); whatever a client sends
     /// there is answered by one status frame.
     /// </summary>
     public class VelvoRiaStatusHandler : Handler
@@ -57,12 +58,16 @@ namespace StandInPrinter
         public const int StatusPort = 9101;
 
         private static readonly byte[] EtbReset = { 0x1b, 0x1e, 0x45, 0x00 };
+        private static readonly byte[] StatusSetting = { 0x1b, 0x1e, 0x61 };
+        /// <summary>Per connection (each is served on its own thread): it sent ESC RS a n.</summary>
+        [ThreadStatic] public static bool StatusFrames;
         private static readonly byte[][] Recorded = { new byte[] { 0x1b, 0x1d, 0x03, 0x03, 0x00, 0x00 }, new byte[] { 0x1b, 0x1d, 0x03, 0x04, 0x00, 0x00 }, new byte[] { 0x1b, 0x2a, 0x72, 0x42 } };
         private static readonly string[] RecordedNames = { "print-enable", "print-disable", "raster-end" };
         private TcpListener listener;
 
         public override int Handle(Printer printer, byte[] buf, int offset, int count, List<byte> reply)
         {
+            StatusFrames |= Match(buf, offset, count, StatusSetting) == 1;
             if (buf[offset] == 0x17)
             {
                 printer.State.EtbCounter = (printer.State.EtbCounter + 1) % 32;

@@ -6,12 +6,6 @@ using MivaDex.VelvoRia.Internal.Util;
 
 namespace MivaDex.VelvoRia.Internal.Log
 {
-    /// <summary>Level of a log line; every line is written at Info.</summary>
-    internal enum LogLevel
-    {
-        Info,
-    }
-
     internal class ObjectLogger
     {
         private object target;
@@ -49,21 +43,21 @@ namespace MivaDex.VelvoRia.Internal.Log
 
         public void Log(Func<string> message)
         {
-            Write(LogLevel.Info, message);
+            Write(ea.a, message);
         }
 
-        private void Write(LogLevel level, Func<string> message)
+        private void Write(ea level, Func<string> message)
         {
             if (!IsEnabled(level)) { return; }
             Output(level, message());
         }
 
-        private void Output(LogLevel level, string message)
+        private void Output(ea level, string message)
         {
             VelvoRiaLogger.Instance.WriteNativeLog($"Thread: {Environment.CurrentManagedThreadId}, [{Target.GetHashCode()}], {TypeName}#{LineNumber} {message}");
         }
 
-        private static bool IsEnabled(LogLevel level)
+        private static bool IsEnabled(ea level)
         {
             return VelvoRiaLogger.Instance.IsRunning;
         }

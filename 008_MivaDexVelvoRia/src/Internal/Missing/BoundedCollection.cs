@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using MivaDex.VelvoRia.Internal.Extensions;
 
 namespace MivaDex.VelvoRia.Internal.Util
 {
@@ -34,7 +35,9 @@ namespace MivaDex.VelvoRia.Internal.Util
             }
         }
 
-        public void AddRange(IEnumerable<T> values)
+        public void Push(T item) => Add(item);
+
+        public void Push(IEnumerable<T> values)
         {
             lock (items)
             {
@@ -44,46 +47,42 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>Removes and returns the first item, or the default value when empty.</summary>
-        public T TakeFirst()
+        public T Pop()
         {
             lock (items)
             {
-                if (items.Count == 0)
-                {
-                    return default(T);
-                }
-
-                T item = items[0];
-                items.RemoveAt(0);
-                return item;
+                return items.Count == 0 ? default(T) : items.PopFirst();
             }
         }
 
         /// <summary>Removes and returns up to count items from the front.</summary>
-        public T[] Take(int count)
+        public T[] Pop(int count)
         {
-            return TakeRange(0, count);
+            lock (items)
+            {
+                return items.PopMany(Math.Min(count, items.Count));
+            }
         }
 
         /// <summary>
         /// Waits until count items are there or timeout ms have passed, then removes and returns
         /// up to count items from the front.
         /// </summary>
-        public T[] Take(int count, int timeout)
+        public T[] Pop(int count, int timeout)
         {
             WaitFor(() => count <= Count, timeout);
-            return Take(count);
+            return Pop(count);
         }
 
         /// <summary>Waits up to timeout ms for an item, then removes and returns every item.</summary>
-        public T[] TakeAll(int timeout)
+        public T[] PopAll(int timeout)
         {
             WaitFor(() => 0 < Count, timeout);
-            return Take(int.MaxValue);
+            return Pop(int.MaxValue);
         }
 
         /// <summary>Removes and returns up to length items starting at offset.</summary>
-        public T[] TakeRange(int offset, int length)
+        public T[] e(int offset, int length)
         {
             lock (items)
             {
@@ -100,7 +99,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>Returns up to count items from the front without removing them.</summary>
-        public T[] Peek(int count)
+        public T[] h(int count)
         {
             lock (items)
             {
@@ -108,7 +107,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             }
         }
 
-        public void RemoveRange(int offset, int length)
+        public void j(int offset, int length)
         {
             lock (items)
             {
@@ -119,11 +118,6 @@ namespace MivaDex.VelvoRia.Internal.Util
 
                 items.RemoveRange(offset, Math.Min(length, items.Count - offset));
             }
-        }
-
-        public bool Contains(T item)
-        {
-            lock (items) { return items.Contains(item); }
         }
 
         public T[] ToArray()

@@ -20,7 +20,6 @@ namespace MivaDex.VelvoRia.Internal.Enum
         UsbSerialNumber,
         PrinterSerialNumber,
         BleAddress,
-        SerialNumber,
     }
 
     /// <summary>How a USB printer is attached: the driver class it was found under.</summary>
@@ -34,6 +33,9 @@ namespace MivaDex.VelvoRia.Internal.Enum
         Class,
         UsbHid,
         UsbCommunication,
+
+        /// <summary>Named as UsbPort compares it; nothing sets it here.</summary>
+        c,
     }
 }
 
@@ -44,5 +46,14 @@ namespace MivaDex.VelvoRia.Internal.RawPort
     {
         Thermal,
         Inkjet,
+    }
+}
+
+namespace MivaDex.VelvoRia.Internal.Log
+{
+    /// <summary>Level of a log line (ObjectLogger), named as the code uses it.</summary>
+    internal enum ea
+    {
+        a,
     }
 }

@@ -18,15 +18,17 @@ namespace MivaDex.VelvoRia.Internal.RawPort
     /// <summary>Fields of TcpPort (the other half is TcpPort.cs).</summary>
     internal partial class TcpPort : NetworkRawPort
     {
-        private int port;
+        private readonly InterfaceType v = InterfaceType.Lan;
 
-        private BoundedCollection<byte> receiveBuffer;
+        private int x;
 
-        private List<string> macAddresses;
+        private BoundedCollection<byte> z;
 
-        private TcpClient client;
+        private List<string> ab;
 
-        private CancellationTokenSource receiveCancellation;
+        private TcpClient ac;
+
+        private CancellationTokenSource aa;
 
         /// <summary>Found by UDP look-up on the first open, or handed on from an open port.</summary>
         public StarNicInformation NicInformation { get; set; }
@@ -41,25 +43,25 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// <summary>Local port to bind: 0 lets the system choose one.</summary>
         public const int AnyLocalPort = 0;
 
-        private readonly string localAddress;
+        private readonly string af;
 
-        private readonly int localPort;
+        private readonly int adr;
 
-        private readonly string remoteAddress;
+        private readonly string ah;
 
-        private readonly int remotePort;
+        private readonly int ai;
 
-        private UdpClient client;
+        private UdpClient ac;
 
-        private readonly BoundedCollection<byte[]> receiveBuffer = new BoundedCollection<byte[]>(1024);
+        private readonly BoundedCollection<byte[]> z = new BoundedCollection<byte[]>(1024);
 
         public UdpPort(string localAddress, int localPort, string remoteAddress, int remotePort)
             : base(localAddress)
         {
-            this.localAddress = localAddress;
-            this.localPort = localPort;
-            this.remoteAddress = remoteAddress;
-            this.remotePort = remotePort;
+            af = localAddress;
+            adr = localPort;
+            ah = remoteAddress;
+            ai = remotePort;
         }
 
         public override InterfaceType Interface => InterfaceType.Lan;
@@ -70,7 +72,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
     /// <summary>Fields of UsbPort (the other half is UsbPort.cs).</summary>
     internal partial class UsbPort
     {
-        private InterfaceType interfaceType;
+        private InterfaceType aea;
 
         /// <summary>The USB printer found for the identifier, looked up on first use.</summary>
         public UsbPrinterInformation Printer { get; set; }

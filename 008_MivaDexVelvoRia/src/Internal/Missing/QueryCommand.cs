@@ -6,9 +6,9 @@ namespace MivaDex.VelvoRia.Internal.Command
     internal enum QueryCommand : byte
     {
         /// <summary>Read the printer's StarConfiguration (the value is the password).</summary>
-        GetStarConfiguration = 0x24,
+        a = 0x24,
 
         /// <summary>Read the printer's default StarConfiguration.</summary>
-        GetDefaultStarConfiguration = 0x25,
+        b = 0x25,
     }
 }

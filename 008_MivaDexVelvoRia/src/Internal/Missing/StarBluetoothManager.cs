@@ -22,7 +22,7 @@ namespace MivaDex.VelvoRia.Internal.StarBleDeviceDiscoveryManager
         {
             if (!BluetoothDeviceLocator.IsSupported)
             {
-                var error = new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BluetoothUnavailable));
+                var error = new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.BluetoothUnavailable)) { ErrorCode = 2000 };
                 LogHelper.Create(this, 30).Log(() => LogHelper.Error(error));
                 throw error;
             }
@@ -30,7 +30,6 @@ namespace MivaDex.VelvoRia.Internal.StarBleDeviceDiscoveryManager
 
         public async Task StartBluetoothDiscovery(IStarBluetoothManagerDelegate receiver, CancellationToken cancellationToken)
         {
-            CheckAvailability();
             while (!cancellationToken.IsCancellationRequested)
             {
                 foreach (var device in BluetoothDeviceLocator.GetDevices(InterfaceType.BluetoothLE))

@@ -273,7 +273,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
 
             List<byte> receiveBytes = new List<byte>();
             // This loop has no delay between reads, unlike SetConfiguration and ExecuteCommand. It
-            // keeps calling aq until the parser finishes or the deadline passes.
+            // keeps calling ReadAsync until the parser finishes or the deadline passes.
             while (true)
             {
                 var readData = await Port.ReadAsync(1024).ConfigureAwait(false);

@@ -161,7 +161,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
 		}
 
 		/// <summary>
-		/// Sends nothing: an empty write fails when the port is closed or the connection is lost.
+		/// Sends nothing: an empty write fails when the port is closed.
 		/// </summary>
 		public Task CheckConnectionAsync()
 		{

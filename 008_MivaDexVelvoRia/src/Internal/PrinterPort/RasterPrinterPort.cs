@@ -149,19 +149,19 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
             // frames.
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.Take(length).ToArray();
+            return dataBuffer.Pop(length).ToArray();
         }
         public override async Task<byte[]> ReadAsync(int offset, int length)
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.TakeRange(offset, length).ToArray();
+            return dataBuffer.e(offset, length).ToArray();
         }
         public override async Task<byte[]> ReadAvailableAsync(int length)
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.Peek(length).ToArray();
+            return dataBuffer.h(length).ToArray();
         }
 
         #endregion Override
@@ -206,7 +206,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 if (readBytes.Length == 0)
                     break;
 
-                receivedBuffer.AddRange(readBytes);
+                receivedBuffer.Push(readBytes);
             }
 
             EmulationDisabledParser parser = new EmulationDisabledParser(Emulation);
@@ -223,9 +223,9 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                 if (parseResult.ReturnCode == ParseResult.Success)
                 {
                     lastStatus = parser.Status;
-                    dataBuffer.AddRange(parser.Payload);
+                    dataBuffer.Push(parser.Payload);
 
-                    receivedBuffer.RemoveRange(0, byteList.Count);
+                    receivedBuffer.j(0, byteList.Count);
 
                     byteList.Clear();
                 }

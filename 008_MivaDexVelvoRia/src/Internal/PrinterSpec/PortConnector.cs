@@ -23,7 +23,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             else
             {
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 21));
-                LogHelper.Create(this, 22).Log(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 22).a(() => LogHelper.Error(exception));
                 throw exception;
             }
         }

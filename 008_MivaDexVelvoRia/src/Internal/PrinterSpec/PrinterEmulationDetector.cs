@@ -27,7 +27,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             else
             {
                 var exception = new VelvoRiaUnknownException(UnexpectedState.Describe(this, 25));
-                LogHelper.Create(this, 26).Log(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 26).a(() => LogHelper.Error(exception));
                 throw exception;
             }
         }
@@ -56,7 +56,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             if (starResult == null)
             {
                 var exception = new VelvoRiaNotFoundException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceNotFound));
-                LogHelper.Create(this, 74).Log(() => LogHelper.Error(exception));
+                LogHelper.Create(this, 74).a(() => LogHelper.Error(exception));
                 throw exception;
             }
 
@@ -198,7 +198,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                 }
                 catch (VelvoRiaException exception)
                 {
-                    LogHelper.Create(typeof(PrinterEmulationDetector), 65).Log(() => LogHelper.Error(exception));
+                    LogHelper.Create(typeof(PrinterEmulationDetector), 65).a(() => LogHelper.Error(exception));
                     return null;
                 }
                 return Tuple.Create(detected, StarPrinterEmulation.EscPos);

@@ -24,7 +24,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return port;
+                return x;
             }
         }
 
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         public override bool IsOpen => Client != null;
 
-        public override InterfaceType Interface => InterfaceType.Lan;
+        public override InterfaceType Interface => v;
 
         public override IEnumerable<string> PortNames
         {
@@ -45,9 +45,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     identifiers.Add(NicInformation.MacAddress);
                 }
 
-                if (macAddresses != null)
+                if (ab != null)
                 {
-                    identifiers.AddRange(macAddresses);
+                    identifiers.AddRange(ab);
                 }
 
                 return identifiers;
@@ -56,29 +56,29 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private TcpClient Client
         {
-            get => client;
-            set => client = value;
+            get => ac;
+            set => ac = value;
         }
 
         private BoundedCollection<byte> ReceiveBuffer
         {
-            get => receiveBuffer;
-            set => receiveBuffer = value;
+            get => z;
+            set => z = value;
         }
 
         private CancellationTokenSource ReceiveCancellation
         {
-            get => receiveCancellation;
-            set => receiveCancellation = value;
+            get => aa;
+            set => aa = value;
         }
 
         public TcpPort(string identifier, int port, List<string> macAddresses = null)
             : base(identifier)
         {
-            receiveBuffer = new BoundedCollection<byte>(8 * 1024 * 1024);
+            z = new BoundedCollection<byte>(8 * 1024 * 1024);
 
-            this.port = port;
-            this.macAddresses = macAddresses;
+            x = port;
+            ab = macAddresses;
         }
 
         protected override void PrepareOpen()
@@ -96,9 +96,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 // Get NicInformation.
                 var identifiers = new List<string> { Identifier };
-                if (macAddresses != null)
+                if (ab != null)
                 {
-                    identifiers.AddRange(macAddresses);
+                    identifiers.AddRange(ab);
                 }
 
                 if (NicInformation == null)
@@ -166,17 +166,17 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private byte[] GetBufferedBytes(int bufferSize)
         {
-            return ReceiveBuffer.Take(bufferSize).ToArray();
+            return ReceiveBuffer.Pop(bufferSize).ToArray();
         }
 
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
-            return ReceiveBuffer.TakeRange(offset, bufferSize).ToArray();
+            return ReceiveBuffer.e(offset, bufferSize).ToArray();
         }
 
         private byte[] GetBufferedFrame(int position)
         {
-            return ReceiveBuffer.Peek(position).ToArray();
+            return ReceiveBuffer.h(position).ToArray();
         }
 
         protected override Task WriteBytes(IEnumerable<byte> data, int timeout)
@@ -334,7 +334,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             LogHelper.Create(this, 314).Log(() => LogHelper.Received(data));
 
-            ReceiveBuffer.AddRange(data);
+            ReceiveBuffer.Push(data);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.localAddress;
+                return this.af;
             }
         }
 
@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return localPort;
+                return adr;
             }
         }
 
@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.remoteAddress;
+                return this.ah;
             }
         }
 
@@ -42,7 +42,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.remotePort;
+                return this.ai;
             }
         }
 
@@ -50,8 +50,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private UdpClient Client
         {
-            get => client;
-            set => client = value;
+            get => ac;
+            set => ac = value;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// </summary>
         private BoundedCollection<byte[]> ReceiveBuffer
         {
-            get => this.receiveBuffer;
+            get => this.z;
         }
 
         protected override void PrepareOpen()
@@ -101,12 +101,12 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         }
 
         /// <summary>
-        /// Returns the data from c() cut to bufferSize, or an empty array when nothing is buffered.
+        /// Returns the data from Pop() cut to bufferSize, or an empty array when nothing is buffered.
         /// Bytes past bufferSize are dropped, not kept for a later read.
         /// </summary>
         private byte[] GetBufferedBytes(int bufferSize)
         {
-            var buffer = ReceiveBuffer.TakeFirst();
+            var buffer = ReceiveBuffer.Pop();
             if (buffer == null)
             {
                 return Array.Empty<byte>();
@@ -122,8 +122,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
-            // Unlike GetBufferedBytes, this has no null check on the result of c().
-            return ReceiveBuffer.TakeFirst().Skip(offset).Take(bufferSize).ToArray();
+            // Unlike GetBufferedBytes, this has no null check on the result of Pop().
+            return ReceiveBuffer.Pop().Skip(offset).Take(bufferSize).ToArray();
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             try
             {
                 byte[] response = client.EndReceive(ar, ref remoteEndPoint);
-                ReceiveBuffer.Add(response);
+                ReceiveBuffer.Push(response);
 
                 LogHelper.Create(this, 219).Log(() => LogHelper.Received(response));
                 client.BeginReceive(OnReceive, client);

@@ -12,7 +12,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 {
     internal partial class UsbPort : SerialRawPort
     {
-        public override InterfaceType Interface => interfaceType;
+        public override InterfaceType Interface => aea;
 
         public override IEnumerable<string> PortNames
         {
@@ -20,7 +20,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 var identifiers = new List<string> { Identifier };
 
-                if ((Printer != null) && (Printer.DeviceClass == PrinterConnectionType.Win7))
+                if ((Printer != null) && (Printer.DeviceClass == PrinterConnectionType.c))
                 {
                     identifiers.Add(ConnectionConstants.ComInterface + Printer.PortNumber);
                 }
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         public UsbPort(string identifier)
             : base(identifier)
         {
-            interfaceType = InterfaceType.Usb;
+            aea = InterfaceType.Usb;
         }
 
         /// <summary>

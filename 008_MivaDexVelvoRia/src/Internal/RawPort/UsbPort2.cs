@@ -263,21 +263,21 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
             // The amount returned and any blocking depend on BoundedCollection; only one device
             // read happens before Pop.
-            return this._cache.Take(length).ToArray();
+            return this._cache.Pop(length).ToArray();
         }
 
         private byte[] InternalRead(IntPtr handle, int length, int timeout)
         {
             this.Flush(handle);
 
-            return this._cache.Take(length, timeout).ToArray();
+            return this._cache.Pop(length, timeout).ToArray();
         }
 
         private byte[] InternalReadAll(IntPtr handle, int timeout)
         {
             this.Flush(handle);
 
-            return this._cache.TakeAll(timeout).ToArray();
+            return this._cache.PopAll(timeout).ToArray();
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                 bytes = bytes.Take((int)numberOfBytesReceived).ToArray();
 
                 // Only non-empty reads are pushed and logged.
-                this._cache.AddRange(bytes);
+                this._cache.Push(bytes);
 
                 LogHelper.Create(this, 279).Log(() => LogHelper.Received(bytes));
             }

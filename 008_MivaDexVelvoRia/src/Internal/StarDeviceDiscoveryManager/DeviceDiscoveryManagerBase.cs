@@ -178,7 +178,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
             // Check and push are not done under one lock, so two threads finding the same printer
             // together can both report it.
-            _foundPrinterList.Add(printer);
+            _foundPrinterList.Push(printer);
 
             RaisePrinterFound(new PrinterFoundEventArgs(printer));
         }

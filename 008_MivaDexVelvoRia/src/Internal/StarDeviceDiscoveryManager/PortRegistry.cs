@@ -94,7 +94,7 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 
         private static bool RawPortAccessibleListHasOpenedRawPortAccessible(RawPort2 target)
         {
-            // Matching is decided by HasOpenedRawPortAccessible, not by reference equality.
+            // Matching is decided by SharesIdentifierWith, not by reference equality.
             return RawPortAccessibleList.Find(n => n.SharesIdentifierWith(target)) != null;
         }
 

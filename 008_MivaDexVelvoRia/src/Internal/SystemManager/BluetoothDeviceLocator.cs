@@ -9,6 +9,7 @@ using Windows.Devices.SerialCommunication;
 using Windows.Storage.Streams;
 
 using MivaDex.VelvoRia.Internal.Extensions;
+using MivaDex.VelvoRia.SystemManager;
 
 namespace MivaDex.VelvoRia.Internal.SystemManager
 {

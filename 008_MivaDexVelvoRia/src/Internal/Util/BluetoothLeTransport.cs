@@ -401,24 +401,24 @@ namespace MivaDex.VelvoRia.Internal.Util
             // The event buffer is copied into an array before it is stored and logged.
             byte[] receivedData = args.CharacteristicValue.ToArray();
 
-            _receivedBuffer.AddRange(receivedData);
+            _receivedBuffer.Push(receivedData);
 
             LogHelper.Create(this, 347).Log(() => LogHelper.Received(receivedData));
         }
 
         public byte[] PeekBytes(int pLength)
         {
-            return _receivedBuffer.Take(pLength).ToArray();
+            return _receivedBuffer.Pop(pLength).ToArray();
         }
 
         public byte[] ReadRange(int pOffset, int pLength)
         {
-            return _receivedBuffer.TakeRange(pOffset, pLength).ToArray();
+            return _receivedBuffer.e(pOffset, pLength).ToArray();
         }
 
         public byte[] ReadBytes(int pLength)
         {
-            return _receivedBuffer.Peek(pLength).ToArray();
+            return _receivedBuffer.h(pLength).ToArray();
         }
 
         public async Task<int> GetMaxWriteSizeAsync(int timeout)

@@ -84,7 +84,7 @@ namespace MivaDex.VelvoRia.Internal.Util
 					var parseResult = command.Parse(response, response.Length);
 
 					// On ParseResult.Success, the range the parser reports is read off the port before
-					// returning. Codes other than b and c keep polling.
+					// returning. Codes other than Success and Failure keep polling.
 					if (parseResult.ReturnCode == ParseResult.Success)
 					{
 						await ReadBlockAsync(port, parseResult.Range.X, parseResult.Range.Y).ConfigureAwait(false);

@@ -5,8 +5,8 @@ namespace MivaDex.VelvoRia.StarXpandCommand
     /// <summary>Drawer / buzzer channel.</summary>
     public enum Channel { No1, No2 }
 
-    /// <summary>LED of a bezel or presenter that blinks automatically.</summary>
-    public enum LedType { Holding, Error, Idle }
+    /// <summary>LED of a bezel or presenter that blinks automatically (nothing names others).</summary>
+    public enum LedType { Holding }
 
     /// <summary>Storage area of a registered melody speaker sound.</summary>
     public enum SoundStorageArea { Area1, Area2 }

@@ -8,7 +8,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand.Display
         LatinAmerica, Korea
     }
 
-    public enum CharacterEncodingType { Japanese, SimplifiedChinese, TraditionalChinese, Korean, CodePage }
+    public enum CharacterEncodingType { Japanese, SimplifiedChinese, TraditionalChinese }
 
     public enum CursorState { On, Blink, Off }
 

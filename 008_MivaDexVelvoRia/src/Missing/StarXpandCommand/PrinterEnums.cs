@@ -1,7 +1,9 @@
 namespace MivaDex.VelvoRia.StarXpandCommand.Printer
 {
     // Value types of the PrinterBuilder / PageModeBuilder styles and actions. CommandWriter writes
-    // each value into the document through ArgumentFormatter.
+    // each value into the document through ArgumentFormatter. Members: those the code, its comments
+    // or 002's matching enum name (PageModePrintDirection takes 002's BitmapConverterRotation); an
+    // enum whose members nothing names keeps one.
 
     public enum Alignment { Left, Center, Right }
 
@@ -9,25 +11,25 @@ namespace MivaDex.VelvoRia.StarXpandCommand.Printer
 
     public enum FontType { A, B }
 
-    public enum CjkCharacterType { Japanese, SimplifiedChinese, TraditionalChinese, Korean }
+    public enum CjkCharacterType { Japanese, SimplifiedChinese, TraditionalChinese }
 
-    public enum CharacterEncodingType { Japanese, SimplifiedChinese, TraditionalChinese, Korean, CodePage }
+    public enum CharacterEncodingType { Japanese, SimplifiedChinese, TraditionalChinese }
 
     public enum InternationalCharacterType
     {
         Usa, France, Germany, UK, Denmark, Sweden, Italy, Spain, Japan, Norway, Denmark2, Spain2,
-        LatinAmerica, Korea, Ireland, Slovenia, Croatia, China, Vietnam, Arabic, Legal
+        LatinAmerica, Korea, Ireland, Legal
     }
 
-    public enum AmbiguousCharacterWidthType { Single, Double }
+    public enum AmbiguousCharacterWidthType { Single }
 
-    public enum PageModePrintDirection { TopToBottom, BottomToTop, LeftToRight, RightToLeft }
+    public enum PageModePrintDirection { Normal, Right90, Left90, Rotate180 }
 
-    public enum BaseMagnification { Standard, Large }
+    public enum BaseMagnification { Standard }
 
-    public enum BarcodeSymbology { UpcE, UpcA, Jan8, Ean8, Jan13, Ean13, Code39, Itf, Code128, Code93, NW7 }
+    public enum BarcodeSymbology { UpcE, UpcA, Jan8, Jan13, Code39, Itf, Code128, Code93, NW7 }
 
-    public enum BarcodeBarRatioLevel { Level0, LevelPlus1, LevelMinus1 }
+    public enum BarcodeBarRatioLevel { Level0 }
 
     public enum QRCodeModel { Model1, Model2 }
 
@@ -35,15 +37,15 @@ namespace MivaDex.VelvoRia.StarXpandCommand.Printer
 
     public enum Pdf417Level { Ecc0, Ecc1, Ecc2, Ecc3, Ecc4, Ecc5, Ecc6, Ecc7, Ecc8 }
 
-    public enum BlackMarkPosition { Front, Back }
+    public enum BlackMarkPosition { Back }
 
-    public enum TextWidthType { Ellipsize, Wrap, Shrink }
+    public enum TextWidthType { Ellipsize }
 
     public enum TextAlignment { Left, Center, Right }
 
-    public enum TextEllipsizeType { End, Middle, Start }
+    public enum TextEllipsizeType { End }
 
-    public enum TextPrintType { Normal, Bitmap }
+    public enum TextPrintType { Normal }
 
-    public enum LineStyle { Single, Double }
+    public enum LineStyle { Single }
 }

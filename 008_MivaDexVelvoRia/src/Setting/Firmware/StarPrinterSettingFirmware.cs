@@ -300,7 +300,7 @@ namespace MivaDex.VelvoRia.Setting.Firmware
             var commandParser = new DeviceInfoParser();
             await CommandDispatcher.SendPrinterPortCommandAsync(mPort, commandParser, mCommunicationCheckTimeout, true).ConfigureAwait(false);
 
-            var serialNumber = commandParser.GetField(DeviceInfoField.SerialNumber) ?? "";
+            var serialNumber = commandParser.GetField(DeviceInfoField.PrinterSerialNumber) ?? "";
             // NUL characters are stripped because the device field can contain them. A missing
             // field becomes an empty string.
             serialNumber = serialNumber.Replace("\0", "");
