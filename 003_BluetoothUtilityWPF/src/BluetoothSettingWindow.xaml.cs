@@ -384,6 +384,7 @@ namespace Bluetooth_Utility_WPF
 
             var newPairingPermissionType = GetNewPairingPermissionType(result.FirmwareInformation);
 
+            SetPinCodeFilter(result.FirmwareInformation);
             ShowBlueoothSettings(result.BluetoothSettings, newPairingPermissionType, modelName);
         }
 
@@ -458,8 +459,7 @@ namespace Bluetooth_Utility_WPF
             if (bluetoothSettings.PinCodeCapability == StarBluetoothSettingCapability.Support && !isPop10)
             {
                 // Explicitly re-enabled, unlike the other controls, because this may run again
-                // after a pass-key reload. Note that SetPinCodeFilter is never called here, so the
-                // PIN box keeps the default limits of InputLimitedTextBox.
+                // after a pass-key reload.
                 ChangePinCodeCheckBox.IsEnabled = true;
             }
             else

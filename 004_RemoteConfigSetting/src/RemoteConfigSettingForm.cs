@@ -625,10 +625,8 @@ namespace RemoteConfigSetting
                                 {
                                     await updatePasswordUseCase.Execute(portName, param);
                                     LogInPassword = newPassword;
-                                    // This break leaves only the switch, so the flow goes on to
-                                    // COMPLETED using the settings read before the password
-                                    // change.
-                                    break;
+                                    // The next pass reads the settings again with the new password.
+                                    continue;
                                 }
                                 catch
                                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using USBSerialNumberSettingUtility.Properties;
 
 namespace USBSerialNumberSettingUtility
 {
@@ -10,7 +11,17 @@ namespace USBSerialNumberSettingUtility
         static void Main(string[] args)
         {
             Application.EnableVisualStyles();
-            USBSerialNumberSettingForm form = new USBSerialNumberSettingForm(args[0], args[1]);
+            USBSerialNumberSettingForm form;
+            try
+            {
+                // The form refuses a queue whose driver it has no implementation for.
+                form = new USBSerialNumberSettingForm(args[0], args[1]);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, Resources.String_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (form.CheckPrinterConnection())
             {
                 Application.Run(form);

@@ -138,8 +138,7 @@ namespace USBSerialNumberSettingUtility
 
         /// <summary>
         /// Returns true only when the firmware reports version 4.0 or later. Any failure, missing
-        /// information or unparsable version gives false. The version is parsed with the current
-        /// culture: "4.1" gives true, "3.9" gives false.
+        /// information or unparsable version gives false: "4.1" gives true, "3.9" gives false.
         /// </summary>
         private bool IsSnReadablePrinter()
         {
@@ -169,7 +168,7 @@ namespace USBSerialNumberSettingUtility
                     firmwareVersion = functionInformation["FirmwareVersion"];
                 }
 
-                if ((float.Parse(firmwareVersion) >= 4.0))
+                if ((float.Parse(firmwareVersion, System.Globalization.CultureInfo.InvariantCulture) >= 4.0))
                 {
                     isSnReadablePrinter = true;
                 }
