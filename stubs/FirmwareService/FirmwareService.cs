@@ -23,7 +23,6 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware
     /// <summary>One firmware the server offers for a model.</summary>
     internal class FirmwareInfo
     {
-        public string modelName;
         public string mainVersion;
     }
 
@@ -50,7 +49,6 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware
 
             var info = new FirmwareInfo
             {
-                modelName = model.ToModelName(),
                 mainVersion = File.ReadAllText(Path.Combine(folder, VersionFile)).Trim()
             };
 

@@ -14,7 +14,6 @@ namespace MivaDex.Helpers.CommandBuilders
         public enum MswCmdType
         {
             NonPermanentStore,
-            PermanentStore,
         }
 
         public static byte[] BuildMswBitSetCommand(byte bank, ushort bits)

@@ -28,7 +28,7 @@ namespace MivaDex.Helpers.MsgBox
 
 namespace MivaDex.Helpers
 {
-    public class MsgBoxProvider : MsgBox.IMsgBoxProvider
+    internal class MsgBoxProvider : MsgBox.IMsgBoxProvider
     {
         public DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {

@@ -17,7 +17,7 @@ namespace MivaDex.StarIO
     /// </summary>
     public class Factory : IFactory
     {
-        public const string AddressVariable = "STANDIN_PRINTER";
+        private const string AddressVariable = "STANDIN_PRINTER";
 
         public static IFactory I = new Factory();
 

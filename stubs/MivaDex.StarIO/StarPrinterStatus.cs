@@ -7,7 +7,7 @@ namespace MivaDex.StarIO
     /// </summary>
     public class StarPrinterStatus
     {
-        public bool Offline { get; set; }
+        public bool Offline { get; private set; }
 
         internal static StarPrinterStatus Parse(byte[] raw)
         {

@@ -11,10 +11,8 @@ namespace NativeWifi
         /// <summary>One WLAN adapter. None is ever listed here, so none is ever made.</summary>
         public class WlanInterface
         {
-            internal WlanInterface(string interfaceName, Guid interfaceGuid)
+            private WlanInterface()
             {
-                InterfaceName = interfaceName;
-                InterfaceGuid = interfaceGuid;
             }
 
             public string InterfaceName { get; }

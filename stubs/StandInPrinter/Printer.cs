@@ -18,11 +18,11 @@ namespace StandInPrinter
     public class Printer : IDisposable
     {
         public PrinterState State { get; } = new PrinterState();
-        public List<Handler> HandlerList { get; }
+        private List<Handler> HandlerList { get; }
         public IPAddress Address { get; private set; }
         public int Port { get; private set; }
         /// <summary>How long a reboot keeps the printer unreachable (setting "reboot-ms").</summary>
-        public int RebootMs { get; set; }
+        private int RebootMs { get; }
         public object Lock { get; } = new object();
 
         private readonly List<string> record = new List<string>();

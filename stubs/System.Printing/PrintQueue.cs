@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace System.Printing
 {
-    public class PrintServer : IDisposable
+    public class PrintServer
     {
         public PrintQueueCollection GetPrintQueues()
         {
@@ -22,10 +22,6 @@ namespace System.Printing
             if (info.pPrinterName == null)
                 throw new PrintQueueException("The print queue " + printQueueName + " does not exist.");
             return new PrintQueue(info);
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -60,7 +56,7 @@ namespace System.Printing
         }
     }
 
-    public class PrintQueueCollection : IEnumerable<PrintQueue>, IDisposable
+    public class PrintQueueCollection : IEnumerable<PrintQueue>
     {
         private readonly List<PrintQueue> queues;
 
@@ -71,10 +67,6 @@ namespace System.Printing
 
         public IEnumerator<PrintQueue> GetEnumerator() => queues.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public void Dispose()
-        {
-        }
     }
 
     public class PrintSystemJobInfo
@@ -84,7 +76,7 @@ namespace System.Printing
         }
     }
 
-    public class PrintJobInfoCollection : IEnumerable<PrintSystemJobInfo>, IDisposable
+    public class PrintJobInfoCollection : IEnumerable<PrintSystemJobInfo>
     {
         private readonly List<PrintSystemJobInfo> jobs;
 
@@ -95,10 +87,6 @@ namespace System.Printing
 
         public IEnumerator<PrintSystemJobInfo> GetEnumerator() => jobs.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-
-        public void Dispose()
-        {
-        }
     }
 
     public class PrintDriver

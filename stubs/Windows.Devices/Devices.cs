@@ -13,13 +13,11 @@ namespace Windows.Devices.Bluetooth
 {
     public enum BluetoothCacheMode
     {
-        Cached,
         Uncached,
     }
 
     public sealed class BluetoothDeviceId
     {
-        public string Id { get; internal set; }
     }
 
     public sealed class BluetoothLEDevice : IDisposable
@@ -40,7 +38,7 @@ namespace Windows.Devices.Bluetooth
 
         public static string GetDeviceSelector()
         {
-            return "System.Devices.Aep.ProtocolId:=\"{bb7bb05e-5972-42b5-94fc-76eaa7084d49}\"";
+            return "";
         }
 
         public IAsyncOperation<GattDeviceServicesResult> GetGattServicesAsync(BluetoothCacheMode cacheMode)
@@ -65,20 +63,13 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     {
         Success,
         Unreachable,
-        ProtocolError,
-        AccessDenied,
     }
 
     [Flags]
     public enum GattCharacteristicProperties : uint
     {
-        None = 0,
-        Broadcast = 1,
-        Read = 2,
         WriteWithoutResponse = 4,
         Write = 8,
-        Notify = 16,
-        Indicate = 32,
     }
 
     public enum GattWriteOption
@@ -90,7 +81,6 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
     public enum GattClientCharacteristicConfigurationDescriptorValue
     {
         None,
-        Notify,
         Indicate,
     }
 
@@ -181,9 +171,6 @@ namespace Windows.Devices.Enumeration
     public enum DevicePairingResultStatus
     {
         Paired,
-        NotReadyToPair,
-        NotPaired,
-        AlreadyPaired,
         Failed = 19,
     }
 

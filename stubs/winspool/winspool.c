@@ -16,6 +16,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
+#include <unistd.h>
 
 typedef uint16_t WCHAR;
 typedef uint32_t DWORD;
@@ -196,6 +197,13 @@ BOOL OpenPrinterW(const WCHAR *name, void **handle, const PRINTER_DEFAULTSW *def
         return 0;
     }
     h->access = defaults ? defaults->access : 8;
+    if ((h->access & PRINTER_ACCESS_ADMINISTER) && geteuid() != 0) {
+        /* As on Windows: only an administrator (root here) may administer a printer. */
+        free(h);
+        *handle = NULL;
+        errno = ERROR_ACCESS_DENIED;
+        return 0;
+    }
     *handle = h;
     return 1;
 }

@@ -26,7 +26,7 @@ namespace StandInPrinter
     /// </summary>
     public class VelvoRiaLookupHandler : Handler
     {
-        public const int LookupPort = 22222;
+        private const int LookupPort = 22222;
         private UdpClient udp;
 
         public override void Configure(Options options, PrinterState state)
@@ -65,7 +65,7 @@ namespace StandInPrinter
             }
         }
 
-        public static string DeviceModel(string modelName)
+        private static string DeviceModel(string modelName)
         {
             Match m = Regex.Match(modelName, @"^mC-([A-Za-z])[a-z]*([0-9])$");
             return (m.Success ? "MC" + m.Groups[1].Value.ToUpperInvariant() + m.Groups[2].Value + "1" : modelName) + " (STR-001)";
