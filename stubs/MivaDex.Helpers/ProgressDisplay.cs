@@ -1,8 +1,11 @@
-// Stand-in for the maker's MivaDex.Helpers.ProgressDisplay (not in the tree): a small modal window
-// with a progress bar. Show blocks until Close, which a worker thread may call at any time, even
-// before Show.
+// Stand-in for the maker's MivaDex.Helpers.ProgressDisplay (not in the tree): a small window with a
+// progress bar that keeps the calling thread's forms disabled while it shows. Show blocks until Close,
+// which a worker thread may call at any time, even before Show. It is not a modal dialog: under Mono a
+// modal dialog also disables a message box that another thread has open, which then takes no input.
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace MivaDex.Helpers.ProgressDisplay
@@ -70,12 +73,26 @@ namespace MivaDex.Helpers.ProgressDisplay
                         window.Close();
                 }
             };
+            // Like a modal dialog on Windows: only this thread's forms are disabled, until the window closes.
+            var disabled = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f.Enabled).ToList();
+            bool closed = false;
+            window.FormClosed += (s, e) => closed = true;
             using (window)
             {
-                if (owner == null)
-                    window.ShowDialog();
-                else
-                    window.ShowDialog(owner);
+                disabled.ForEach(f => f.Enabled = false);
+                try
+                {
+                    window.Show(owner);
+                    while (!closed)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(10);
+                    }
+                }
+                finally
+                {
+                    disabled.ForEach(f => f.Enabled = true);
+                }
             }
             lock (sync)
                 form = null;

@@ -72,8 +72,8 @@ namespace StandInPrinter
 
         private void Listen()
         {
+            // No ReuseAddress: it would let a second stand-in listen on a port in use; that start must fail.
             var l = new TcpListener(Address, Port);
-            l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             l.Start();
             Port = ((IPEndPoint)l.LocalEndpoint).Port;
             listener = l;

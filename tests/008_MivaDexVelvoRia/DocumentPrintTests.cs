@@ -32,6 +32,9 @@ namespace Tests.Part008
             standIn.Dispose();
         }
 
+        /// <summary>23 characters: the QR command's length byte is 0x17, an ETB's value.</summary>
+        private const string QrText = "https://example.org/008";
+
         [Fact]
         public async Task DocumentActionsArePrintedAs002BuildsThemAndAnUnbuildableActionFails()
         {
@@ -40,7 +43,7 @@ namespace Tests.Part008
                 .AddPrinter(new PrinterBuilder()
                     .StyleAlignment(Alignment.Center)
                     .ActionPrintText("Total 5\n")
-                    .ActionPrintQRCode(new QRCodeParameter("abc").SetLevel(QRCodeLevel.M))
+                    .ActionPrintQRCode(new QRCodeParameter(QrText).SetLevel(QRCodeLevel.M))
                     .ActionCut(CutType.Partial))
                 .AddDrawer(new DrawerBuilder().ActionOpen(new MivaDex.VelvoRia.StarXpandCommand.Drawer.OpenParameter())));
             int mark = standIn.Record.Count;
@@ -50,7 +53,7 @@ namespace Tests.Part008
             expected.BeginDocument();
             expected.AppendAlignment(AlignmentPosition.Center);
             expected.Append(Encoding.UTF8.GetBytes("Total 5\n"));
-            expected.AppendQrCode(Encoding.UTF8.GetBytes("abc"), QrCodeModel.No2, QrCodeLevel.M, 3);
+            expected.AppendQrCode(Encoding.UTF8.GetBytes(QrText), QrCodeModel.No2, QrCodeLevel.M, 3);
             expected.AppendCutPaper(CutPaperAction.PartialCutWithFeed);
             expected.AppendPeripheral(PeripheralChannel.No1, 200);
             expected.EndDocument();

@@ -66,20 +66,35 @@ namespace Tests.Part008
             }
         }
 
+        /// <summary>A discovery over several interfaces reports through its delegate.</summary>
+        private class Finder : StarDeviceDiscoveryManagerDelegate
+        {
+            public readonly List<StarPrinter> Found = new List<StarPrinter>();
+            public readonly ManualResetEventSlim Finished = new ManualResetEventSlim();
+
+            public override void PrinterFound(object sender, StarPrinter printer)
+            {
+                lock (Found) { Found.Add(printer); }
+            }
+
+            public override void DiscoveryFinished(object sender)
+            {
+                Finished.Set();
+            }
+        }
+
         [Fact]
-        public void DiscoveryOnLoopbackFindsTheStandInThenFinishes()
+        public void LanAndUsbDiscoveryOnLoopbackFindsTheStandInThenFinishes()
         {
             standIn = new Printer(new Options().Set("listen", "127.0.0.1:9100").Set("model", "mC-Label3"));
             standIn.Start();
-            var found = new List<StarPrinter>();
-            var finished = new ManualResetEventSlim();
-            IStarDeviceDiscoveryManager discovery = StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan });
+            var finder = new Finder();
+            IStarDeviceDiscoveryManager discovery = StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan, InterfaceType.Usb });
             discovery.DiscoveryTime = 2000;
-            discovery.PrinterFound += (sender, e) => { lock (found) { found.Add(e.Printer); } };
-            discovery.DiscoveryFinished += (sender, e) => finished.Set();
+            discovery.StarDeviceDiscoveryManagerDelegate = finder;
             discovery.StartDiscovery();
-            Assert.True(finished.Wait(10000));
-            StarPrinter p = Assert.Single(found);
+            Assert.True(finder.Finished.Wait(10000));
+            StarPrinter p = Assert.Single(finder.Found);
             Assert.Equal(StarPrinterModel.mCLabel3, p.Information.Model);
             Assert.Equal("001162000001", p.ConnectionSettings.Identifier);
         }
@@ -88,8 +103,8 @@ namespace Tests.Part008
         public async Task WriteSendsTheBytesAsTheyAre()
         {
             await (await Open()).WriteAsync(new byte[] { 0x41, 0x17, 0x42 });
-            SpinWait.SpinUntil(() => standIn.Record.Contains("DATA 42"), 5000);
-            Assert.Equal(new[] { "DATA 41", "CMD etb 1", "DATA 42" }, standIn.Record.Skip(standIn.Record.IndexOf("DATA 41")));
+            SpinWait.SpinUntil(() => standIn.Record.Contains("DATA 41 17 42"), 5000);
+            Assert.Equal(new[] { "DATA 41 17 42" }, standIn.Record.Skip(standIn.Record.IndexOf("DATA 41 17 42")));
         }
 
         [Fact]

@@ -5,7 +5,10 @@ using Xunit;
 
 namespace Tests.Part008
 {
-    /// <summary>USB, Bluetooth and Bluetooth LE need Windows APIs: here their discovery and open end in 008's "not available" error.</summary>
+    /// <summary>
+    /// USB, Bluetooth and Bluetooth LE need Windows APIs: here their open ends in 008's "not available" error, and so does the
+    /// start of a Bluetooth discovery; a USB discovery sees no printer and finishes.
+    /// </summary>
     [Collection("StandInPrinter")]
     public class TransportAvailabilityTests
     {
@@ -20,7 +23,11 @@ namespace Tests.Part008
         [InlineData(InterfaceType.BluetoothLE, "00:11:62:00:00:01")]
         public async Task DiscoveryAndOpenAreNotAvailable(InterfaceType type, string identifier)
         {
-            Assert.Throws<VelvoRiaIllegalDeviceStateException>(() => StarDeviceDiscoveryManagerFactory.Create(new[] { type }).StartDiscovery());
+            // A USB discovery sees no printer here and finishes: LanJobTests' discovery over LAN and USB.
+            if (type != InterfaceType.Usb)
+            {
+                Assert.Throws<VelvoRiaIllegalDeviceStateException>(() => StarDeviceDiscoveryManagerFactory.Create(new[] { type }).StartDiscovery());
+            }
             await Assert.ThrowsAsync<VelvoRiaIllegalDeviceStateException>(() => new StarPrinter(new StarConnectionSettings(type, identifier, false)).OpenAsync());
         }
     }

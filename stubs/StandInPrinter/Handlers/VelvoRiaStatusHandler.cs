@@ -47,7 +47,8 @@ namespace StandInPrinter
 
     /// <summary>
     /// Data port: ESC RS a n (008's open) makes the connection's replies status frames (StatusFrames),
-    /// ETB (0x17) counts up, ESC RS E 0 resets the count, ESC GS ETX 3/4 0 0 enable/disable printing and
+    /// ETB (0x17) counts up when print-disable follows it, as 008 sends it after a job (a 0x17 in a
+    /// command or in print data is not counted), ESC RS E 0 resets the count, ESC GS ETX 3/4 0 0 enable/disable printing and
     /// ESC * r B ends raster mode (recorded only). Status port: TCP 9101 on the printer's address (run
     /// only while the data port is 9100, the one 008 connects to); whatever a client sends
     /// there is answered by one status frame.
@@ -57,6 +58,7 @@ namespace StandInPrinter
         public const int DataPort = 9100;
         public const int StatusPort = 9101;
 
+        private static readonly byte[] JobEnd = { 0x17, 0x1b, 0x1d, 0x03, 0x04, 0x00, 0x00 };
         private static readonly byte[] EtbReset = { 0x1b, 0x1e, 0x45, 0x00 };
         private static readonly byte[] StatusSetting = { 0x1b, 0x1e, 0x61 };
         /// <summary>Per connection (each is served on its own thread): it sent ESC RS a n.</summary>
@@ -68,20 +70,22 @@ namespace StandInPrinter
         public override int Handle(Printer printer, byte[] buf, int offset, int count, List<byte> reply)
         {
             StatusFrames |= Match(buf, offset, count, StatusSetting) == 1;
-            if (buf[offset] == 0x17)
+            int m = Match(buf, offset, count, JobEnd);
+            if (m == 1)
             {
                 printer.State.EtbCounter = (printer.State.EtbCounter + 1) % 32;
                 printer.Log("CMD etb " + printer.State.EtbCounter);
                 return 1;
             }
-            int m = Match(buf, offset, count, EtbReset);
+            bool needMore = m == NeedMore;
+            m = Match(buf, offset, count, EtbReset);
             if (m == 1)
             {
                 printer.State.EtbCounter = 0;
                 printer.Log("CMD etb-reset");
                 return EtbReset.Length;
             }
-            bool needMore = m == NeedMore;
+            needMore |= m == NeedMore;
             for (int i = 0; i < Recorded.Length; i++)
             {
                 m = Match(buf, offset, count, Recorded[i]);

@@ -11,12 +11,11 @@ namespace MivaDex.VelvoRia.Internal.StarDeviceDiscoveryManager
 {
     /// <summary>
     /// Repeatedly enumerates USB printers and reports each one with the expected vendor ID through
-    /// OnPrinterDiscovered. StopAll only checks that USB is available (as the Bluetooth and LAN
-    /// managers check theirs), so only the token ends the scan.
+    /// OnPrinterDiscovered. StopAll does nothing, so only the token ends the scan.
     /// </summary>
     internal class PrinterDiscovery : DeviceDiscoveryManagerBase
     {
-        public override void StopAll() => PrinterEnumerator.CheckAvailability();
+        public override void StopAll() { }
 
         /// <summary>
         /// 探索を開始する処理

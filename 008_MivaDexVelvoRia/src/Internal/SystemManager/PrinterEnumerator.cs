@@ -24,12 +24,15 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         private static readonly string REV_ = "REV_";
         private static readonly string USBPRINT = "USBPRINT";
 
+        /// <summary>SetupAPI and the printer registry exist only on Windows.</summary>
+        private static bool IsAvailable => Environment.OSVersion.Platform == PlatformID.Win32NT;
+
         /// <summary>
-        /// SetupAPI and the printer registry exist only on Windows: elsewhere USB ends in NotSupportedInterface.
+        /// Elsewhere opening a USB printer ends in NotSupportedInterface.
         /// </summary>
         public static void CheckAvailability()
         {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            if (!IsAvailable)
             {
                 throw new VelvoRiaIllegalDeviceStateException(ErrorMessages.GetMessage(VelvoRiaErrorMessage.NotSupportedInterface));
             }
@@ -41,8 +44,12 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         /// <returns>Printers.</returns>
         public static IEnumerable<UsbPrinterInformation> GetPrinters()
         {
-            CheckAvailability();
             List<UsbPrinterInformation> printerList = new List<UsbPrinterInformation>();
+            // Elsewhere no USB printer is seen, so a discovery finds none and finishes.
+            if (!IsAvailable)
+            {
+                return printerList;
+            }
 
             // Get Usb/Class printer
             IEnumerable<UsbPrinterInformation> storedClassPrinters = GetStoredPrinters(PrinterConnectionType.Class);
@@ -111,6 +118,7 @@ namespace MivaDex.VelvoRia.Internal.SystemManager
         /// <returns>An instance of UsbPrinterInformation class or null.</returns>
         public static UsbPrinterInformation GetPrinter(string identifier)
         {
+            CheckAvailability();
             UsbPrinterInformation usbPrinterInformation = null;
 
             IEnumerable<UsbPrinterInformation> availablePrinterList = GetPrinters();
