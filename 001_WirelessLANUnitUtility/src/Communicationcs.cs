@@ -22,8 +22,14 @@ namespace WirelessLANUnitUtility
                 Int32 timeout = 10000;
                 Printer.OpenTimeout = timeout;
                 await Printer.OpenAsync();
-                await Printer.WriteAsync(data, timeout);
-                await Printer.CloseAsync();
+                try
+                {
+                    await Printer.WriteAsync(data, timeout);
+                }
+                finally
+                {
+                    await Printer.CloseAsync();
+                }
             }
             catch
             {
