@@ -61,6 +61,8 @@ namespace WirelessLANUnitUtility
 
         private ObservableCollection<string> discoveredMCW = null;
 
+        private static McwConfigurationManager activeConfigurationManager = null;
+
         enum REGION : int
         {
             US = 1,
@@ -82,10 +84,22 @@ namespace WirelessLANUnitUtility
             mcwConfigurationManager = new McwConfigurationManager();
 
             // サーバー証明書検証問題への対応
-            ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) =>
+            activeConfigurationManager = mcwConfigurationManager;
+            ServicePointManager.ServerCertificateValidationCallback -= ValidateMcwServerCertificate;
+            ServicePointManager.ServerCertificateValidationCallback += ValidateMcwServerCertificate;
+        }
+
+        private static bool ValidateMcwServerCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            if (sslPolicyErrors == SslPolicyErrors.None)
             {
                 return true;
-            };
+            }
+            var request = sender as HttpWebRequest;
+            var manager = activeConfigurationManager;
+            return request != null && manager != null &&
+                   !string.IsNullOrEmpty(manager.TargetIPAddress) &&
+                   string.Equals(request.RequestUri.Host, manager.TargetIPAddress, StringComparison.OrdinalIgnoreCase);
         }
 
 
