@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Net;
+using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
 namespace WirelessLANUnitUtility
@@ -27,7 +28,16 @@ namespace WirelessLANUnitUtility
 			Application.Current.Properties["PreviousPage"] = "EasySetupPage";
 
 			// Register callback method.
-			ServicePointManager.ServerCertificateValidationCallback += (sender, cert, chain, sslPolicyErrors) => true;
+			ServicePointManager.ServerCertificateValidationCallback -= ValidateUnitCertificate;
+			ServicePointManager.ServerCertificateValidationCallback += ValidateUnitCertificate;
+		}
+
+		// Easy setup reaches the unit only at its fixed address (McwConfigurationManager.SetUplinkProc),
+		// whose certificate can't pass the name and chain checks.
+		private static bool ValidateUnitCertificate(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+		{
+			return sslPolicyErrors == SslPolicyErrors.None ||
+			       (sender is HttpWebRequest request && request.RequestUri.Host == "192.168.10.1");
 		}
 
 		private void SetupButton_Click(object sender, RoutedEventArgs e)
