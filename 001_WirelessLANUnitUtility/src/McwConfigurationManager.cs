@@ -380,7 +380,14 @@ namespace WirelessLANUnitUtility
 
                 if (loginResult)
                 {
-                    result = mcwWebApiExecutor.Logout();
+                    try
+                    {
+                        result = mcwWebApiExecutor.Logout();
+                    }
+                    catch (Exception)
+                    {
+                        // The error message below is shown whether or not the logout succeeds.
+                    }
                 }
 
                 MessageBox.Show(message, Resources.String_MessageBoxCaption_Error, MessageBoxButton.OK, MessageBoxImage.Hand);
