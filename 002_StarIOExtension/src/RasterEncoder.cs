@@ -314,8 +314,8 @@ internal class RasterEncoder
                 FlushFeed3(output, ref pendingFeed);
                 AppendEscPosPosition(output, offset, forcePosition);
                 AppendBytes(output, buffer, length);
-                // Uses the 0x4A feed after the band, while blank bands are flushed with command
-                // 0x33. The two commands differ in the byte they send.
+                // Uses the 0x4A feed after the band, and blank bands are flushed with the same
+                // 0x4A command.
                 AppendFeedJ(output, lineCount);
                 continue;
             }
@@ -1182,7 +1182,7 @@ internal class RasterEncoder
 
     private static void FlushFeed3(List<byte> output, ref int amount)
     {
-        AppendRepeatedCommand(output, amount, 0x33);
+        AppendRepeatedCommand(output, amount, 0x4a);
         amount = 0;
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Text;
 using MivaDex.StarIOExtension;
@@ -131,6 +132,23 @@ namespace Tests.Part002
 			first.CopyTo(result, 0);
 			second.CopyTo(result, first.Length);
 			return result;
+		}
+
+		[Fact]
+		public void PageModeBitmapFeedsPastABlankBand()
+		{
+			// 8 x 48 dots: the upper 24-row band is blank, the lower one black.
+			using (var image = new Bitmap(8, 48))
+			{
+				for (int y = 0; y < 48; y++)
+					for (int x = 0; x < 8; x++)
+						image.SetPixel(x, y, y < 24 ? Color.White : Color.Black);
+				ICommandBuilder builder = CommandBuilderFactory.CreateCommandBuilder(Emulation.EscPos);
+				builder.BeginPageMode(new Rectangle(0, 0, 8, 48), BitmapConverterRotation.Normal);
+				builder.AppendBitmap(image, false);
+				// ESC J 24 feeds past the blank band before the black band's ESC * 33.
+				Assert.Contains("1B 4A 18 1B 2A 21 08 00", Hex(builder.Commands));
+			}
 		}
 
 		[Fact]
