@@ -84,6 +84,7 @@ namespace RemoteConfigSetting
 			// 0xF is WM_PAINT; the hint is drawn only when enabled, editable, unfocused and empty.
 			if (m.Msg == 0xF && this.Enabled == true && this.ReadOnly == false && this.Focused == false && _placeholder != null && _placeholder.Length > 0 && this.TextLength == 0)
 			{
+				base.WndProc(ref m);
 				using (Graphics graphics = this.CreateGraphics())
 				{
 					graphics.FillRectangle(new SolidBrush(this.BackColor), this.ClientRectangle);
@@ -92,6 +93,7 @@ namespace RemoteConfigSetting
 					Color color = Color.FromArgb(((((this.ForeColor.A >> 1) + (this.BackColor.A >> 1))) & 0xFF), ((((this.ForeColor.R >> 1) + (this.BackColor.R >> 1))) & 0xFF), ((((this.ForeColor.G >> 1) + (this.BackColor.G >> 1))) & 0xFF), ((((this.ForeColor.B >> 1) + (this.BackColor.B >> 1))) & 0xFF));
 					graphics.DrawString(_placeholder, this.Font, new SolidBrush(color), 1, 1);
 				}
+				return;
 			}
 			switch (m.Msg)
 			{
