@@ -86,7 +86,7 @@ namespace MivaDex.WindowsPrintingController.Configuration3
 					String configAppID = "MivaDex.WindowsPrintingController.Configuration3.";
 					// There is one mutex per queue name, so different queues can be edited at the
 					// same time but each queue only once.
-					configAppID += args[1]; // Insert Windows printer queue name
+					configAppID += args[1].Replace('\\', '/'); // Insert Windows printer queue name
 
 					// Retrieve the handle of single-instance object
 					//https://docs.microsoft.com/en-us/previous-versions/dotnet/netframework-4.0/xfae29kb(v=vs.100)?redirectedfrom=MSDN
