@@ -223,7 +223,7 @@ namespace MivaDex.WindowsPrintingController.Configuration3
 
             try
             {
-                regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MivaDex\WindowsPrintingController\mPOP", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\MivaDex\WindowsPrintingController\mPOP", RegistryKeyPermissionCheck.ReadSubTree);
                 if (regKey == null)
                 {
                     this.paperNearEndStatusName = 0;
@@ -409,9 +409,17 @@ namespace MivaDex.WindowsPrintingController.Configuration3
             this.doCheckedBlockPrinting = GetBoolValue(DO_CHECKED_BLOCK_PRINTING, true, DO_CHECKED_BLOCK_PRINTING_DEFAULT, ref settingIssue);
             this.autoRestartFailedJobs = GetBoolValue(AUTO_RESTART_FAILED_JOBS, true, AUTO_RESTART_FAILED_JOBS_DEFAULT, ref settingIssue);
             this.resetDeviceOnJobFailure = GetBoolValue(RESET_DEVICE_ON_JOB_FAILURE, true, RESET_DEVICE_ON_JOB_FAILURE_DEFAULT, ref defaultReturned);
-            // This call runs last and can throw. When it does, Initialize throws, but every field
-            // above has already been set.
-            GetNearEndStatusNameAsValue();
+            // This call runs last and can throw. When it does, the paper-near-end value falls back
+            // to its default, and every field above has already been set.
+            try
+            {
+                GetNearEndStatusNameAsValue();
+            }
+            catch
+            {
+                this.paperNearEndStatusName = PAPER_NEAR_END_STATUS_DEFAULT;
+                defaultReturned = true;
+            }
 
             return (!settingIssue);
         }

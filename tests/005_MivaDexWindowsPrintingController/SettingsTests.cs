@@ -49,6 +49,21 @@ namespace Tests.Part005
         }
 
         [Fact]
+        public void Load_WithoutNearEndValue_ShowsStoredValuesAndDefaultNearEnd()
+        {
+            AddQueue("Star MCP31", "JobProgressTimeout=45", "DoCheckedBlockPrinting=1", "AutoRestartFailedJobs=0", "BackgroundStatusIsEnabled=1", "BackgroundStatusInterval=7");
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(MpopKey, true))
+                key.DeleteValue("PaperNearEndStatus");
+            using (var settings = new Settings(Queue))
+            using (var display = new SettingsDisplay())
+            {
+                display.Initialize(settings);
+                Assert.Equal(45, Find<NumericUpDown>(display, "numericUpDown").Value);
+                Assert.Equal(0, Find<ComboBox>(display, "comboBox_PaperNearEndStatus").SelectedIndex);
+            }
+        }
+
+        [Fact]
         public void Save_WritesPrinterDataAndRegistry()
         {
             AddQueue("Star MCP31", "DoCheckedBlockPrinting=1", "AutoRestartFailedJobs=1");
