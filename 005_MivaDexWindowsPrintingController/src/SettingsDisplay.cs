@@ -54,9 +54,9 @@ namespace MivaDex.WindowsPrintingController.Configuration3
             if (settings.Initialize() == false)
             {
                 RestoreDefaults();
-                // This overrides the 0 set by RestoreDefaults with the stored value, which must be
-                // 0 or 1, because the combo holds only two items.
-                comboBox_PaperNearEndStatus.SelectedIndex = settings.PaperNearEndStatusName;
+                // This overrides the 0 set by RestoreDefaults with the stored value when it is 1;
+                // any other value keeps 0, because the combo holds only two items.
+                comboBox_PaperNearEndStatus.SelectedIndex = settings.PaperNearEndStatusName == 1 ? 1 : 0;
                 return;
             }
             else
