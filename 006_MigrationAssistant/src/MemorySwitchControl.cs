@@ -268,9 +268,9 @@ namespace MigrationAssistant
                     {"thai_42", 0x6000},
                     {"thai_11", 0x6100},
                     {"thai_13", 0x6200},
-                    {"thai_14", 0x0000},
-                    {"thai_16", 0x0000},
-                    {"thai_17", 0x0000},
+                    {"thai_14", 0x6300},
+                    {"thai_16", 0x6400},
+                    {"thai_17", 0x6500},
                     {"thai_18", 0x6600},
                     {"Blank", 0xFF00}
                 };
