@@ -416,16 +416,18 @@ namespace MigrationAssistant
             Hashtable keyValuesTable = new Hashtable();
             // When Channel1 is "0", "(2)" is added to both the model and the description written
             // for this drawer.
+            string cashDrawerModel = CashDrawerModel;
+            string cashDrawerDescription = CashDrawerDescription;
             if (CashDrawerChannel1 == "0")
             {
-                CashDrawerDescription = $"SMJ {CashDrawerModel}(2) OPOS CashDrawer";
-                CashDrawerModel += "(2)";
+                cashDrawerDescription = $"SMJ {CashDrawerModel}(2) OPOS CashDrawer";
+                cashDrawerModel += "(2)";
             }
             keyValuesTable[""] = "SMJ.OPOSCashDrawer.Service.2009";
             keyValuesTable["Service"] = "CashDrawerSO.dll";
             keyValuesTable["Version"] = "1.13";
-            keyValuesTable["Model"] = CashDrawerModel;
-            keyValuesTable["Description"] = CashDrawerDescription;
+            keyValuesTable["Model"] = cashDrawerModel;
+            keyValuesTable["Description"] = cashDrawerDescription;
             keyValuesTable["Emulation"] = "1";
             keyValuesTable["Interface"] = CashDrawerInterface;
             keyValuesTable["Port"] = CashDrawerPort;

@@ -160,6 +160,22 @@ namespace Tests.Part006
         }
 
         [Fact]
+        public void Apply_TwoDrawersOnChannelZero_EachGetsOneSuffix()
+        {
+            string file = Path.Combine(root, "Star", "futurePRNT", "Migration", Previous + ".json");
+            string drawer = "{ \"name\": \"TSP100IV_CD_N\", \"active\": \"1\", \"cap_status\": \"1\", \"channel1\": \"0\", \"off_pulse\": \"200\", \"on_pulse\": \"200\", \"logical_device_list\": [ \"CashDrawerN\" ] }";
+            string json = File.ReadAllText(file);
+            json = json.Substring(0, json.IndexOf("\"cash_drawer_list\"")) + "\"cash_drawer_list\": [ " + drawer.Replace("N", "1") + ", " + drawer.Replace("N", "2") + " ] } }";
+            File.WriteAllText(file, json);
+
+            Apply(Previous);
+
+            Assert.Equal(new[] { R.String_Imported_successfully }, Modals.Seen);
+            foreach (string name in new[] { "TSP100IV_CD_1", "TSP100IV_CD_2" })
+                Assert.Equal("TSP100IVU(2)", Value(@"SOFTWARE\OLEforRetail\ServiceOPOS\CashDrawer\" + name, "Model"));
+        }
+
+        [Fact]
         public void Apply_MissingExportFile_FailsBeforeAnyChange()
         {
             Apply("Gone");
