@@ -20,7 +20,10 @@ namespace Tests.Part008
 			byte[] reply = new byte[] { 0xFF }.Concat(StatusFrame).ToArray();
 			var parser = new EmulationDisabledParser(StarPrinterEmulation.StarPRNT);
 
-			Assert.Equal(ParseResult.Success, parser.Parse(reply, reply.Length).ReturnCode);
+			ParseResult2 result = parser.Parse(reply, reply.Length);
+			Assert.Equal(ParseResult.Success, result.ReturnCode);
+			// The range read off the port covers the stray byte and the whole frame.
+			Assert.Equal(reply.Length, result.Range.X + result.Range.Y);
 			Assert.True(parser.Status.CoverOpen);
 			Assert.True(parser.Status.HasError);
 			Assert.True(parser.Status.PaperEmpty);

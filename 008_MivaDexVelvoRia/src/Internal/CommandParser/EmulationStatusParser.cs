@@ -66,6 +66,8 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
 		readonly StarPrinterEmulation emulation;
 
+		int frameOffset;
+
 		protected EmulationStatusParser(StarPrinterEmulation emulation)
 		{
 			this.emulation = emulation;
@@ -78,6 +80,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 				// Each pass drops one more leading byte, so a frame that comes after stray bytes
 				// can still be found.
 				var elemsToParse = receivedBytes.Skip(i).Take(count - i).ToArray ();
+				frameOffset = i;
 				var result = ParseFrame(elemsToParse, elemsToParse.Length);
 
 				// When StopAtFirstFrame is set, only offset 0 is tried. Otherwise scanning goes on
@@ -119,7 +122,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 					var markerIndex = -1;
 					// Looks for the 3A 42 marker inside the block. The two bytes after it give the
 					// payload length, big-endian, and the payload starts after those.
-					for (var i = size + 3; i < blockEnd; i++)
+					for (var i = size + 3; i < blockEnd - 1; i++)
 					{
 						if (readArray[i] == 0x3a && readArray[i + 1] == 0x42)
 						{
@@ -143,9 +146,9 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 				Payload = System.Array.Empty<byte>();
 			}
 
-			// The range consumed is the frame plus, when present, the 2 length bytes and the
-			// block.
-			return new ParseResult2(ParseResult.Success, new ByteRange(0, overheadSize));
+			// The range consumed is any skipped leading bytes and the frame plus, when present,
+			// the 2 length bytes and the block.
+			return new ParseResult2(ParseResult.Success, new ByteRange(0, frameOffset + overheadSize));
 		}
 
 		bool Validate(byte value)
