@@ -34,6 +34,10 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                 byte[] data = byteData.Skip(i).Take(dataLength - i).ToArray<byte>();
 
                 ParseResult2 result = this.ParseAt(data, data.Length);
+                if (result.ReturnCode == ParseResult.Success)
+                {
+                    return new ParseResult2(ParseResult.Success, new ByteRange(0, i + 4));
+                }
                 // With StopOnFirstMatch, the result at offset 0 is returned whatever it is, even
                 // Invalid.
                 if (this.StopOnFirstMatch || result.ReturnCode != ParseResult.Invalid)
@@ -87,7 +91,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
                     return new ParseResult2(ParseResult.Invalid);
                 }
             }
-            // The range is relative to the trimmed slice, not to the caller's buffer, when i > 0.
+            // The range is relative to the trimmed slice; Parse widens it to cover skipped bytes.
             this.PrinterStatus = this.CreateStatus(data);
             return new ParseResult2(ParseResult.Success, new ByteRange(0, 4));
         }
