@@ -129,7 +129,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
                         item.JobId = commandFn[dataOffset] + (commandFn[dataOffset + 1] * 256);
                         item.JobState = SpoolJobConverter.ToSpoolJobState(commandFn[dataOffset + 2]);
-                        item.ElapsedTime = commandFn.Skip(dataOffset + 3).Take(dataOffset + 3 + 4).ToArray().ToInt();
+                        item.ElapsedTime = commandFn.Skip(dataOffset + 3).Take(4).ToArray().ToInt();
                         item.JobReceivedInterface = SpoolJobConverter.ToReceivedInterface(commandFn[dataOffset + 7]);
 
                         var responseBit = (commandFn[dataOffset + 8] == 0x01) ? true : false;
