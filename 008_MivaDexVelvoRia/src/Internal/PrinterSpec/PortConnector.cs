@@ -53,6 +53,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                     {
                         Extensions.TaskExtensions.WaitSync(Task.Delay(10));
                     }
+                    firstSucceeded = requests[0].Status != TaskStatus.Faulted;
                     if (firstSucceeded)
                     {
                         ModelDetectionInformation = VelvoRiaManager.q(port, ac.cp, timeout);
