@@ -125,7 +125,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             try
             {
                 information = VelvoRiaManager.q(port, ac.b, timeout);
-                return Tuple.Create(information.Value, StarPrinterEmulation.StarLine);
+                return Tuple.Create(information.Value, StarPrinterEmulation.StarPRNT);
             }
             catch (Exception)
             {
@@ -147,14 +147,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
             // succeeds.
             if (await aaq.i(port, timeout, ac.b, ao, false).ConfigureAwait(false))
             {
-                Task[] requests = new[]
+                Task<bool>[] requests = new[]
                 {
                     aaq.i(port, timeout, ac.b, ao, true),
                     aaq.j(port, timeout, ac.b, ao)
                 };
                 await Task.WhenAny(requests).ConfigureAwait(false);
-                bool firstSucceeded = requests[0].Status != TaskStatus.Faulted;
-                bool secondSucceeded = requests[1].Status != TaskStatus.Faulted;
+                bool firstSucceeded = requests[0].Status != TaskStatus.Faulted && (requests[0].Status != TaskStatus.RanToCompletion || requests[0].Result);
+                bool secondSucceeded = requests[1].Status != TaskStatus.Faulted && (requests[1].Status != TaskStatus.RanToCompletion || requests[1].Result);
 
                 if (firstSucceeded || secondSucceeded)
                 {
