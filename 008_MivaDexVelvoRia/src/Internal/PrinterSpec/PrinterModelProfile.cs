@@ -351,7 +351,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                     Emulation = StarPrinterEmulation.StarPRNT,
                     Name = "TSP100IV_SK",
                     FirmwareNamePattern = (@"^TSP1[0-9]{2}IV.*SK.*", @"^TSP1[0-9]{2}.*SK.*"),
-                    DeviceModelPattern = (@"^TSP1[0-9]{2}IV.*\(STR-001\)$", @"^TSP1[0-9]{2}.*\(STR-001\)$"),
+                    DeviceModelPattern = (@"^TSP1[0-9]{2}IV.*SK.*\(STR-001\)$", @"^TSP1[0-9]{2}.*\(STR-001\)$"),
                     ExModelNamePattern = (@"^TSP1[0-9]{2}IV.*SK.*", @"^TSP1[0-9]{2}.*SK.*"),
                     UsesLegacyProtocol = true,
                     FirmwareVersion = "4.0.0",
