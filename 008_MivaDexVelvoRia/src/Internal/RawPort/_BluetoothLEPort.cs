@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 		
 		/// <summary>
 		/// Open means a transport object exists; ConfirmOpenAsync clears it first and sets it
-		/// before connecting, and CloseTransport does not clear it.
+		/// before connecting, and CloseTransport clears it.
 		/// </summary>
 		public override bool IsOpen => cancellableTask != null;
 
@@ -210,6 +210,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 		{
 			gattDeviceService?.Dispose();
 			cancellableTask?.Disconnect();
+			cancellableTask = null;
 		}
 
 		private void CheckAvailableCore()
