@@ -127,6 +127,10 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
         public GattCharacteristicProperties CharacteristicProperties { get; internal set; }
 
+#pragma warning disable CS0067 // no adapter: no value ever arrives
+        public event TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> ValueChanged;
+#pragma warning restore CS0067
+
         public IAsyncOperation<GattWriteResult> WriteClientCharacteristicConfigurationDescriptorWithResultAsync(GattClientCharacteristicConfigurationDescriptorValue clientCharacteristicConfigurationDescriptorValue)
         {
             return TaskOperation<GattWriteResult>.FromResult(new GattWriteResult());

@@ -187,14 +187,16 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>
-        /// Only ConfirmOnly and ProvidePin are answered. Requests of the other requested kinds,
-        /// ConfirmPinMatch and DisplayPin, get no Accept call.
+        /// ConfirmOnly, ConfirmPinMatch and DisplayPin are accepted directly. ProvidePin is
+        /// answered with PairingPin.
         /// </summary>
         private void CustomPairing_PairingRequested(DeviceInformationCustomPairing sender, DevicePairingRequestedEventArgs args)
         {
             switch (args.PairingKind)
             {
                 case DevicePairingKinds.ConfirmOnly:
+                case DevicePairingKinds.ConfirmPinMatch:
+                case DevicePairingKinds.DisplayPin:
                     args.Accept();
                     break;
                 case DevicePairingKinds.ProvidePin:
@@ -361,6 +363,12 @@ namespace MivaDex.VelvoRia.Internal.Util
 
             /// Throw exception.
             ThrowVelvoRiaIllegalDeviceStateException(this._bluetoothPairingStatus);
+
+            gattCharacteristic.ValueChanged -= GattCharacteristic_ValueChanged;
+            if (value)
+            {
+                gattCharacteristic.ValueChanged += GattCharacteristic_ValueChanged;
+            }
 
             while (true)
             {
