@@ -64,6 +64,11 @@ namespace MivaDex.VelvoRia.Internal.Util
         private static Dictionary<string, IntPtr> libraries = new Dictionary<string, IntPtr>();
 
         /// <summary>
+        /// the number of instances holding each shared handle, by library name.
+        /// </summary>
+        private static Dictionary<string, int> referenceCounts = new Dictionary<string, int>();
+
+        /// <summary>
         /// this is a sync object for loading and releasing the DLLs.
         /// </summary>
         private static object syncObject = new Object();
@@ -148,6 +153,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                     // Handles are shared across instances by LibraryName, not by resolved path, so
                     // loaders with the same name reuse one LoadLibrary handle.
                     Handle = (IntPtr)libraries[this.LibraryName];
+                    referenceCounts[this.LibraryName]++;
                     return;
                 }
 
@@ -166,6 +172,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                 }
 
                 libraries[this.LibraryName] = Handle;
+                referenceCounts[this.LibraryName] = 1;
             }
         }
 
@@ -182,13 +189,17 @@ namespace MivaDex.VelvoRia.Internal.Util
                     return;
                 }
 
-                // The handle and the shared entry are cleared whatever FreeLibrary returns.
-                FreeLibrary(Handle);
+                // The last holder frees the library; the handle and the shared entry are cleared
+                // whatever FreeLibrary returns.
+                if (--referenceCounts[this.LibraryName] == 0)
+                {
+                    FreeLibrary(Handle);
+                    libraries.Remove(this.LibraryName);
+                    referenceCounts.Remove(this.LibraryName);
+                }
 
                 //invalidate the handle of the DLL
                 Handle = IntPtr.Zero;
-
-                libraries.Remove(this.LibraryName);
             }
         }
 
