@@ -116,7 +116,14 @@ namespace MivaDex.VelvoRia.Internal.Util
             if (a is Action<Task> continue_task)
             {
                 // This runs outside the lock and before the next queued job starts.
-                continue_task(task);
+                try
+                {
+                    continue_task(task);
+                }
+                catch (Exception)
+                {
+                    // The queue moves on to the next job even when a continuation throws.
+                }
             }
 
             // Done is cleared only when Jobs is empty under the lock. A job queued during
