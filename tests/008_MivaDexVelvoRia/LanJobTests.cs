@@ -99,6 +99,30 @@ namespace Tests.Part008
             Assert.Equal("001162000001", p.ConnectionSettings.Identifier);
         }
 
+        private class ThrowingFinder : Finder
+        {
+            public override void DiscoveryFinished(object sender)
+            {
+                base.DiscoveryFinished(sender);
+                throw new InvalidOperationException("handler fault");
+            }
+        }
+
+        [Fact]
+        public void DiscoveryStartsAgainAfterItsFinishedHandlerThrew()
+        {
+            var finder = new ThrowingFinder();
+            IStarDeviceDiscoveryManager discovery = StarDeviceDiscoveryManagerFactory.Create(new[] { InterfaceType.Lan });
+            discovery.DiscoveryTime = 300;
+            discovery.StarDeviceDiscoveryManagerDelegate = finder;
+            discovery.StartDiscovery();
+            Assert.True(finder.Finished.Wait(5000));
+            Thread.Sleep(100);
+            finder.Finished.Reset();
+            discovery.StartDiscovery();
+            Assert.True(finder.Finished.Wait(5000));
+        }
+
         [Fact]
         public async Task WriteSendsTheBytesAsTheyAre()
         {

@@ -144,16 +144,18 @@ namespace MivaDex.VelvoRia.Internal.Util
                     this.TokenSource.CancelAfter(timeoutMs);
                 }
 
-                // If RunAsync throws, the token source is left in place, so IsRunning stays true
-                // and a later Start fails with AlreadyStarted.
+                // The token source is cleared whether RunAsync completes, is cancelled or throws,
+                // so a later Start can run again.
                 await this.RunAsync(this.TokenSource.Token).ConfigureAwait(false);
-
-                this.TokenSource?.Dispose();
-                this.TokenSource = null;
             }
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                this.TokenSource?.Dispose();
+                this.TokenSource = null;
             }
         }
 
