@@ -50,7 +50,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                 {
                     // A count of 1 after release means nobody holds the key, so the entry is
                     // dropped to keep the dictionary from growing with every key ever used.
-                    if (semaphore.CurrentCount == 1)
+                    if (semaphore.CurrentCount == 1 && Semaphores.TryGetValue(key, out var current) && current == semaphore)
                     {
                         Semaphores.TryRemove(key, out semaphore);
                     }
