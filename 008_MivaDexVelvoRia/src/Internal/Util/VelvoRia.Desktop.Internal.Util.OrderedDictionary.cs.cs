@@ -25,7 +25,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         {
             // Both stores are copied, so later changes to either dictionary do not affect the
             // other.
-            this.indexByKey = new Dictionary<TKey, int>(other.indexByKey);
+            this.indexByKey = new Dictionary<TKey, int>(other.indexByKey, other.indexByKey.Comparer);
             this.entries = new List<KeyValuePair<TKey, TValue>>(other.entries);
         }
 
@@ -112,10 +112,10 @@ namespace MivaDex.VelvoRia.Internal.Util
         private void AddEntry(TKey key, TValue value)
         {
             var entry = new KeyValuePair<TKey, TValue>(key, value);
+            // Dictionary.Add throws on a duplicate key before the entry is appended to the list,
+            // so the list and the index stay in step.
+            this.indexByKey.Add(key, this.entries.Count);
             this.entries.Add(entry);
-            // Dictionary.Add throws on a duplicate key, but only after the entry was appended to
-            // the list, which leaves the list one entry longer than the index.
-            this.indexByKey.Add(key, this.entries.Count - 1);
         }
 
         public bool Remove(TKey key)
