@@ -29,9 +29,9 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>
-        /// All three forms end up as the same replacement, and because "\n" is replaced first,
-        /// "\r\n" no longer matches as one unit and becomes two replacements.
+        /// All three forms end up as the same replacement, and because "\r\n" is replaced first,
+        /// it matches as one unit and becomes a single replacement.
         /// </summary>
-        private static readonly string[] LineBreaks = new[] { "\n", "\r\n", "\r" };
+        private static readonly string[] LineBreaks = new[] { "\r\n", "\n", "\r" };
     }
 }
