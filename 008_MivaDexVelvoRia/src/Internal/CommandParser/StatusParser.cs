@@ -260,7 +260,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
             var models = s.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             Capabilities = new PrinterInterfaces(models);
-            return new ParseResult2(ParseResult.Success, new ByteRange(indexBegin - 9, indexEnd + 2 + 1));
+            return new ParseResult2(ParseResult.Success, new ByteRange(indexBegin - 9, indexEnd + 2 + 1 - (indexBegin - 9)));
         }
 
         public PrinterInterfaces Capabilities = new PrinterInterfaces(false, false, false, false, false, false, false, false, false, false, false, false);
