@@ -31,7 +31,7 @@ namespace LabelSetup
             string mutexName = @"Global\LabelSetup.Program.IsAppAlreadyRunning.NamedMutex.";
             // One mutex per printer name lets different printers each run their own copy; args[0]
             // is the executable path, so a missing printer argument throws here.
-            mutexName += args[1];
+            mutexName += args[1].Replace('\\', '/');
             // initiallyOwned is true, so createNew false means another process already holds this
             // name.
             mutex = new Mutex(true, mutexName, out createNew);

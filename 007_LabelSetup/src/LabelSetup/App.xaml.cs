@@ -30,7 +30,7 @@ public partial class App : Application
         bool createdNew;
         // The Global\ prefix makes the name visible across sessions, so only one copy per printer
         // name runs on the machine. args[0] is the executable path and args[1] the printer name.
-        var mutexName = @"Global\" + "LabelSetup.Program.IsAppAlreadyRunning.NamedMutex." + args[1];
+        var mutexName = @"Global\" + "LabelSetup.Program.IsAppAlreadyRunning.NamedMutex." + args[1].Replace('\\', '/');
         mutex = new(true, mutexName, out createdNew);
 
         // Another copy owns the mutex. A null mutex tells OnExit to skip ReleaseMutex, which
