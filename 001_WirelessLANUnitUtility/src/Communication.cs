@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 
 namespace WirelessLANUnitUtility
 {
-    class Communicationcs
+    class Communication
     {
         private StarPrinter Printer { get; set; }
-        public Communicationcs(StarPrinter starPrinter)
+        public Communication(StarPrinter starPrinter)
         {
             Printer = starPrinter;
         }
