@@ -249,7 +249,7 @@ namespace MivaDex.WindowsPrintingController.Configuration3
 			PRINTER_DEFAULTS printerDefaults;
 			printerDefaults.datatype = "Raw";
 			printerDefaults.devMode = IntPtr.Zero;
-			printerDefaults.desiredAccess = (int)PRINTER_ALL_ACCESS;
+			printerDefaults.desiredAccess = PRINTER_ALL_ACCESS;
 
 			IntPtr printer;
 			if ( Native_OpenPrinter(printerName, out printer, ref printerDefaults) == false )

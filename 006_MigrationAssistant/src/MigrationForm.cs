@@ -255,7 +255,7 @@ namespace MigrationAssistant
             {
                 // Installation counts as present only when the InstallPath string value exists
                 // under this HKLM key. Any read error counts as not installed.
-                if ((string)(object)MivaDex.Helpers.Registry.Factory.I.New_RegistryPlumber().ReadKeyValue(Microsoft.Win32.Registry.LocalMachine, SubKey, Key, RegistryValueKind.String) != null)
+                if ((string)MivaDex.Helpers.Registry.Factory.I.New_RegistryPlumber().ReadKeyValue(Microsoft.Win32.Registry.LocalMachine, SubKey, Key, RegistryValueKind.String) != null)
                     Flag = true;
             }
             catch (Exception)

@@ -1010,7 +1010,7 @@ namespace MivaDex.VelvoRia
                 // example, with 10000 ms, round 0, and USB and MAC both known, 10000 - 2000 - 1000
                 // = 7000, which is raised to 15000. In round 2 the result is 10000 - 4000 - 3000 =
                 // 3000, raised to 5000, plus 2000, giving 7000.
-                int btleOpenTimeout = (int)_timeout;
+                int btleOpenTimeout = _timeout;
 
                 if (USBSerialNumber != StarConnectionIdentifier.UnavailableFormat)
                 {
@@ -1039,7 +1039,7 @@ namespace MivaDex.VelvoRia
                     {
                         // Each attempt's wait is cut to the time left in the budget. If the
                         // elapsed time already exceeds the budget, the result is zero or negative.
-                        nextWaitTime = stopWatch.ElapsedMilliseconds + btiWaitTime < _timeout ? btiWaitTime : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                        nextWaitTime = stopWatch.ElapsedMilliseconds + btiWaitTime < _timeout ? btiWaitTime : _timeout - (int)stopWatch.ElapsedMilliseconds;
 
                         List<string> wsdMacList = new List<string>();
                         // The identifier the user entered is normalised, and any MAC equal to it
@@ -1061,11 +1061,11 @@ namespace MivaDex.VelvoRia
                     {
                         if (interfaceType == InterfaceType.BluetoothLE)
                         {
-                            nextWaitTime = stopWatch.ElapsedMilliseconds + btleOpenTimeout < _timeout ? btleOpenTimeout : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                            nextWaitTime = stopWatch.ElapsedMilliseconds + btleOpenTimeout < _timeout ? btleOpenTimeout : _timeout - (int)stopWatch.ElapsedMilliseconds;
                         }
                         else
                         {
-                            nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                            nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : _timeout - (int)stopWatch.ElapsedMilliseconds;
                         }
 
                         toReturn = await PortRegistry.ConnectAsync(_connectionSettings, nextWaitTime, null).ConfigureAwait(false);
@@ -1087,7 +1087,7 @@ namespace MivaDex.VelvoRia
                     {
                         if (interfaceType != InterfaceType.Usb && USBSerialNumber != StarConnectionIdentifier.UnavailableFormat)
                         {
-                            int nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                            int nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : _timeout - (int)stopWatch.ElapsedMilliseconds;
                             toReturn = await PortRegistry.ConnectAsync(new StarConnectionSettings(InterfaceType.Usb, USBSerialNumber, false), nextWaitTime, null).ConfigureAwait(false);
                         }
                     }
@@ -1107,7 +1107,7 @@ namespace MivaDex.VelvoRia
                             {
                                 if (interfaceType != InterfaceType.Bluetooth && BTAddress != StarConnectionIdentifier.UnavailableFormat)
                                 {
-                                    int nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                                    int nextWaitTime = stopWatch.ElapsedMilliseconds + usbLinkWaitTime < _timeout ? usbLinkWaitTime : _timeout - (int)stopWatch.ElapsedMilliseconds;
                                     toReturn = await PortRegistry.ConnectAsync(new StarConnectionSettings(InterfaceType.Bluetooth, BTAddress, false), nextWaitTime, null).ConfigureAwait(false);
                                 }
                             }
@@ -1124,7 +1124,7 @@ namespace MivaDex.VelvoRia
                             {
                                 if (interfaceType != InterfaceType.Lan)
                                 {
-                                    int nextWaitTime = stopWatch.ElapsedMilliseconds + btiWaitTime < _timeout ? btiWaitTime : (int)_timeout - (int)stopWatch.ElapsedMilliseconds;
+                                    int nextWaitTime = stopWatch.ElapsedMilliseconds + btiWaitTime < _timeout ? btiWaitTime : _timeout - (int)stopWatch.ElapsedMilliseconds;
                                     List<string> wsdMacList = new List<string>();
                                     if (macAddress != StarConnectionIdentifier.UnavailableFormat)
                                     {

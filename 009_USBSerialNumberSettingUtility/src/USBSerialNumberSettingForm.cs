@@ -228,7 +228,7 @@ namespace USBSerialNumberSettingUtility
             // The first call, with an empty buffer, only reports the size needed in dwNeeded; the
             // second call fills the buffer. Flags 6 is printerEnumLocal | printerEnumConnections.
             EnumPrinters(6, null, printerEnumLocal, pAddr, 0, out dwNeeded, out dwReturned);
-            pAddr = Marshal.AllocHGlobal((int)(dwNeeded + 1));
+            pAddr = Marshal.AllocHGlobal(dwNeeded + 1);
             EnumPrinters(6, null, printerEnumLocal, pAddr, dwNeeded, out dwNeeded, out dwReturned);
             IntPtr tmpPAddr = pAddr;
 

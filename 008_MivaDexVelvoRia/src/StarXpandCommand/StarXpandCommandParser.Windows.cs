@@ -31,8 +31,6 @@ namespace MivaDex.VelvoRia.StarXpandCommand
 
         private readonly NativeLibrary Parser;
 
-        private NativeLibrary arg => Parser;
-
         public NativeCommandParser()
         {
             var stringValue = typeof(NativeLibrary).Namespace;
@@ -81,7 +79,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseDelegate parser0;
             try
             {
-                parser0 = arg.GetDelegate<ParseDelegate>("aKSQuX");
+                parser0 = Parser.GetDelegate<ParseDelegate>("aKSQuX");
             }
             catch (Exception)
             {
@@ -119,7 +117,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             ParseWithHeaderDelegate parser1;
             try
             {
-                parser1 = arg.GetDelegate<ParseWithHeaderDelegate>("");
+                parser1 = Parser.GetDelegate<ParseWithHeaderDelegate>("");
             }
             catch (Exception)
             {

@@ -636,17 +636,17 @@ namespace LabelSetup.ViewModel
         /// </summary>
         private void Apply()
         {
-            var paperRotation = PaperRotationList.Value[((int)SelectedPaperRotationIndex.Value)];
+            var paperRotation = PaperRotationList.Value[SelectedPaperRotationIndex.Value];
             switch (paperRotation)
             {
                 case PaperRotation.Property.Degree0:
                 case PaperRotation.Property.Degree180:
-                    PrinterManager.SetDefaultPaperAndOrientation(FormInfoList.Value[(int)SelectedPaperSizeIndex.Value].pName, 1);
+                    PrinterManager.SetDefaultPaperAndOrientation(FormInfoList.Value[SelectedPaperSizeIndex.Value].pName, 1);
                     break;
 
                 case PaperRotation.Property.Degree90:
                 case PaperRotation.Property.Degree270:
-                    PrinterManager.SetDefaultPaperAndOrientation(FormInfoList.Value[(int)SelectedPaperSizeIndex.Value].pName, 2);
+                    PrinterManager.SetDefaultPaperAndOrientation(FormInfoList.Value[SelectedPaperSizeIndex.Value].pName, 2);
                     break;
             }
 
@@ -654,18 +654,18 @@ namespace LabelSetup.ViewModel
             {
                 // The stored millimetre Width and Height are written, not the text of either unit
                 // box.
-                PrinterManager.SetUserDefinedPaper(FormInfoList.Value[(int)SelectedPaperSizeIndex.Value], Width, Height);
+                PrinterManager.SetUserDefinedPaper(FormInfoList.Value[SelectedPaperSizeIndex.Value], Width, Height);
             }
 
-            PrinterManager.SetPrinterData("PaperCutterPageType", (int)PaperCutterPageTypeList.Value[((int)SelectedPaperCutterPageTypeIndex.Value)]);
-            PrinterManager.SetPrinterData("PaperCutterDocType", (int)PaperCutterDocTypeList.Value[((int)SelectedPaperCutterDocTypeIndex.Value)]);
+            PrinterManager.SetPrinterData("PaperCutterPageType", (int)PaperCutterPageTypeList.Value[SelectedPaperCutterPageTypeIndex.Value]);
+            PrinterManager.SetPrinterData("PaperCutterDocType", (int)PaperCutterDocTypeList.Value[SelectedPaperCutterDocTypeIndex.Value]);
             // TopSearch goes through its own mapping rather than a plain enum cast, unlike the
             // other options.
-            PrinterManager.SetPrinterData("TopSearch", TopSearch.GetRegistryValue(TopSearchList.Value[(int)SelectedTopSearchIndex.Value]));
-            PrinterManager.SetPrinterData("PrintDensity", (int)PrintDensityList.Value[((int)SelectedPrintDensityIndex.Value)]);
-            PrinterManager.SetPrinterData("PrintSpeed", (int)PrintSpeedList.Value[((int)SelectedPrintSpeedIndex.Value)]);
+            PrinterManager.SetPrinterData("TopSearch", TopSearch.GetRegistryValue(TopSearchList.Value[SelectedTopSearchIndex.Value]));
+            PrinterManager.SetPrinterData("PrintDensity", (int)PrintDensityList.Value[SelectedPrintDensityIndex.Value]);
+            PrinterManager.SetPrinterData("PrintSpeed", (int)PrintSpeedList.Value[SelectedPrintSpeedIndex.Value]);
 
-            paperRotation = PaperRotationList.Value[((int)SelectedPaperRotationIndex.Value)];
+            paperRotation = PaperRotationList.Value[SelectedPaperRotationIndex.Value];
             switch (paperRotation)
             {
                 case PaperRotation.Property.Degree0:

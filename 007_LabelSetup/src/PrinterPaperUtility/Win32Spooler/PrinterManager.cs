@@ -445,7 +445,7 @@ namespace PrinterPaperUtility.Win32Spooler
                 return paperName;
             }
 
-            IntPtr pAddr = Marshal.AllocCoTaskMem((int)(iNeeded + 100));
+            IntPtr pAddr = Marshal.AllocCoTaskMem(iNeeded + 100);
             int iRet = DocumentProperties(IntPtr.Zero, this.hPrinter, this.printerName, pAddr, IntPtr.Zero, 0x02);   // 0x02 ... DM_OUT_BUFFER
             if (iRet < 0)
             {

@@ -49,7 +49,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 
         private Dictionary<DeviceInfoField, string> fields;
 
-        private readonly IReadOnlyList<byte> commandBytes = ((IEnumerable<byte>)InitializeCommands.InitializeFrame.BuildInitialize()).ToList<byte>();
+        private readonly IReadOnlyList<byte> commandBytes = InitializeCommands.InitializeFrame.BuildInitialize().ToList<byte>();
 
         public IReadOnlyList<byte> CommandBytes
         {

@@ -11,7 +11,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
 	/// </summary>
 	internal class EtbCounterParser : ParserBase
 	{
-		private readonly IReadOnlyList<byte> commandBytes = ((IEnumerable<byte>)OptionCommands.OptionSelectors.BuildOptionZero()).ToList<byte>();
+		private readonly IReadOnlyList<byte> commandBytes = OptionCommands.OptionSelectors.BuildOptionZero().ToList<byte>();
 
 		/// <summary>
 		/// -1 marks "not parsed yet"; a parsed counter is a byte value from 0 to 255, so it never

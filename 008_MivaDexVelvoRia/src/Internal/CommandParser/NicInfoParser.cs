@@ -16,7 +16,7 @@ namespace MivaDex.VelvoRia.Internal.CommandParser
     /// </summary>
     internal class NicInfoParser : ParserBase
     {
-        private readonly IReadOnlyList<byte> commandBytes = ((IEnumerable<byte>)SpoolCommands.BuildBroadcast(SpoolCommands.SpoolerVersion.VersionOneZero)).ToList<byte>();
+        private readonly IReadOnlyList<byte> commandBytes = SpoolCommands.BuildBroadcast(SpoolCommands.SpoolerVersion.VersionOneZero).ToList<byte>();
 
         public IReadOnlyList<byte> CommandBytes
         {

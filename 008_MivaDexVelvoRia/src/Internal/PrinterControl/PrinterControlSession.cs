@@ -41,17 +41,17 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         VelvoRiaException velvoRiaException = new VelvoRiaUnprintableException(global::MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
         {
           ErrorCode = 1000,
-          Status = (StarPrinterStatus)starPrinterStatus
+          Status = starPrinterStatus
         };
-        LogHelper.Create(this, 46).Log(() => LogHelper.Error((VelvoRiaException)velvoRiaException));
+        LogHelper.Create(this, 46).Log(() => LogHelper.Error(velvoRiaException));
         throw velvoRiaException;
       }
       // The light density and option selectors go out as one buffer, so the printer gets the whole
       // mode switch in a single write.
       List<byte> list = new List<byte>();
-      list.AddRange((IEnumerable<byte>) ModeCommands.DensityCommands.BuildLight());
-      list.AddRange((IEnumerable<byte>) OptionCommands.OptionSelectors.BuildOptionTwo());
-      list.AddRange((IEnumerable<byte>) OptionCommands.OptionSelectors.BuildOptionZero());
+      list.AddRange(ModeCommands.DensityCommands.BuildLight());
+      list.AddRange(OptionCommands.OptionSelectors.BuildOptionTwo());
+      list.AddRange(OptionCommands.OptionSelectors.BuildOptionZero());
       await port.WriteAsync(list.ToArray(), timeout - (int) stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
       while (true)
       {
@@ -62,7 +62,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
             throw new VelvoRiaUnprintableException(global::MivaDex.VelvoRia.ErrorMessages.GetMessage(VelvoRiaErrorMessage.DeviceHasError))
             {
               ErrorCode = 1000,
-              Status = (StarPrinterStatus)starPrinterStatus
+              Status = starPrinterStatus
             };
           int? etbCounter = starPrinterStatus.DetailInternal.EtbCounter;
           int num = 0;
@@ -89,7 +89,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
           {
             ex1 = ex;
           }
-          LogHelper.Create(this, 100).Log(() => LogHelper.Error((VelvoRiaException) ex1));
+          LogHelper.Create(this, 100).Log(() => LogHelper.Error(ex1));
           throw ex1;
         }
       }
@@ -104,9 +104,9 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
       Stopwatch stopwatch = new Stopwatch();
       stopwatch.Start();
       List<byte> list = new List<byte>();
-      list.AddRange((IEnumerable<byte>)OptionCommands.OptionSelectors.BuildOptionOne());
-      list.AddRange((IEnumerable<byte>)ModeCommands.DensityCommands.BuildLight());
-      list.AddRange((IEnumerable<byte>)OptionCommands.OptionSelectors.BuildOptionZero());
+      list.AddRange(OptionCommands.OptionSelectors.BuildOptionOne());
+      list.AddRange(ModeCommands.DensityCommands.BuildLight());
+      list.AddRange(OptionCommands.OptionSelectors.BuildOptionZero());
       try
       {
         await port.WriteAsync(list.ToArray(), timeout - (int)stopwatch.ElapsedMilliseconds).ConfigureAwait(false);
@@ -146,7 +146,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterControl
         {
           ex1 = ex;
         }
-        LogHelper.Create(this, 170).Log(() => LogHelper.Error((VelvoRiaException) ex1));
+        LogHelper.Create(this, 170).Log(() => LogHelper.Error(ex1));
         throw ex1;
       }
     }

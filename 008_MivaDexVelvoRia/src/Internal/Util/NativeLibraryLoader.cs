@@ -152,7 +152,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                 {
                     // Handles are shared across instances by LibraryName, not by resolved path, so
                     // loaders with the same name reuse one LoadLibrary handle.
-                    Handle = (IntPtr)libraries[this.LibraryName];
+                    Handle = libraries[this.LibraryName];
                     referenceCounts[this.LibraryName]++;
                     return;
                 }
@@ -227,7 +227,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             // T must be a delegate type matching the native signature.
             // GetDelegateForFunctionPointer throws for a non-delegate type even though the class
             // constraint allows it.
-            return Marshal.GetDelegateForFunctionPointer<T>(pointer) as T;
+            return Marshal.GetDelegateForFunctionPointer<T>(pointer);
         }
 
         /// <summary>
