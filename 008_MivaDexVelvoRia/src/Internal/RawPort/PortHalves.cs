@@ -18,17 +18,17 @@ namespace MivaDex.VelvoRia.Internal.RawPort
     /// <summary>Fields of TcpPort (the other half is TcpPort.cs).</summary>
     internal partial class TcpPort : NetworkRawPort
     {
-        private readonly InterfaceType v = InterfaceType.Lan;
+        private readonly InterfaceType interfaceType = InterfaceType.Lan;
 
-        private int x;
+        private int port;
 
-        private BoundedCollection<byte> z;
+        private BoundedCollection<byte> receiveBuffer;
 
-        private List<string> ab;
+        private List<string> macAddresses;
 
-        private TcpClient ac;
+        private TcpClient client;
 
-        private CancellationTokenSource aa;
+        private CancellationTokenSource receiveCancellation;
 
         /// <summary>Found by UDP look-up on the first open, or handed on from an open port.</summary>
         public StarNicInformation NicInformation { get; set; }
@@ -43,25 +43,25 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// <summary>Local port to bind: 0 lets the system choose one.</summary>
         public const int AnyLocalPort = 0;
 
-        private readonly string af;
+        private readonly string localAddress;
 
-        private readonly int adr;
+        private readonly int localPort;
 
-        private readonly string ah;
+        private readonly string remoteAddress;
 
-        private readonly int ai;
+        private readonly int remotePort;
 
-        private UdpClient ac;
+        private UdpClient client;
 
-        private readonly BoundedCollection<byte[]> z = new BoundedCollection<byte[]>(1024);
+        private readonly BoundedCollection<byte[]> receiveBuffer = new BoundedCollection<byte[]>(1024);
 
         public UdpPort(string localAddress, int localPort, string remoteAddress, int remotePort)
             : base(localAddress)
         {
-            af = localAddress;
-            adr = localPort;
-            ah = remoteAddress;
-            ai = remotePort;
+            this.localAddress = localAddress;
+            this.localPort = localPort;
+            this.remoteAddress = remoteAddress;
+            this.remotePort = remotePort;
         }
 
         public override InterfaceType Interface => InterfaceType.Lan;
@@ -72,7 +72,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
     /// <summary>Fields of UsbPort (the other half is UsbPort.cs).</summary>
     internal partial class UsbPort
     {
-        private InterfaceType aea;
+        private InterfaceType interfaceType;
 
         /// <summary>The USB printer found for the identifier, looked up on first use.</summary>
         public UsbPrinterInformation Printer { get; set; }

@@ -24,7 +24,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return x;
+                return port;
             }
         }
 
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         public override bool IsOpen => Client != null;
 
-        public override InterfaceType Interface => v;
+        public override InterfaceType Interface => interfaceType;
 
         public override IEnumerable<string> PortNames
         {
@@ -45,9 +45,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
                     identifiers.Add(NicInformation.MacAddress);
                 }
 
-                if (ab != null)
+                if (macAddresses != null)
                 {
-                    identifiers.AddRange(ab);
+                    identifiers.AddRange(macAddresses);
                 }
 
                 return identifiers;
@@ -56,29 +56,29 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private TcpClient Client
         {
-            get => ac;
-            set => ac = value;
+            get => client;
+            set => client = value;
         }
 
         private BoundedCollection<byte> ReceiveBuffer
         {
-            get => z;
-            set => z = value;
+            get => receiveBuffer;
+            set => receiveBuffer = value;
         }
 
         private CancellationTokenSource ReceiveCancellation
         {
-            get => aa;
-            set => aa = value;
+            get => receiveCancellation;
+            set => receiveCancellation = value;
         }
 
         public TcpPort(string identifier, int port, List<string> macAddresses = null)
             : base(identifier)
         {
-            z = new BoundedCollection<byte>(8 * 1024 * 1024);
+            receiveBuffer = new BoundedCollection<byte>(8 * 1024 * 1024);
 
-            x = port;
-            ab = macAddresses;
+            this.port = port;
+            this.macAddresses = macAddresses;
         }
 
         protected override void PrepareOpen()
@@ -96,9 +96,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
             {
                 // Get NicInformation.
                 var identifiers = new List<string> { Identifier };
-                if (ab != null)
+                if (macAddresses != null)
                 {
-                    identifiers.AddRange(ab);
+                    identifiers.AddRange(macAddresses);
                 }
 
                 if (NicInformation == null)

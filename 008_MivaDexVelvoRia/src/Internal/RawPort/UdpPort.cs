@@ -18,7 +18,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.af;
+                return this.localAddress;
             }
         }
 
@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return adr;
+                return localPort;
             }
         }
 
@@ -34,7 +34,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.ah;
+                return this.remoteAddress;
             }
         }
 
@@ -42,7 +42,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         {
             get
             {
-                return this.ai;
+                return this.remotePort;
             }
         }
 
@@ -50,8 +50,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private UdpClient Client
         {
-            get => ac;
-            set => ac = value;
+            get => client;
+            set => client = value;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         /// </summary>
         private BoundedCollection<byte[]> ReceiveBuffer
         {
-            get => this.z;
+            get => this.receiveBuffer;
         }
 
         protected override void PrepareOpen()

@@ -12,7 +12,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 {
     internal partial class UsbPort : SerialRawPort
     {
-        public override InterfaceType Interface => aea;
+        public override InterfaceType Interface => interfaceType;
 
         public override IEnumerable<string> PortNames
         {
@@ -32,7 +32,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         public UsbPort(string identifier)
             : base(identifier)
         {
-            aea = InterfaceType.Usb;
+            interfaceType = InterfaceType.Usb;
         }
 
         /// <summary>
