@@ -566,7 +566,7 @@ namespace MivaDex.VelvoRia
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.a, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetStarConfiguration, password, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 
@@ -596,7 +596,7 @@ namespace MivaDex.VelvoRia
                     throw velvoRiaException;
                 }
 
-                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.b, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
+                return await AsyncLockHelpers.RunLockedAsync<string>(this.CurrentPort.RawPort, async () => await this.ExecuteCommandAsync(QueryCommand.GetDefaultStarConfiguration, null, this.StarConfigurationTimeout).ConfigureAwait(false), -1).ConfigureAwait(false);
             }, -1).ConfigureAwait(false);
         }
 

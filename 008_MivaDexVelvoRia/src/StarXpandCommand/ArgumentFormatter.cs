@@ -57,9 +57,9 @@ namespace MivaDex.VelvoRia.StarXpandCommand
 
         public static string FormatBlackMarkPosition(BlackMarkPosition value) => EnumNameProvider.GetName(value);
 
-        public static string x(Channel value) => EnumNameProvider.GetName(value);
+        public static string FormatChannel(Channel value) => EnumNameProvider.GetName(value);
 
-        public static string z(SoundStorageArea value) => EnumNameProvider.GetName(value);
+        public static string FormatSoundStorageArea(SoundStorageArea value) => EnumNameProvider.GetName(value);
 
         public static string FormatInternationalCharacter(Display.InternationalCharacterType value) => EnumNameProvider.GetName(value);
 

@@ -25,7 +25,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             dynamic contents = Command["contents"];
 
             contents.Add(new OrderedDictionary<String, Object>() {{"method",    "Action.Open"},
-                                                                  {"parameter", new OrderedDictionary<String, Object>() {{"channel", ArgumentFormatter.x(parameter.Channel)},
+                                                                  {"parameter", new OrderedDictionary<String, Object>() {{"channel", ArgumentFormatter.FormatChannel(parameter.Channel)},
                                                                                                                          {"on_time", parameter.OnTime}}}});
 
             // Returns this so calls can be chained.

@@ -26,7 +26,7 @@ namespace MivaDex.VelvoRia.StarXpandCommand
             // Each call appends one entry; entries keep call order, so melodies play in the order
             // they were added.
             contents.Add(new OrderedDictionary<String, Object>() {{"method",    "Action.Drive.RegisteredSound"},
-                                                                  {"parameter", new OrderedDictionary<String, Object>() {{"area",   ArgumentFormatter.z(parameter.Area)},
+                                                                  {"parameter", new OrderedDictionary<String, Object>() {{"area",   ArgumentFormatter.FormatSoundStorageArea(parameter.Area)},
                                                                                                                          {"number", parameter.Number},
                                                                                                                          {"volume", parameter.Volume}}}});
 

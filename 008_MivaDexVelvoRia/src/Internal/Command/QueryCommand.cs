@@ -6,9 +6,9 @@ namespace MivaDex.VelvoRia.Internal.Command
     internal enum QueryCommand : byte
     {
         /// <summary>Read the printer's StarConfiguration (the value is the password).</summary>
-        a = 0x24,
+        GetStarConfiguration = 0x24,
 
         /// <summary>Read the printer's default StarConfiguration.</summary>
-        b = 0x25,
+        GetDefaultStarConfiguration = 0x25,
     }
 }

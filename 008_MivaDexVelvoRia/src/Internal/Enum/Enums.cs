@@ -52,7 +52,7 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 namespace MivaDex.VelvoRia.Internal.Log
 {
     /// <summary>Level of a log line (ObjectLogger), named as the code uses it.</summary>
-    internal enum ea
+    internal enum LogLevel
     {
         a,
     }

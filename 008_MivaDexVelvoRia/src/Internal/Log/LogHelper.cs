@@ -43,21 +43,21 @@ namespace MivaDex.VelvoRia.Internal.Log
 
         public void Log(Func<string> message)
         {
-            Write(ea.a, message);
+            Write(LogLevel.a, message);
         }
 
-        private void Write(ea level, Func<string> message)
+        private void Write(LogLevel level, Func<string> message)
         {
             if (!IsEnabled(level)) { return; }
             Output(level, message());
         }
 
-        private void Output(ea level, string message)
+        private void Output(LogLevel level, string message)
         {
             VelvoRiaLogger.Instance.WriteNativeLog($"Thread: {Environment.CurrentManagedThreadId}, [{Target.GetHashCode()}], {TypeName}#{LineNumber} {message}");
         }
 
-        private static bool IsEnabled(ea level)
+        private static bool IsEnabled(LogLevel level)
         {
             return VelvoRiaLogger.Instance.IsRunning;
         }

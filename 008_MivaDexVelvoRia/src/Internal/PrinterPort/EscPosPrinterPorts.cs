@@ -221,14 +221,14 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
         {
             await this.InitializeAsync().ConfigureAwait(false);
 
-            EmulationDisabledParser cg = new EmulationDisabledParser(this.Emulation);
+            EmulationDisabledParser parser = new EmulationDisabledParser(this.Emulation);
 
             // The query command is attached to the parser before it is dispatched.
-            cg.RequestBytes = MiscCommands.QueryCommands.BuildQuery();
+            parser.RequestBytes = MiscCommands.QueryCommands.BuildQuery();
 
-            await CommandDispatcher.SendRawPortCommandAsync(this.RawPort, cg, timeoutMillis, true).ConfigureAwait(false);
+            await CommandDispatcher.SendRawPortCommandAsync(this.RawPort, parser, timeoutMillis, true).ConfigureAwait(false);
 
-            return cg.Status;
+            return parser.Status;
         }
 
         private async Task ClearInputAsync(int timeoutMillis)

@@ -155,13 +155,13 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.e(offset, length).ToArray();
+            return dataBuffer.PopRange(offset, length).ToArray();
         }
         public override async Task<byte[]> ReadAvailableAsync(int length)
         {
             await ParseReceivedDataAsync().ConfigureAwait(false);
 
-            return dataBuffer.h(length).ToArray();
+            return dataBuffer.Peek(length).ToArray();
         }
 
         #endregion Override
@@ -225,7 +225,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterPort
                     lastStatus = parser.Status;
                     dataBuffer.Push(parser.Payload);
 
-                    receivedBuffer.j(0, byteList.Count);
+                    receivedBuffer.RemoveRange(0, byteList.Count);
 
                     byteList.Clear();
                 }

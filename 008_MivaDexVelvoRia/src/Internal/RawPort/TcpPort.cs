@@ -171,12 +171,12 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
-            return ReceiveBuffer.e(offset, bufferSize).ToArray();
+            return ReceiveBuffer.PopRange(offset, bufferSize).ToArray();
         }
 
         private byte[] GetBufferedFrame(int position)
         {
-            return ReceiveBuffer.h(position).ToArray();
+            return ReceiveBuffer.Peek(position).ToArray();
         }
 
         protected override Task WriteBytes(IEnumerable<byte> data, int timeout)

@@ -421,12 +421,12 @@ namespace MivaDex.VelvoRia.Internal.Util
 
         public byte[] ReadRange(int pOffset, int pLength)
         {
-            return _receivedBuffer.e(pOffset, pLength).ToArray();
+            return _receivedBuffer.PopRange(pOffset, pLength).ToArray();
         }
 
         public byte[] ReadBytes(int pLength)
         {
-            return _receivedBuffer.h(pLength).ToArray();
+            return _receivedBuffer.Peek(pLength).ToArray();
         }
 
         public async Task<int> GetMaxWriteSizeAsync(int timeout)

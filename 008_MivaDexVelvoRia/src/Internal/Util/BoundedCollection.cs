@@ -82,7 +82,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>Removes and returns up to length items starting at offset.</summary>
-        public T[] e(int offset, int length)
+        public T[] PopRange(int offset, int length)
         {
             lock (items)
             {
@@ -99,7 +99,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         }
 
         /// <summary>Returns up to count items from the front without removing them.</summary>
-        public T[] h(int count)
+        public T[] Peek(int count)
         {
             lock (items)
             {
@@ -107,7 +107,7 @@ namespace MivaDex.VelvoRia.Internal.Util
             }
         }
 
-        public void j(int offset, int length)
+        public void RemoveRange(int offset, int length)
         {
             lock (items)
             {

@@ -82,7 +82,7 @@ namespace MivaDex.VelvoRia.Internal.Setting.Firmware.FirmwareUpdater
         /// </summary>
         public override async Task SendAsync(IEnumerable<byte> data)
         {
-            string text = await Control.ExecuteCommand(QueryCommand.a, null, 30000).ConfigureAwait(false);
+            string text = await Control.ExecuteCommand(QueryCommand.GetStarConfiguration, null, 30000).ConfigureAwait(false);
             StarConfigurationRoot starConfigurationRoot;
             try
             {
