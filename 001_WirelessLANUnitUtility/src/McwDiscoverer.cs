@@ -134,9 +134,10 @@ namespace WirelessLANUnitUtility
                 sw.Start();
 
                 // The stopwatch is shared by all three rounds, so 1500 ms is the total budget, not
-                // per round. Since a do-while always runs its body once, rounds that start after
-                // the budget is spent still make one receive attempt. Each attempt can block up to
-                // the 500 ms receive timeout.
+                // per round, and a round keeps every reply that arrives before it is spent. Since a
+                // do-while always runs its body once, rounds that start after the budget is spent
+                // still make one receive attempt. Each attempt can block up to the 500 ms receive
+                // timeout.
                 for (int i = 0; i < retryCount; i++)
                 {
                     socket.SendTo(REQUEST_PACKET_BYTE_ARRAY, requestEndPoint);
@@ -152,9 +153,6 @@ namespace WirelessLANUnitUtility
 
                             var portInfo = ParseData(receiveBuffer);
                             mcwPortInfoList.Add(portInfo);
-                            // Each round keeps at most one reply, so this socket returns at most
-                            // three entries per call.
-                            break;
                         }
                         catch (SocketException) { }
                     } while (timeoutMillis >= sw.ElapsedMilliseconds);
@@ -191,7 +189,7 @@ namespace WirelessLANUnitUtility
 
             string debugStr = Encoding.ASCII.GetString(data);
 
-            return new McwPortInfo(ipAddress, netMask, gateway, physicalAddress, essid, modelName);
+            return new McwPortInfo(ipAddress, gateway, netMask, physicalAddress, modelName, systemVersion);
         }
 
     }

@@ -964,6 +964,11 @@ namespace Bluetooth_Utility_WPF
                 return;
             }
             LoadPassKeySettingsWithProgressBar();
+            // A reload that failed and was not retried has gone back, with no settings to check.
+            if (CurrentResult.BluetoothSettings == null)
+            {
+                return;
+            }
             PassKeyTextBlock.IsEnabled = true;
             CheckApplyButtonIsEnabled();
         }
@@ -992,8 +997,8 @@ namespace Bluetooth_Utility_WPF
             // only if the device rejects it or requires a new one.
             LoginPassword = "public";
 
-            // The loop repeats until login succeeds or a dialog is cancelled. An exception is
-            // swallowed and retried, so a device that keeps failing keeps this loop running.
+            // The loop repeats until login succeeds or a dialog is cancelled. An exception ends
+            // it, and the reload that follows reports the communication failure.
             while (true)
             {
                 try
@@ -1023,6 +1028,7 @@ namespace Bluetooth_Utility_WPF
                 }
                 catch (Exception)
                 {
+                    break;
                 }
             }
         }

@@ -33,14 +33,14 @@ namespace MigrationAssistant
                 PrinterQueueSettings serializeStructure = new PrinterQueueSettings();
                 // XMLファイルの読み込み
                 XmlDocument xmlDoc = new XmlDocument();
-                // Load sits outside the try block, so an unreadable or malformed XML file ends the
-                // whole export instead of being reported and skipped like the other failures
-                // below.
-                xmlDoc.Load(file);
 
                 // プリンタキューの設定画面情報を格納する
                 try
                 {
+                    // An unreadable or malformed XML file is reported and skipped like the other
+                    // failures below.
+                    xmlDoc.Load(file);
+
                     // Order matters here. GetQueueInfo fills queue_info.name first, and
                     // GetPrinterDriverSettings then builds its registry path from that name. The
                     // XML-based readers after it do not depend on the name.

@@ -9,8 +9,12 @@ using System.Runtime.InteropServices;
 
 namespace System.Printing
 {
-    public class PrintServer
+    public class PrintServer : IDisposable
     {
+        public void Dispose()
+        {
+        }
+
         public PrintQueueCollection GetPrintQueues()
         {
             return new PrintQueueCollection(Spooler.Enumerate().Select(info => new PrintQueue(info)));

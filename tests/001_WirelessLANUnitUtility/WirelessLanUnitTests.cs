@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using WirelessLANUnitUtility;
 using Xunit;
@@ -21,14 +22,19 @@ namespace Tests.Part001
                 Settings.Default["McwSearchAddress"] = "127.0.0.1";
                 Settings.Default["McwSearchPort"] = ((IPEndPoint)unit.Client.LocalEndPoint).Port;
                 var reply = new byte[300];
-                new byte[] { 0x00, 0x11, 0x62, 0xAA, 0xBB, 0xCC }.CopyTo(reply, 78);
                 new byte[] { 192, 168, 1, 50 }.CopyTo(reply, 88);
+                Encoding.ASCII.GetBytes("1.2.0").CopyTo(reply, 140);
                 Task.Run(() =>
                 {
                     for (var from = new IPEndPoint(IPAddress.Any, 0); ;)
                     {
                         try { unit.Receive(ref from); } catch (Exception) { return; }
-                        unit.Send(reply, reply.Length, from);
+                        // Four units answer each request; their MAC addresses differ in the last byte.
+                        for (byte last = 0; last < 4; last++)
+                        {
+                            new byte[] { 0x00, 0x11, 0x62, 0xAA, 0xBB, last }.CopyTo(reply, 78);
+                            unit.Send(reply, reply.Length, from);
+                        }
                     }
                 });
 
@@ -37,9 +43,10 @@ namespace Tests.Part001
                 var search = typeof(McwDiscoverer).GetMethod("DiscoveryMcw", BindingFlags.NonPublic | BindingFlags.Static);
                 var found = (McwPortInfo[])search.Invoke(null, new object[] { IPAddress.Loopback, 1500 });
 
-                Assert.Equal(3, found.Length);
+                Assert.Equal(new[] { "001162AABB00", "001162AABB01", "001162AABB02", "001162AABB03" },
+                             found.Select(info => info.PhysicalAddress.ToString()).Distinct().OrderBy(mac => mac));
                 Assert.All(found, info => Assert.Equal("192.168.1.50", info.IPAddress.ToString()));
-                Assert.Equal("001162AABBCC", found[0].PhysicalAddress.ToString());
+                Assert.All(found, info => Assert.Equal("1.2.0", info.Version));
             }
         }
 

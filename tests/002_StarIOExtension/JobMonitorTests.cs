@@ -20,6 +20,9 @@ namespace Tests.Part002
 			string jobs = Path.Combine(dir, "TSP100", "jobs");
 			Directory.CreateDirectory(jobs);
 			File.WriteAllText(Path.Combine(dir, "TSP100", "printer"), "driver=Star TSP100 Cutter (TSP143)\nport=TCP_127.0.0.1\nattributes=0x800\n");
+			// A queue on another address that starts with the monitored one is not watched.
+			Directory.CreateDirectory(Path.Combine(dir, "TSP100B"));
+			File.WriteAllText(Path.Combine(dir, "TSP100B", "printer"), "driver=Star TSP100 Cutter (TSP143)\nport=TCP_127.0.0.10\nattributes=0x800\n");
 			Environment.SetEnvironmentVariable("WINSPOOL_DIR", dir);
 			var added = new ManualResetEventSlim();
 			var completed = new ManualResetEventSlim();

@@ -210,5 +210,20 @@ namespace Tests.Part008
             printer = new StarPrinter(new StarConnectionSettings(InterfaceType.Lan, "00:11:62:99:99:99", false)) { OpenTimeout = 1000 };
             await Assert.ThrowsAsync<VelvoRiaNotFoundException>(() => printer.OpenAsync());
         }
+
+        [Fact]
+        public async Task LookUpPortReadsNothingWhileNoReplyIsBuffered()
+        {
+            var port = new MivaDex.VelvoRia.Internal.RawPort.UdpPort("127.0.0.1", 0, "127.0.0.1", 22222);
+            await port.OpenTimedAsync(MivaDex.VelvoRia.Internal.RawPort.UdpPort.OpenTimeout);
+            try
+            {
+                Assert.Empty(await port.ReadAsync(0, 16));
+            }
+            finally
+            {
+                port.Close2();
+            }
+        }
     }
 }

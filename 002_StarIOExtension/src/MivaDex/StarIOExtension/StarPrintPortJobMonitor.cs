@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Printing;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace MivaDex.StarIOExtension
@@ -131,7 +132,7 @@ namespace MivaDex.StarIOExtension
 			}
 			try
 			{
-				PrintServer printServer = new PrintServer();
+				using PrintServer printServer = new PrintServer();
 				if (portType == PrinterPortHelper.PortType.UsbPrinter)
 				{
 					// USB printer addresses name the queue directly instead of matching ports.
@@ -140,9 +141,9 @@ namespace MivaDex.StarIOExtension
 				PrintQueueCollection printQueues = printServer.GetPrintQueues();
 				foreach (PrintQueue printQueue in printQueues)
 				{
-					// Substring match: a TCP address can match any queue whose port name contains
-					// it.
-					if (printQueue.QueuePort.Name.Contains(text))
+					// The address must stand whole in the port name: 192.168.1.1 matches
+					// IP_192.168.1.1 but not 192.168.1.10, and COM1 matches COM1: but not COM10:.
+					if (Regex.IsMatch(printQueue.QueuePort.Name, "(?<![0-9.])" + Regex.Escape(text) + "(?![0-9.])"))
 					{
 						list.Add(printQueue);
 					}
@@ -228,9 +229,13 @@ namespace MivaDex.StarIOExtension
 					PrintQueue[] printQueues = PrintQueues;
 					foreach (PrintQueue printQueue in printQueues)
 					{
-						printQueue.Refresh();
-						PrintJobInfoCollection printJobInfoCollection = printQueue.GetPrintJobInfoCollection();
-						num += printJobInfoCollection.Count();
+						// Each pass finds its queues anew, so it releases them when counted.
+						using (printQueue)
+						{
+							printQueue.Refresh();
+							PrintJobInfoCollection printJobInfoCollection = printQueue.GetPrintJobInfoCollection();
+							num += printJobInfoCollection.Count();
+						}
 					}
 					// All queues are summed, so the setter sees one total per pass, not per-queue
 					// changes.

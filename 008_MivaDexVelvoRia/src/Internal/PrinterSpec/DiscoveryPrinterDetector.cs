@@ -51,8 +51,7 @@ namespace MivaDex.VelvoRia.Internal.PrinterSpec
                      discovery.StopDiscovery();
                  }
              };
-            // The loop ends when Started fires, not when discovery ends, so a printer found after
-            // that point is missed and counts as not found.
+            // Started stores the DiscoveryFinished handlers, so the loop ends when discovery ends.
             discovery.Started += (sender, e) =>
              {
                  finished = true;

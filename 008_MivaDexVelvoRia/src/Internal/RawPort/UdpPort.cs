@@ -122,8 +122,8 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
         private byte[] GetBufferedRange(int offset, int bufferSize)
         {
-            // Unlike GetBufferedBytes, this has no null check on the result of Pop().
-            return ReceiveBuffer.Pop().Skip(offset).Take(bufferSize).ToArray();
+            // Like GetBufferedBytes, an empty buffer gives an empty array.
+            return ReceiveBuffer.Pop()?.Skip(offset).Take(bufferSize).ToArray() ?? Array.Empty<byte>();
         }
 
         /// <summary>
@@ -204,8 +204,9 @@ namespace MivaDex.VelvoRia.Internal.RawPort
         }
 
         /// <summary>
-        /// Each completed receive queues the next one. An exception, such as the one raised after
-        /// Close, ends the receive chain without any error being reported.
+        /// Each completed receive queues the next one. A socket error, such as a reset after a
+        /// send to a closed remote port, drops only that receive; any other exception, such as the
+        /// one raised after Close, ends the receive chain without any error being reported.
         /// </summary>
         private void OnReceive(IAsyncResult ar)
         {
@@ -218,6 +219,16 @@ namespace MivaDex.VelvoRia.Internal.RawPort
 
                 LogHelper.Create(this, 219).Log(() => LogHelper.Received(response));
                 client.BeginReceive(OnReceive, client);
+            }
+            catch (SocketException)
+            {
+                try
+                {
+                    client.BeginReceive(OnReceive, client);
+                }
+                catch (Exception)
+                {
+                }
             }
             catch (Exception)
             {

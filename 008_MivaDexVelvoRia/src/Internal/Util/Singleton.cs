@@ -5,7 +5,7 @@ namespace MivaDex.VelvoRia.Internal.Util
     /// </summary>
     internal class Singleton<T0> where T0 : class, new()
     {
-        static private volatile Singleton<T0> instance;
+        static private volatile T0 instance;
         static private readonly object mSync = new object();
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace MivaDex.VelvoRia.Internal.Util
         /// <summary>
         /// A Singleton Pattern Class Instance Property.
         /// </summary>
-        public static Singleton<T0> Instance
+        public static T0 Instance
         {
             get
             {
@@ -31,7 +31,7 @@ namespace MivaDex.VelvoRia.Internal.Util
                     {
                         if (instance == null)
                         {
-                            instance = new Singleton<T0>();
+                            instance = new T0();
 
                         }
                     }
